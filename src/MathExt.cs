@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+public static class MathExt
+{
+
+    /// <summary>
+    /// Scales x by the cosine and y by the sine of the unsigned angle between baseVec and
+    /// baseDirection, each rounded to 4 places. E.g. (2,2) against (1,0) gives 45° and (1.4142,
+    /// 1.4142).
+    /// </summary>
+    public static Vector2 RotateVector2(Vector2 baseVec, float angle, Vector2 baseDirection)
+    {
+        float AAA = Vector2.Angle(baseVec, baseDirection);
+
+        if (AAA > 360)
+            AAA = AAA % 360;
+
+
+        float x = ((float)System.Math.Round(Mathf.Cos(AAA * Mathf.Deg2Rad), 4)) * baseVec.x;
+        float y = ((float)System.Math.Round(Mathf.Sin(AAA * Mathf.Deg2Rad), 4)) * baseVec.y;
+        return new Vector2(x, y);
+    }
+    /// <summary>
+    /// Rotates counterclockwise about z by angle degrees; e.g. (1,0) at 90 gives (0,1,0).
+    /// </summary>
+    public static Vector3 RotateVector2(Vector2 baseVec, float angle)
+    {
+        return Quaternion.AngleAxis(angle, Vector3.forward) * baseVec;
+    }
+    public static Vector3 ScreenToWorldPos(Camera cam, Vector2 screenPos)
+    {
+        if (cam == null)
+            return Vector3.zero;
+
+        // Uses the camera's distance from z = 0 as depth. For a camera on the z axis facing it,
+        // the point lands on the z = 0 plane.
+        float loginesticWorldZpos = Mathf.Abs(cam.transform.position.z);
+
+
+
+        var temp_screenToWorldPos = cam.ScreenToWorldPoint(new Vector3(screenPos.x,
+                                                                    screenPos.y,
+                                                                    loginesticWorldZpos));
+
+
+        return temp_screenToWorldPos;
+    }
+    public static Vector3 ScreenToWorldPos(Camera cam, Vector2 screenPos, float camDistance)
+    {
+        if (cam == null)
+            return Vector3.zero;
+
+
+
+        var temp_screenToWorldPos = cam.ScreenToWorldPoint(new Vector3(screenPos.x,
+                                                                    screenPos.y,
+                                                                    camDistance));
+
+
+        return temp_screenToWorldPos;
+    }
+
+
+    /// <summary>
+    /// Rotates the offset from the pivot; e.g. point (2,0,0) around pivot (1,0,0) by 90° about z
+    /// gives (1,1,0).
+    /// </summary>
+    public static Vector3 RotateAroundPivot(this Vector3 Point, Vector3 Pivot, Quaternion Angle) => Angle * (Point - Pivot) + Pivot;
+    public static Vector3 RotateAroundPivot(this Vector3 Point, Vector3 Pivot, Vector3 Euler) => RotateAroundPivot(Point, Pivot, Quaternion.Euler(Euler));
+    public static void RotateAroundPivot(this Transform Me, Vector3 Pivot, Quaternion Angle) => Me.position = RotateAroundPivot(Me.position, Pivot, Angle);
+    public static void RotateAroundPivot(this Transform Me, Vector3 Pivot, Vector3 Euler) => Me.position = RotateAroundPivot(Me.position, Pivot, Quaternion.Euler(Euler));
+}

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Test1: OverridableMonoBehaviour
+{
+    private void Start()
+    {
+        Debug.Log("TEST1 CALLED - START!");
+    }
+}
+
+public class Test1Spawner : MonoBehaviour
+{
+    [SerializeField] Test1 pref;
+    List<Test1> testList = new List<Test1>();
+
+    public void SpawnTest()
+    {
+        Debug.Log("Prepare To Spawn TEST1");
+
+        var ngo = Instantiate(pref.gameObject);
+        var ncomp = ngo.GetComponent<Test1>();
+
+        var netId = ngo.AddComponent<NetIdentifier>();
+        Debug.Log("NetIdentifier added to test gameobject");
+    }
+
+    public void Clear()
+    {
+        for (int i=0; i<testList.Count; i++)
+        {
+            // Destroy on a component removes only the Test1 component, not its GameObject.
+            Destroy(testList[i]);
+        }
+
+        testList = new List<Test1>();
+    }
+}

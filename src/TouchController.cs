@@ -1,0 +1,27 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class TouchController
+{
+	private static TouchControlType _controlType = TouchControlType.NoSelect;
+
+	public static TouchControlType ControlType
+	{
+		set
+		{
+			// Listeners are notified only when the value actually changes; setting the same value
+			// does nothing.
+			bool newValue = _controlType == value ? false : true;
+			_controlType = value;
+			if (newValue)
+				OnNewControlTypeChanged?.Invoke();
+		}
+		get
+		{
+			return _controlType;
+		}
+	}
+
+	public static Action OnNewControlTypeChanged;
+}
