@@ -23,7 +23,7 @@ public static class MathExt
     /// <summary>
     /// Rotates counterclockwise about z by angle degrees; e.g. (1,0) at 90 gives (0,1,0).
     /// </summary>
-    public static Vector3 RotateVector2(Vector2 baseVec, float angle)
+    public static Vector3 RotateVector2(this Vector2 baseVec, float angle)
     {
         return Quaternion.AngleAxis(angle, Vector3.forward) * baseVec;
     }

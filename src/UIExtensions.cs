@@ -5,7 +5,7 @@ using UnityEngine.Events;
 public static class UIExtensions
 {
     //Toggle extensions
-    public static void SetToggleValue(Toggle toggle, bool value, bool sendCallBack = false)
+    public static void SetToggleValue(this Toggle toggle, bool value, bool sendCallBack = false)
     {
         // Only persistent listener 0 is muted while the value is set, and it is then set to
         // RuntimeOnly whatever its earlier state was. Listeners added from code still fire.
@@ -31,7 +31,7 @@ public static class UIExtensions
     }
 
     //Convert RGB to HEX web
-    public static string SetStringColor(string str, Color color)
+    public static string SetStringColor(this string str, Color color)
     {
         // RGBA gives eight hex digits, so alpha is kept in the tag. For example, opaque red
         // becomes FF0000FF.
@@ -39,7 +39,7 @@ public static class UIExtensions
         return "<color=#" + hexOutput + ">" + str + "</color>";
     }
     
-    public static string SetStringColor(string str, string hexColor)
+    public static string SetStringColor(this string str, string hexColor)
     {
         return "<color=#" + hexColor + ">" + str + "</color>";
     }

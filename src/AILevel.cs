@@ -1,0 +1,7 @@
+public enum AILevel
+{
+    Easy,
+    Normal,
+    Hard,
+    Impossible
+}

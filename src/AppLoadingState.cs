@@ -1,0 +1,6 @@
+public enum AppLoadingState
+{
+    NoState,
+    LoadingGame,
+    M_CreatingQuickGame
+}

@@ -1,0 +1,5 @@
+public enum GameView3DModeType
+{
+    Control,
+    Spectator
+}

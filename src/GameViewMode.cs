@@ -1,0 +1,5 @@
+public enum GameViewMode
+{
+    View2D,
+    View3D
+}

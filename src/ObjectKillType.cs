@@ -1,0 +1,8 @@
+/// <summary>
+/// Sent over the network as an int.
+/// </summary>
+public enum ObjectKillType
+{
+    Absorb,
+    Destroy
+}

@@ -1,0 +1,6 @@
+public enum PlayerControlType
+{
+    NoSelect,
+    Human,
+    AI
+}

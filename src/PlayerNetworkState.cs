@@ -1,0 +1,5 @@
+public enum PlayerNetworkState
+{
+    Offline,
+    Online
+}

@@ -1,0 +1,7 @@
+public enum PlayerState
+{
+    NotInGame,
+    WaitForPlay,
+    Win,
+    Defeat
+}

@@ -1,0 +1,5 @@
+public enum ProductState
+{
+    NotPurchased,
+    Purchased
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// LocalPlayerData saves a state by its position here: keep the order.
+/// </summary>
+public enum ProgressState
+{
+    Closed,
+    Opened,
+    Completed,
+    UnknownState
+}

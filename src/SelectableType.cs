@@ -1,0 +1,4 @@
+public enum SelectableType
+{
+    Button
+}

@@ -1,0 +1,7 @@
+public enum SlotStatus
+{
+    Opened,
+    Closed,
+    AI,
+    Player
+}

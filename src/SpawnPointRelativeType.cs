@@ -1,0 +1,6 @@
+public enum SpawnPointRelativeType
+{
+    ToNumber,
+    ToRandom,
+    ToTeam
+}

@@ -1,0 +1,6 @@
+public enum TouchControlType
+{
+    NoSelect,
+    Map,
+    Object
+}
