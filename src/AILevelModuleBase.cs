@@ -807,7 +807,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             }
         }
 
-        if (position == ObjectCreationAreaController.IncorrectPoint)
+        if ((Vector2)position == ObjectCreationAreaController.IncorrectPoint)
         {
             return null;
         }

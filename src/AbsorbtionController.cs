@@ -35,6 +35,13 @@ public class AbsorbtionData{
 	}
 
     /// <summary>
+    /// Identity is by GetHashCode, so obj matches when it is either the absorber or the donar.
+    /// </summary>
+    public bool Contains(PhysicObject obj){
+        return Contains(obj.GetHashCode());
+    }
+
+    /// <summary>
     /// Compares hash codes, not references.
     /// </summary>
     public bool Contains(int code){

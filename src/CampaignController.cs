@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MaskUtilites;
 
 /// <summary>
 /// Holds the campaign list and the matching progress list. Selection of campaign and level is kept

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
 using GooglePlayGames;
+using Network;
 
 public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 {

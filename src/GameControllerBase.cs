@@ -297,11 +297,11 @@ public class GameControllerBase : ControllerBase
             // whether by defeat or by win.
             if(p.GetState() == PlayerState.Defeat || p.GetState() == PlayerState.Win)
             {
-                CameraController.Instance.Enable3DVision(obj);
+                CameraController.Instance.Enable3DVision((PhysicObject)obj);
             }
             if(OnDestroyLastTeamGiant != null)
             {
-                OnDestroyLastTeamGiant(obj);
+                OnDestroyLastTeamGiant((PhysicObject)obj);
             }
         }
     }

@@ -53,7 +53,7 @@ public class MenuBackgroundController : ControllerBase
             // Each template is switched on only while it is copied, so the copy starts active
             // while the template stays hidden.
             layout.gameObject.SetActive(true);
-            PhysicObject physLayout = Spawner.SpawnPhysicObject(layout);
+            PhysicObject physLayout = Spawner.SpawnPhysicObject(layout, (Skin)null);
             _physicObjectsList.Add(physLayout);
             layout.gameObject.SetActive(false);
         }

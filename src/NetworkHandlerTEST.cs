@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Net.Sockets;
 using System.Text;
+using Network;
 
 public class NetworkHandlerTEST : ControllerBase
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Network;
 
 // Создает заранее подготовленные объекты на основе "подмасок"(skin) и контекста
 public class Spawner : OverridableMonoBehaviour

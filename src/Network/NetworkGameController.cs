@@ -1,4 +1,3 @@
-using Control;
 using System.Collections;
 using UnityEngine;
 

@@ -357,3 +357,9 @@ namespace UnityEngine.SocialPlatforms
         bool authenticated { get; }
     }
 }
+
+namespace UnityEngine.Networking
+{
+    /// <summary>Unity's networking namespace: the game imports it and uses nothing from it.</summary>
+    public static class NetworkingNamespace { }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The Star prefab's object; it adds nothing to PhysicObject but its type, which the damage and
+/// absorption rules ask for.
+/// </summary>
+public class Star : PhysicObject
+{
+}

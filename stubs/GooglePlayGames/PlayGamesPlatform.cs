@@ -1,0 +1,177 @@
+// Stand-in for the Google Play Games plug-in (GooglePlayGames, GooglePlayGames.BasicApi.Multiplayer). Not the
+// plug-in's code: the sign-in, achievements and matchmaking service is not rebuilt. Sign-in succeeds only when
+// the setting GPG_LOCAL_USER names a local user. Achievement progress and scores are kept in memory and logged.
+// A real-time quick game makes a room on this machine (self plus the opponents asked for, self's id sorting
+// first so that self is host); messages sent are logged; listener callbacks arrive on a later frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using GooglePlayGames.BasicApi.Multiplayer;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform
+    {
+        static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
+
+        public static PlayGamesPlatform Instance { get { return instance; } }
+
+        public IRealTimeMultiplayerClient RealTime { get; } = new IRealTimeMultiplayerClient();
+
+        public ILocalUser localUser { get; } = new LocalUser();
+
+        /// <summary>Achievement id to progress in percent, and leaderboard id to best score.</summary>
+        public Dictionary<string, double> Achievements { get; } = new Dictionary<string, double>();
+        public Dictionary<string, long> Scores { get; } = new Dictionary<string, long>();
+
+        internal static void Log(string line) { Debug.Log("[GooglePlayGames] " + line); }
+
+        public void Authenticate(Action<bool> callback)
+        {
+            ((LocalUser)localUser).SignIn(Environment.GetEnvironmentVariable("GPG_LOCAL_USER"));
+            Log(localUser.authenticated ? "signed in as " + localUser.userName : "sign-in failed");
+            Dispatcher.Post(() => callback?.Invoke(localUser.authenticated));
+        }
+
+        public void ReportProgress(string achievementId, double progress, Action<bool> callback)
+        {
+            bool ok = localUser.authenticated;
+            if (ok) Achievements[achievementId] = Math.Max(progress, Achievements.TryGetValue(achievementId, out double p) ? p : 0);
+            Log("achievement " + achievementId + " progress " + progress + (ok ? "" : " refused: not signed in"));
+            Dispatcher.Post(() => callback?.Invoke(ok));
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            bool ok = localUser.authenticated;
+            if (ok) Scores[board] = Math.Max(score, Scores.TryGetValue(board, out long s) ? s : long.MinValue);
+            Log("leaderboard " + board + " score " + score + (ok ? "" : " refused: not signed in"));
+            Dispatcher.Post(() => callback?.Invoke(ok));
+        }
+
+        public void ShowAchievementsUI() { Log("achievements board opened"); }
+
+        public void ShowLeaderboardUI() { Log("leaderboard opened"); }
+
+        class LocalUser : ILocalUser
+        {
+            public string userName { get; private set; } = "";
+            public bool authenticated { get; private set; }
+
+            public void SignIn(string name)
+            {
+                authenticated = !string.IsNullOrEmpty(name);
+                userName = authenticated ? name : "";
+            }
+        }
+    }
+
+    /// <summary>Runs the posted callbacks from the engine's frame loop, on the next frame.</summary>
+    class Dispatcher : MonoBehaviour
+    {
+        static Dispatcher current;
+        readonly List<Action> queue = new List<Action>();
+
+        public static void Post(Action action)
+        {
+            if (current == null) current = new GameObject("GooglePlayGames").AddComponent<Dispatcher>();
+            current.queue.Add(action);
+        }
+
+        void Update()
+        {
+            Action[] due = queue.ToArray();
+            queue.Clear();
+            foreach (Action action in due) action();
+        }
+    }
+}
+
+namespace GooglePlayGames.BasicApi.Multiplayer
+{
+    public class Participant
+    {
+        public Participant(string id, string displayName) { ParticipantId = id; DisplayName = displayName; }
+
+        public string ParticipantId { get; }
+        public string DisplayName { get; }
+        public bool IsConnectedToRoom { get; internal set; } = true;
+    }
+
+    public interface RealTimeMultiplayerListener
+    {
+        void OnRoomSetupProgress(float percent);
+        void OnRoomConnected(bool success);
+        void OnLeftRoom();
+        void OnParticipantLeft(Participant participant);
+        void OnPeersConnected(string[] participantIds);
+        void OnPeersDisconnected(string[] participantIds);
+        void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
+    }
+
+    public class IRealTimeMultiplayerClient
+    {
+        readonly List<Participant> room = new List<Participant>();
+        RealTimeMultiplayerListener listener;
+
+        /// <summary>The messages sent, in order, as "to: text".</summary>
+        public List<string> Sent { get; } = new List<string>();
+
+        public List<Participant> GetConnectedParticipants() { return room.ToList(); }
+
+        public Participant GetSelf() { return room.FirstOrDefault(); }
+
+        public bool IsRoomConnected() { return room.Count > 1; }
+
+        public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
+        {
+            this.listener = listener;
+            room.Clear();
+            if (!PlayGamesPlatform.Instance.localUser.authenticated)
+            {
+                PlayGamesPlatform.Log("quick game refused: not signed in");
+                Dispatcher.Post(() => listener.OnRoomConnected(false));
+                return;
+            }
+            room.Add(new Participant("p0_self", PlayGamesPlatform.Instance.localUser.userName));
+            for (int i = 1; i <= maxOpponents; i++) room.Add(new Participant("p" + i + "_opponent", "Opponent " + i));
+            PlayGamesPlatform.Log("quick game, variant " + variant + ", room of " + room.Count);
+            Dispatcher.Post(() =>
+            {
+                listener.OnRoomSetupProgress(100f);
+                listener.OnPeersConnected(room.Skip(1).Select(p => p.ParticipantId).ToArray());
+                listener.OnRoomConnected(true);
+            });
+        }
+
+        public void CreateWithInvitationScreen(uint minOpponents, uint maxOppponents, uint variant, RealTimeMultiplayerListener listener)
+        {
+            CreateQuickGame(minOpponents, maxOppponents, variant, listener);
+        }
+
+        public void ShowWaitingRoomUI() { PlayGamesPlatform.Log("waiting room shown"); }
+
+        public void LeaveRoom()
+        {
+            if (room.Count == 0) return;
+            room.Clear();
+            PlayGamesPlatform.Log("left the room");
+            RealTimeMultiplayerListener left = listener;
+            Dispatcher.Post(() => left?.OnLeftRoom());
+        }
+
+        public void SendMessageToAll(bool reliable, byte[] data) { Send("all", data); }
+
+        public void SendMessage(bool reliable, string participantId, byte[] data) { Send(participantId, data); }
+
+        void Send(string to, byte[] data)
+        {
+            string line = to + ": " + Encoding.UTF8.GetString(data);
+            Sent.Add(line);
+            PlayGamesPlatform.Log("sent to " + line);
+        }
+    }
+}
