@@ -46,7 +46,7 @@ namespace UnityEngine
 
         internal static void Awaken(Component c)
         {
-            if (!(c is Behaviour b) || b.destroyed) return;
+            if (loading || !(c is Behaviour b) || b.destroyed) return;
             if (!b.awakened)
             {
                 b.awakened = true;
