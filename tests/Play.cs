@@ -13,6 +13,7 @@ public static class Play
         string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
         saved?.Invoke();
+        UnityEngine.Random.InitState(1);
         PlayerLoop.Exceptions.Clear();
         Debug.Output = line => { };
         return Commands.Start();
