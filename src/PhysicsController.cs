@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the physic bodies. Every updateGravityFrequency of game time each body is pulled by the
-/// bodies of its force level or higher within reach, overlapping bodies are reported as triggers,
+/// bodies of a higher force level within reach, overlapping bodies are reported as triggers,
 /// and bodies that strike each other as collisions.
 /// </summary>
 public class PhysicsController : ControllerBase
@@ -95,7 +95,7 @@ public class PhysicsController : ControllerBase
         dominant = null;
         foreach (PhysicBody other in bodies)
         {
-            if (other == body || other.ForceLevel < body.ForceLevel)
+            if (other == body || other.ForceLevel <= body.ForceLevel)
                 continue;
             Vector2 offset = other.transform.position - body.transform.position;
             float distance = offset.magnitude;

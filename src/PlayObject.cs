@@ -12,7 +12,7 @@ public class PlayObject : OverridableMonoBehaviour
     public static event Action<PlayObject> OnPlayObjectDestroyed;
 
     [SerializeField] private PlayObjectType _type = PlayObjectType.UnknownObject;
-    [SerializeField] private Team _team = Team.Neutral;
+    [SerializeField] private Team _team = Team.NoSelect;
     [SerializeField] private bool _isLayout;
     [SerializeField] private Skin _skin;
 

@@ -112,6 +112,22 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>
+        /// As Unity's serializer leaves them, a serialized string, list or array is never null.
+        /// </summary>
+        public static void FillSerialized(object target)
+        {
+            for (Type type = target.GetType(); type != null && type != typeof(Object); type = type.BaseType)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(target, "");
+                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                }
+        }
+
         public static bool IsSerialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) return false;
@@ -212,6 +228,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes<RequireComponent>(true))
                 if (GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(c);
             c.gameObject = this;
             components.Add(c);
             if (!isPrefab && inScene && activeInHierarchy) PlayerLoop.Awaken(c);
