@@ -252,7 +252,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[0];
+        Vector3[] positions = { Vector3.zero, Vector3.forward };
 
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
@@ -264,7 +264,11 @@ namespace UnityEngine
             set { Array.Resize(ref positions, value); }
         }
 
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        /// <summary>An index out of range is ignored, as Unity logs it and goes on.</summary>
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index >= 0 && index < positions.Length) positions[index] = position;
+        }
 
         public Vector3 GetPosition(int index) { return positions[index]; }
     }

@@ -118,14 +118,21 @@ namespace UnityEngine
             destroys.Add(new KeyValuePair<Object, float>(obj, time));
         }
 
+        /// <summary>
+        /// As Unity does, every component hears OnDisable and OnDestroy while all of them still
+        /// exist; only then are they gone.
+        /// </summary>
         static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
             if (o is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
+                List<Component> components = go.components.ToList();
                 bool active = go.activeInHierarchy;
-                foreach (Component c in go.components.ToList()) DestroyComponent(c, active);
+                foreach (Component c in components) Notify(c, active, "OnDisable");
+                foreach (Component c in components) Notify(c, true, "OnDestroy");
+                foreach (Component c in components) Gone(c);
                 go.destroyed = true;
                 go.transform.SetParentRaw(null);
                 if (go.inScene) Live.Remove(go);
@@ -133,18 +140,21 @@ namespace UnityEngine
             }
             else if (o is Component c && !(c is Transform))
             {
-                DestroyComponent(c, c.gameObject.activeInHierarchy);
+                Notify(c, c.gameObject.activeInHierarchy, "OnDisable");
+                Notify(c, true, "OnDestroy");
+                Gone(c);
                 c.gameObject.components.Remove(c);
             }
         }
 
-        static void DestroyComponent(Component c, bool active)
+        static void Notify(Component c, bool active, string message)
         {
-            if (c is Behaviour b && b.awakened && c.gameObject.inScene)
-            {
-                if (active && b.enabled) Send(b, "OnDisable");
-                Send(b, "OnDestroy");
-            }
+            if (c is Behaviour b && b.awakened && c.gameObject.inScene && active && (b.enabled || message == "OnDestroy"))
+                Send(b, message);
+        }
+
+        static void Gone(Component c)
+        {
             c.destroyed = true;
             coroutines.RemoveAll(co => co.owner == (object)c);
         }
