@@ -82,10 +82,12 @@ public class ObjectCreationAreaController : ControllerBase
     }
 
     /// <summary>
-    /// Whether point lies in the ring of one of the team's creators for that type.
+    /// Whether the screen point (a touch) lies in the ring of one of the team's creators for that
+    /// type.
     /// </summary>
     public bool IsCreationPoint(Vector3 point, TeamClass teamClass, PlayObjectType type)
     {
+        point = MathExt.ScreenToWorldPos(MainCam, point);
         foreach (ObjectCreator creator in FindObjectsOfType<ObjectCreator>())
         {
             if (creator.Obj.IsLayout || creator.Obj.team.TeamClass != teamClass)

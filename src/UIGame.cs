@@ -34,7 +34,8 @@ public class UIGame : ControllerBase
     }
 
     /// <summary>
-    /// What a launch button does: the local player's object of that name is chosen to launch.
+    /// What a launch button does: the local player's object of that name is chosen to launch, and
+    /// touches aim it until a double tap returns them to the map.
     /// </summary>
     public void SelectObjectToLaunch(string name)
     {
@@ -42,8 +43,10 @@ public class UIGame : ControllerBase
         if (local == null)
             return;
         CreatableObjectData objData = local.GetConfig().GetCreatableObjectsTemplate().GetObject(name);
-        if (objData != null)
-            OnSelectObjectToLaunch?.Invoke(objData);
+        if (objData == null)
+            return;
+        OnSelectObjectToLaunch?.Invoke(objData);
+        TouchController.ControlType = TouchControlType.Object;
     }
 
     public void ShowDamage(Vector3 pos, int damage)

@@ -14,8 +14,12 @@ public static class Play
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
         saved?.Invoke();
         UnityEngine.Random.InitState(1);
-        PlayerLoop.Exceptions.Clear();
         Debug.Output = line => { };
+        // The previous test's scene goes first, so what its teardown throws is not counted here.
+        UnityEngine.SceneManagement.SceneManager.Builder = name => { };
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Empty");
+        PlayerLoop.Frame();
+        PlayerLoop.Exceptions.Clear();
         return Commands.Start();
     }
 
@@ -23,5 +27,34 @@ public static class Play
     {
         T[] found = UnityEngine.Object.FindObjectsOfType<T>();
         return found.Length > 0 ? found[0] : null;
+    }
+}
+
+public static class Match
+{
+    /// <summary>
+    /// Single player, the standard level, start: as the menu's buttons do.
+    /// </summary>
+    public static Commands StartQuickGame()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        game.Run("press MenuController.SelectSinglePlayerMenu");
+        game.Run("press LevelController.NewStandartGameLevel");
+        game.Run("press GameControllerBase.StartGame");
+        game.Run("wait 3");
+        return game;
+    }
+
+    /// <summary>
+    /// Where a world point shows on the screen, through the main camera (perspective, looking along z).
+    /// </summary>
+    public static UnityEngine.Vector2 ToScreen(UnityEngine.Vector3 world)
+    {
+        UnityEngine.Camera camera = CameraController.Instance.GetMainCamera();
+        UnityEngine.Vector3 offset = world - camera.transform.position;
+        float halfHeight = offset.z * (float)System.Math.Tan(camera.fieldOfView * UnityEngine.Mathf.Deg2Rad / 2f);
+        float halfWidth = halfHeight * UnityEngine.Screen.width / UnityEngine.Screen.height;
+        return new UnityEngine.Vector2((offset.x / halfWidth + 1f) / 2f * UnityEngine.Screen.width, (offset.y / halfHeight + 1f) / 2f * UnityEngine.Screen.height);
     }
 }
