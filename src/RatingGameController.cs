@@ -1,8 +1,10 @@
 using System;
+using UnityEngine;
 
 /// <summary>
-/// The rating game: the local player's rating for the match, a new record, and going on after a
-/// rewarded video.
+/// The rating game: the local player's rating is the level's base reward less the energy it has
+/// used. A win that beats the level's saved rating is a new record. After a defeat the player is
+/// asked whether to watch a rewarded video and continue.
 /// </summary>
 public class RatingGameController : GameControllerBase
 {
@@ -16,13 +18,81 @@ public class RatingGameController : GameControllerBase
         return _usedEnergy;
     }
 
-    public int CalculateRating()
+    protected override void ConnectToEvents()
     {
-        throw new NotImplementedException("the rating game lands with #6");
+        base.ConnectToEvents();
+        if (EnergyController.Instance != null)
+            EnergyController.Instance.OnDecreasePlayerEnergy += CountUsedEnergy;
     }
 
+    protected override void DisconnectFromEvents()
+    {
+        base.DisconnectFromEvents();
+        if (EnergyController.Instance != null)
+            EnergyController.Instance.OnDecreasePlayerEnergy -= CountUsedEnergy;
+    }
+
+    public override void StartGame()
+    {
+        _usedEnergy = 0;
+        base.StartGame();
+    }
+
+    public int CalculateRating()
+    {
+        LevelData level = LevelController.Instance.GetCurrentLevel();
+        int rating = (level != null ? level.GetBaseScoreReward() : 0) - _usedEnergy;
+        return rating > 0 ? rating : 0;
+    }
+
+    /// <summary>
+    /// The local player is given a new star giant at its spawn point and the match goes on.
+    /// </summary>
     public void ContinueGame()
     {
-        throw new NotImplementedException("the rating game lands with #6");
+        Player local = PlayerController.Instance.GetLocalPlayer();
+        SpawnPoint point = MapController.Instance.GetCurrentMap().GetSpawnPoint(local);
+        if (point != null)
+            point.CreateStartObject();
+        local.SetState(PlayerState.WaitForPlay);
+        State = GameState.Started;
+        ReturnToGame();
+    }
+
+    protected override void Win(Player player)
+    {
+        if (player.IsLocal)
+            UpdateRatingRecord();
+        base.Win(player);
+        if (player.IsLocal)
+        {
+            LocalPlayerData.SaveRatingProgress();
+            LocalPlayerData.UpdateTotalScore(true);
+        }
+    }
+
+    protected override void Defeat(Player player)
+    {
+        base.Defeat(player);
+        if (player.IsLocal)
+            ApplicationController.Instance.OpenQuestion();
+    }
+
+    private void UpdateRatingRecord()
+    {
+        LevelProgressData progress = CampaignController.Instance != null ? CampaignController.Instance.GetSelectedLevelProgressData() : null;
+        int rating = CalculateRating();
+        if (progress == null || rating <= progress.GetRating())
+            return;
+        progress.SetRating(rating);
+        OnNewRatingRecord?.Invoke();
+    }
+
+    private void CountUsedEnergy(Player player, int energy)
+    {
+        if (!player.IsLocal)
+            return;
+        _usedEnergy += energy;
+        OnUpdatePlayerUsedEnergy?.Invoke();
     }
 }

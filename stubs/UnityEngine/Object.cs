@@ -142,6 +142,17 @@ namespace UnityEngine
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
+        /// <summary>
+        /// What a field Unity does not serialize starts as in the copy: a collection empty, any
+        /// other value as it is.
+        /// </summary>
+        static object Fresh(object value)
+        {
+            if (value is IDictionary || (value is IList && !(value is Array)))
+                return Activator.CreateInstance(value.GetType());
+            return value;
+        }
+
         static object CopyValue(object value, Dictionary<object, object> map)
         {
             if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return value;
@@ -167,7 +178,7 @@ namespace UnityEngine
             map[value] = result;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(result, IsSerialized(f) ? CopyValue(f.GetValue(value), map) : f.GetValue(value));
+                    f.SetValue(result, IsSerialized(f) ? CopyValue(f.GetValue(value), map) : Fresh(f.GetValue(value)));
             return result;
         }
     }
