@@ -23,6 +23,18 @@ public static class Play
         return Commands.Start();
     }
 
+    /// <summary>
+    /// A new run of the program on the saved preferences of this one.
+    /// </summary>
+    public static Commands Restart()
+    {
+        PlayerPrefs.Save();
+        string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+        File.Copy(Environment.GetEnvironmentVariable("PLAYERPREFS_PATH"), prefs);
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
+        return Commands.Start();
+    }
+
     public static T Find<T>() where T : UnityEngine.Object
     {
         T[] found = UnityEngine.Object.FindObjectsOfType<T>();
@@ -44,6 +56,35 @@ public static class Match
         game.Run("press GameControllerBase.StartGame");
         game.Run("wait 3");
         return game;
+    }
+
+    /// <summary>
+    /// Single player, a campaign, its selected level, start.
+    /// </summary>
+    public static Commands StartCampaignLevel(Commands game)
+    {
+        game.Run("wait 0.5");
+        game.Run("press MenuController.SelectSinglePlayerMenu");
+        game.Run("press UISinglePlayer.SelectCampaign");
+        game.Run("press LevelController.NewSelectedCampaignLevel");
+        game.Run("press RatingGameController.StartGame");
+        game.Run("wait 3");
+        return game;
+    }
+
+    /// <summary>
+    /// Every star giant of the player is destroyed, as enemy fire would.
+    /// </summary>
+    public static void Destroy(Commands game, Player player)
+    {
+        foreach (PhysicObject giant in player.GetObjectsList(PlayObjectType.StarGiant))
+            giant.Kill(null, ObjectKillType.Destroy, true);
+        game.Run("wait 0.5");
+    }
+
+    public static Player Computer()
+    {
+        return PlayerController.Instance.GetEnemiesList(PlayerController.Instance.GetLocalPlayer())[0];
     }
 
     /// <summary>

@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+
+public class CampaignTests
+{
+    static LevelProgressData Progress(int level)
+    {
+        return CampaignController.Instance.GetCampaignProgressData(0).GetLevel(level);
+    }
+
+    [Fact]
+    public void WonLevelCompletesOpensTheNextAndANewRunLoadsIt()
+    {
+        Commands game = Match.StartCampaignLevel(Play.Start());
+        Assert.Equal(1, LevelController.Instance.GetCurrentLevel().GetNumber());
+
+        Match.Destroy(game, Match.Computer());
+
+        Assert.Equal(ProgressState.Completed, Progress(1).GetState());
+        Assert.Equal(ProgressState.Opened, Progress(2).GetState());
+        Assert.Equal(ProgressState.Closed, Progress(3).GetState());
+        Assert.True(UIGameStatistic.Instance.GetButtonNextLevel().gameObject.activeInHierarchy);
+
+        game = Play.Restart();
+        game.Run("wait 0.5");
+        Assert.Equal(ProgressState.Completed, Progress(1).GetState());
+        Assert.Equal(ProgressState.Opened, Progress(2).GetState());
+        Assert.Equal(2, CampaignController.Instance.GetSelectedLevel().GetNumber());
+    }
+
+    [Fact]
+    public void LostLevelIsPlayedButNotCompleted()
+    {
+        Commands game = Match.StartCampaignLevel(Play.Start());
+
+        Match.Destroy(game, PlayerController.Instance.GetLocalPlayer());
+
+        Assert.Equal(ProgressState.Opened, Progress(1).GetState());
+        Assert.Equal(ProgressState.Closed, Progress(2).GetState());
+        Assert.Equal(1, CampaignController.Instance.GetLastPlayedLevel().GetNumber());
+    }
+
+    [Fact]
+    public void WithoutSavedProgressOnlyTheFirstLevelIsOpen()
+    {
+        Play.Start().Run("wait 0.5");
+
+        Assert.Equal(ProgressState.Opened, Progress(1).GetState());
+        Assert.Equal(ProgressState.Closed, Progress(2).GetState());
+    }
+
+    [Fact]
+    public void LoadedProgressOpensTheLevelAfterTheHighestCompleted()
+    {
+        Commands game = Play.Start(() =>
+        {
+            PlayerPrefs.SetInt("Campaign_0", 1);
+            PlayerPrefs.SetInt("Campaign_0_1_progress", 2);
+            PlayerPrefs.SetInt("Campaign_0_2_progress", 2);
+        });
+        game.Run("wait 0.5");
+
+        Assert.Equal(ProgressState.Completed, Progress(2).GetState());
+        Assert.Equal(ProgressState.Opened, Progress(3).GetState());
+    }
+
+    [Fact]
+    public void RatingProgressIsReadBackUnderTheKeysItIsSavedUnder()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        Progress(2).SetRating(77);
+        LocalPlayerData.SaveRatingProgress();
+
+        game = Play.Restart();
+        game.Run("wait 0.5");
+        LocalPlayerData.LoadRatingProgress();
+
+        Assert.Equal(77, Progress(2).GetRating());
+    }
+}
