@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 public class Commands
 {
-    public const string Help = "commands: press <Component>.<Method> [argument], click <Button>, touch <x> <y>, " +
+    public const string Help = "commands: press <Component>.<Method> [argument], click <Button or Toggle>, slide <Slider> <value>, touch <x> <y>, " +
         "drag <x1> <y1> <x2> <y2> [seconds], wait <seconds>, show, quit";
 
     /// <summary>
@@ -39,6 +39,7 @@ public class Commands
             {
                 case "press": Press(words[1], words.Length > 2 ? words[2] : null); break;
                 case "click": Click(words[1]); break;
+                case "slide": Slide(words[1], Number(words[2])); break;
                 case "touch": Touch(Number(words[1]), Number(words[2])); break;
                 case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), words.Length > 5 ? Number(words[5]) : 0.5f); break;
                 case "wait": PlayerLoop.Run(Number(words[1])); break;
@@ -69,7 +70,7 @@ public class Commands
         Component component = Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.GetType().Name == parts[0]);
         if (component == null)
             throw new ArgumentException("no active " + parts[0]);
-        MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+        MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .Where(m => m.Name == parts[1] && m.GetParameters().Length >= (argument == null ? 0 : 1))
             .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
         if (method == null)
@@ -78,7 +79,7 @@ public class Commands
         object[] values = parameters.Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray();
         if (parameters.Length > 0 && argument != null)
             values[0] = Argument(parameters[0].ParameterType, argument);
-        method.Invoke(component, values);
+        method.Invoke(method.IsStatic ? null : component, values);
     }
 
     static object Argument(Type type, string word)
@@ -93,12 +94,30 @@ public class Commands
         return named.GetComponent(type);
     }
 
-    public static void Click(string buttonName)
+    /// <summary>
+    /// A tap on the active button of that name, or on a toggle, which flips it.
+    /// </summary>
+    public static void Click(string name)
     {
-        Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == buttonName);
-        if (button == null)
-            throw new ArgumentException("no active button " + buttonName);
-        button.Click();
+        Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
+        Toggle toggle = Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.name == name);
+        if (button != null)
+            button.Click();
+        else if (toggle != null && toggle.interactable)
+            toggle.isOn = !toggle.isOn;
+        else
+            throw new ArgumentException("no active button or toggle " + name);
+    }
+
+    /// <summary>
+    /// Moves the active slider of that name to the value.
+    /// </summary>
+    public static void Slide(string name, float value)
+    {
+        Slider slider = Object.FindObjectsOfType<Slider>().FirstOrDefault(s => s.name == name);
+        if (slider == null)
+            throw new ArgumentException("no active slider " + name);
+        slider.value = value;
     }
 
     public static void Touch(float x, float y)

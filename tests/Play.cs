@@ -10,29 +10,39 @@ public static class Play
 {
     public static Commands Start(Action saved = null)
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
-        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
+        Debug.Output = line => { };
+        TearDown();
+        PlayerLoop.Exceptions.Clear();
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt"));
+        // Tips off unless a test turns them on: a tip pauses the game until it is closed.
+        PlayerPrefs.SetInt("Tips", 0);
         saved?.Invoke();
         UnityEngine.Random.InitState(1);
-        Debug.Output = line => { };
-        // The previous test's scene goes first, so what its teardown throws is not counted here.
-        UnityEngine.SceneManagement.SceneManager.Builder = name => { };
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Empty");
-        PlayerLoop.Frame();
-        PlayerLoop.Exceptions.Clear();
         return Commands.Start();
     }
 
     /// <summary>
-    /// A new run of the program on the saved preferences of this one.
+    /// A new run of the program on the preferences this one saved as it closed.
     /// </summary>
     public static Commands Restart()
     {
-        PlayerPrefs.Save();
+        TearDown();
         string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
         File.Copy(Environment.GetEnvironmentVariable("PLAYERPREFS_PATH"), prefs);
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
         return Commands.Start();
+    }
+
+    /// <summary>
+    /// The running scene goes, its objects saving what they save as they go.
+    /// </summary>
+    static void TearDown()
+    {
+        UnityEngine.SceneManagement.SceneManager.Builder = name => { };
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Empty");
+        PlayerLoop.Frame();
+        PlayerPrefs.Save();
+        Time.timeScale = 1f;
     }
 
     public static T Find<T>() where T : UnityEngine.Object

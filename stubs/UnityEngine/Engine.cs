@@ -197,8 +197,11 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static bool isQuitting { get; private set; }
 
-        /// <summary>StreamingAssets beside the program.</summary>
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+        /// <summary>StreamingAssets beside the program, made when first asked for, as a build has it.</summary>
+        public static string streamingAssetsPath
+        {
+            get { return Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "StreamingAssets")).FullName; }
+        }
 
         public static void Quit()
         {
