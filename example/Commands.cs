@@ -42,7 +42,7 @@ public class Commands
                 case "slide": Slide(words[1], Number(words[2])); break;
                 case "touch": Touch(Number(words[1]), Number(words[2])); break;
                 case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), words.Length > 5 ? Number(words[5]) : 0.5f); break;
-                case "wait": PlayerLoop.Run(Number(words[1])); break;
+                case "wait": Wait(Number(words[1])); break;
                 case "show": Console.WriteLine(Show()); break;
                 case "quit": Application.Quit(); return false;
                 default: Console.WriteLine(Help); break;
@@ -53,6 +53,27 @@ public class Commands
             Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
         }
         return true;
+    }
+
+    /// <summary>
+    /// Game time passes as fast as it can be computed, or, with the setting EXAMPLE_REALTIME (for
+    /// two networked runs), as fast as a clock.
+    /// </summary>
+    static void Wait(float seconds)
+    {
+        if (Environment.GetEnvironmentVariable("EXAMPLE_REALTIME") == null)
+        {
+            PlayerLoop.Run(seconds);
+            return;
+        }
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float done = 0f; done < seconds && !Application.isQuitting; done += Time.fixedDeltaTime)
+        {
+            PlayerLoop.Frame();
+            int ahead = (int)((done + Time.fixedDeltaTime) * 1000f - clock.ElapsedMilliseconds);
+            if (ahead > 0)
+                System.Threading.Thread.Sleep(ahead);
+        }
     }
 
     static float Number(string word)

@@ -585,7 +585,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	public void OnRealTimeMessageReceived (bool isReliable, string senderId, byte[] data) {
 		var stringData = System.Text.Encoding.ASCII.GetString (data);
-		var reader = new NetReader ();
+		var reader = new NetReader (true, 0);
 		var actionId = reader.ReadShort (stringData);
 
 		if (!_handlers.ContainsKey (actionId)) {

@@ -92,13 +92,15 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi.Multiplayer
 {
-    public class Participant
+    public class Participant : IComparable<Participant>
     {
         public Participant(string id, string displayName) { ParticipantId = id; DisplayName = displayName; }
 
         public string ParticipantId { get; }
         public string DisplayName { get; }
         public bool IsConnectedToRoom { get; internal set; } = true;
+
+        public int CompareTo(Participant other) { return string.CompareOrdinal(ParticipantId, other.ParticipantId); }
     }
 
     public interface RealTimeMultiplayerListener
