@@ -2,7 +2,8 @@
 // plug-in's code: the sign-in, achievements and matchmaking service is not rebuilt. Sign-in succeeds only when
 // the setting GPG_LOCAL_USER names a local user. Achievement progress and scores are kept in memory and logged.
 // A real-time quick game makes a room on this machine (self plus the opponents asked for, self's id sorting
-// first so that self is host); messages sent are logged; listener callbacks arrive on a later frame.
+// first so that self is host, unless the setting GPG_ROOM_HOST is "opponent"); messages sent are logged;
+// listener callbacks arrive on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -138,7 +139,8 @@ namespace GooglePlayGames.BasicApi.Multiplayer
                 Dispatcher.Post(() => listener.OnRoomConnected(false));
                 return;
             }
-            room.Add(new Participant("p0_self", PlayGamesPlatform.Instance.localUser.userName));
+            bool opponentHosts = Environment.GetEnvironmentVariable("GPG_ROOM_HOST") == "opponent";
+            room.Add(new Participant(opponentHosts ? "p9_self" : "p0_self", PlayGamesPlatform.Instance.localUser.userName));
             for (int i = 1; i <= maxOpponents; i++) room.Add(new Participant("p" + i + "_opponent", "Opponent " + i));
             PlayGamesPlatform.Log("quick game, variant " + variant + ", room of " + room.Count);
             Dispatcher.Post(() =>

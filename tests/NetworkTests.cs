@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using GooglePlayGames;
+using Network;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests
+{
+    /// <summary>
+    /// Multiplayer, quick game, signed in as a local user; the room's host as the setting says.
+    /// </summary>
+    static Commands StartQuickGame(string host)
+    {
+        Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
+        Environment.SetEnvironmentVariable("GPG_ROOM_HOST", host);
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        game.Run("press MenuController.SelectMultiPlayerMenu");
+        game.Run("press GPSNetworkController.CreateQuickGame");
+        game.Run("wait 3");
+        Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
+        Environment.SetEnvironmentVariable("GPG_ROOM_HOST", null);
+        return game;
+    }
+
+    static List<PhysicObject> Giants()
+    {
+        return PhysicsController.Instance.GetPhysicBodies().Select(b => b.Obj).Where(o => o.Type == PlayObjectType.StarGiant).OrderBy(o => o.transform.position.x).ToList();
+    }
+
+    [Fact]
+    public void AHostsMessagesBuildTheSameObjectsOnAClient()
+    {
+        Commands game = StartQuickGame("self");
+        Assert.True(GPSNetworkController.Instance.IsHost);
+        List<Vector3> hostGiants = Giants().Select(g => new Vector3(g.transform.position.x, g.transform.position.y, g.Body.Mass)).ToList();
+        List<string> created = PlayGamesPlatform.Instance.RealTime.Sent.Where(m => m.StartsWith("all: 1|")).Select(m => m.Substring(5)).ToList();
+        Assert.Equal(2, created.Count);
+
+        game = StartQuickGame("opponent");
+        Assert.False(GPSNetworkController.Instance.IsHost);
+        Assert.Empty(Giants());
+        foreach (string message in created)
+            GPSNetworkController.Instance.OnRealTimeMessageReceived(true, "p0_opponent", Encoding.ASCII.GetBytes(message));
+        game.Run("wait 0.1");
+
+        List<PhysicObject> clientGiants = Giants();
+        Assert.Equal(2, clientGiants.Count);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Equal(hostGiants[i].z, clientGiants[i].Body.Mass);
+            Assert.True(((Vector2)hostGiants[i] - (Vector2)clientGiants[i].transform.position).magnitude < 0.5f);
+        }
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AnUnknownMessageIdIsIgnored()
+    {
+        Commands game = StartQuickGame("opponent");
+
+        GPSNetworkController.Instance.OnRealTimeMessageReceived(true, "p0_opponent", Encoding.ASCII.GetBytes("999|1|2|"));
+        game.Run("wait 0.1");
+
+        Assert.Empty(PlayerLoop.Exceptions);
+        Assert.Empty(Giants());
+    }
+
+    [Fact]
+    public void TheTestTransportHandsAPeersMessageToItsHandler()
+    {
+        Play.Start();
+        ServerConfig host = new ServerConfig { listenPort = true, port = FreePort() };
+        IPAddress address = Dns.GetHostAddresses(host.GetAddress())[0];
+        NTHandlerServer.Init();
+        NTHandlerServer.SetupSocket(host);
+        List<string> received = new List<string>();
+        NTHandlerServer.RegisterMessageHandler(9, message => received.Add(message.data));
+        using (TcpClient peer = new TcpClient(address.AddressFamily))
+        {
+            peer.Connect(address, host.GetPort());
+            byte[] lines = Encoding.ASCII.GetBytes("9|Red|1.5|\n7|5|\n");
+            peer.GetStream().Write(lines, 0, lines.Length);
+            for (int i = 0; i < 100 && received.Count == 0; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                NTHandlerServer.ListenNetwork();
+            }
+        }
+        NTHandlerServer.CleanData();
+
+        Assert.Equal(new[] { "9|Red|1.5|" }, received);
+    }
+
+    static int FreePort()
+    {
+        TcpListener probe = new TcpListener(Dns.GetHostAddresses("localhost")[0], 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    [Fact]
+    public void WriterAndReaderAgreeOnEveryType()
+    {
+        NetWriter writer = new NetWriter();
+        writer.StartMessage(12);
+        writer.Write("name");
+        writer.Write(-7);
+        writer.Write(7u);
+        writer.Write((short)3);
+        writer.Write(2.5f);
+        writer.Write(new Vector2(1.25f, -2f));
+        writer.Write(new Vector3(0.5f, 4f, -8.75f));
+        writer.EndMessage();
+        string data = writer.GetData;
+
+        Assert.Equal(12, new NetReader(true, 0).ReadShort(data));
+        NetReader reader = new NetReader();
+        Assert.Equal("name", reader.ReadString(data));
+        Assert.Equal(-7, reader.ReadInt(data));
+        Assert.Equal(7u, reader.ReadUInt(data));
+        Assert.Equal(3, reader.ReadShort(data));
+        Assert.Equal(2.5f, reader.ReadFloat(data));
+        Assert.Equal(new Vector2(1.25f, -2f), reader.ReadVector2(data));
+        Assert.Equal(new Vector3(0.5f, 4f, -8.75f), reader.ReadVector3(data));
+        Assert.Equal(data, Encoding.ASCII.GetString(writer.GetBytesData));
+    }
+}
