@@ -95,4 +95,21 @@ public class ShopAdsAchievementTests
         Assert.Equal(100, achievements.GetAchievementProgressUp(achievements.GetAchievementData("First Blood - MASTER")));
         Assert.Equal(100, achievements.GetAchievementProgressUp(achievements.GetAchievementData("Conqueror")));
     }
+
+    [Fact]
+    public void ANewRatingRecordIsReportedAndRaisesTheArenaPlace()
+    {
+        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
+        Commands game = Match.StartCampaignLevel(Play.Start());
+        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
+        int place = 0;
+        System.Action<int> onUp = p => place = p;
+        GPSController.OnPlayerUpPositionOnArena += onUp;
+
+        Match.Destroy(game, Match.Computer());
+        GPSController.OnPlayerUpPositionOnArena -= onUp;
+
+        Assert.Equal(100, place);
+        Assert.Equal(100, PlayGamesPlatform.Instance.Scores["rating"]);
+    }
 }
