@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The single player panel; choosing a campaign opens the level menu.
+/// The single player panel; choosing a campaign opens the level menu, and then tells of it.
 /// </summary>
 public class UISinglePlayer : ControllerBase
 {
@@ -9,7 +9,7 @@ public class UISinglePlayer : ControllerBase
 
     public void SelectCampaign()
     {
-        OnSelectCampaign?.Invoke();
         MenuController.Instance?.SelectLevelMenu();
+        OnSelectCampaign?.Invoke();
     }
 }
