@@ -15,10 +15,13 @@ public class Commands
         "drag <x1> <y1> <x2> <y2> [seconds], wait <seconds>, show, quit";
 
     /// <summary>
-    /// Builds the main scene and runs its first frame.
+    /// Builds the main scene and runs its first frame; the setting RANDOM_SEED makes a run repeatable.
     /// </summary>
     public static Commands Start()
     {
+        string seed = Environment.GetEnvironmentVariable("RANDOM_SEED");
+        if (seed != null)
+            UnityEngine.Random.InitState(int.Parse(seed));
         UnityEngine.SceneManagement.SceneManager.Builder = Scene.Build;
         UnityEngine.SceneManagement.SceneManager.LoadScene(Scene.Main);
         PlayerLoop.Frame();
