@@ -146,6 +146,7 @@ public class ApplicationController : ControllerBase
 		CampaignController.Instance?.EnableController ();
 		MenuController.Instance?.EnableController ();
 		UIShop.Instance?.EnableController ();
+		UILevel.Instance?.EnableController ();
 
 		SkinController.Instance?.EnableController ();
 		PopupMessageControllerBase.Instance?.EnableController ();

@@ -56,26 +56,40 @@ public class RatingGameController : GameControllerBase
             point.CreateStartObject();
         local.SetState(PlayerState.WaitForPlay);
         State = GameState.Started;
+        SetViewMode(GameViewMode.View2D);
         ReturnToGame();
     }
 
+    /// <summary>
+    /// The record is set before the game ends: CampaignController saves the progress then.
+    /// </summary>
     protected override void Win(Player player)
     {
         if (player.IsLocal)
             UpdateRatingRecord();
         base.Win(player);
-        if (player.IsLocal)
-        {
-            LocalPlayerData.SaveRatingProgress();
-            LocalPlayerData.UpdateTotalScore(true);
-        }
     }
 
+    /// <summary>
+    /// The question is only asked where AdsController fills it, with ads on.
+    /// </summary>
     protected override void Defeat(Player player)
     {
         base.Defeat(player);
-        if (player.IsLocal)
+        if (player.IsLocal && ApplicationController.Instance.AdsIsEnable())
             ApplicationController.Instance.OpenQuestion();
+    }
+
+    protected override void EnableGameControllers()
+    {
+        base.EnableGameControllers();
+        UIUsedEnergy.Instance?.EnableController();
+    }
+
+    protected override void DisableGameControllers()
+    {
+        base.DisableGameControllers();
+        UIUsedEnergy.Instance?.DisableController();
     }
 
     private void UpdateRatingRecord()

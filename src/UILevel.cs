@@ -2,11 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The level menu: its start button.
+/// The level menu: the selected campaign level becomes the current one, its name is shown, and
+/// the start button starts its game unless the level is still closed.
 /// </summary>
 public class UILevel : ControllerBase
 {
     [SerializeField] Button button_start;
+    [SerializeField] Text txt_levelName;
 
     public static UILevel Instance { get; protected set; }
 
@@ -16,14 +18,56 @@ public class UILevel : ControllerBase
         Instance = this;
     }
 
+    /// <summary>
+    /// A listener added here, not wired in the editor, so that AdsController can replace it.
+    /// </summary>
+    private void Start()
+    {
+        button_start.onClick.AddListener(() => GameControllerBase.Instance.StartGame());
+    }
+
     protected override void OnDestroy()
     {
         base.OnDestroy();
         Instance = null;
     }
 
+    protected override void ConnectToEvents()
+    {
+        base.ConnectToEvents();
+        MenuController.OnSelectLevelMenu += ShowSelectedLevel;
+        if (CampaignController.Instance != null)
+            CampaignController.Instance.OnSelectNewLevel += UpdateLevel;
+    }
+
+    protected override void DisconnectFromEvents()
+    {
+        base.DisconnectFromEvents();
+        MenuController.OnSelectLevelMenu -= ShowSelectedLevel;
+        if (CampaignController.Instance != null)
+            CampaignController.Instance.OnSelectNewLevel -= UpdateLevel;
+    }
+
     public Button GetButtonStart()
     {
         return button_start;
+    }
+
+    private void ShowSelectedLevel()
+    {
+        UpdateLevel(CampaignController.Instance.GetSelectedLevel());
+    }
+
+    /// <summary>
+    /// Only in the menu: a level selected as a game ends waits for the statistics' next-level button.
+    /// </summary>
+    private void UpdateLevel(LevelData level)
+    {
+        if (level == null || GameControllerBase.State != GameState.NotStarted)
+            return;
+        LevelController.Instance.NewSelectedCampaignLevel();
+        txt_levelName.text = level.GetName();
+        ProgressState state = CampaignController.Instance.GetSelectedCampaignProgressData().GetLevelProgressState(level.GetNumber());
+        button_start.interactable = state != ProgressState.Closed;
     }
 }

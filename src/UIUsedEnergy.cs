@@ -26,6 +26,7 @@ public class UIUsedEnergy : ControllerBase
     {
         base.ConnectToEvents();
         RatingGameController.OnUpdatePlayerUsedEnergy += UpdateUsedEnergy;
+        UpdateUsedEnergy();
     }
 
     protected override void DisconnectFromEvents()

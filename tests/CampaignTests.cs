@@ -29,6 +29,27 @@ public class CampaignTests
     }
 
     [Fact]
+    public void TheLevelMenuMakesTheSelectionCurrentAndStartsNoClosedLevel()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        game.Run("press UISinglePlayer.SelectCampaign");
+        game.Run("press CampaignController.SelectNextLevel");
+
+        Assert.Equal(2, LevelController.Instance.GetCurrentLevel().GetNumber());
+        Assert.Contains("[txt_levelName] Level 2", Commands.Show());
+        game.Run("click button_start");
+        game.Run("wait 3");
+        Assert.Equal(GameState.NotStarted, GameControllerBase.State);
+
+        game.Run("press CampaignController.SelectPrevLevel");
+        game.Run("click button_start");
+        game.Run("wait 3");
+        Assert.Equal(GameState.Started, GameControllerBase.State);
+        Assert.Equal(1, LevelController.Instance.GetCurrentLevel().GetNumber());
+    }
+
+    [Fact]
     public void LostLevelIsPlayedButNotCompleted()
     {
         Commands game = Match.StartCampaignLevel(Play.Start());

@@ -69,15 +69,14 @@ public static class Match
     }
 
     /// <summary>
-    /// Single player, a campaign, its selected level, start.
+    /// Single player, a campaign, the level menu's start button.
     /// </summary>
     public static Commands StartCampaignLevel(Commands game)
     {
         game.Run("wait 0.5");
         game.Run("press MenuController.SelectSinglePlayerMenu");
         game.Run("press UISinglePlayer.SelectCampaign");
-        game.Run("press LevelController.NewSelectedCampaignLevel");
-        game.Run("press RatingGameController.StartGame");
+        game.Run("click button_start");
         game.Run("wait 3");
         return game;
     }

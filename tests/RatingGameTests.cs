@@ -13,6 +13,7 @@ public class RatingGameTests
         game.Run("press OrbitsAutoLauncher.TryLaunchNewOrbitObjectLocal");
 
         Assert.Equal(10, rating.GetUsedEnergy());
+        Assert.Contains("[txt_usedEnergy] 10", Commands.Show());
         Assert.Equal(90, rating.CalculateRating());
         Match.Destroy(game, Match.Computer());
         LevelProgressData level = CampaignController.Instance.GetCampaignProgressData(0).GetLevel(1);
@@ -35,6 +36,19 @@ public class RatingGameTests
         Assert.Equal(GameState.Started, GameControllerBase.State);
         Assert.Equal(PlayerState.WaitForPlay, local.GetState());
         Assert.Single(local.GetObjectsList(PlayObjectType.StarGiant));
+        Assert.True(CameraController.Instance.GetMainCamera().isActiveAndEnabled);
+    }
+
+    [Fact]
+    public void WithAdsOffADefeatEndsTheMatchWithoutTheQuestion()
+    {
+        Commands game = Match.StartCampaignLevel(Play.Start(() => PlayerPrefs.SetInt("ShowAD", 0)));
+
+        Match.Destroy(game, PlayerController.Instance.GetLocalPlayer());
+
+        Assert.False(UIPanelController.Instance.questionPanel.gameObject.activeInHierarchy);
+        Assert.Equal(GameState.Ended, GameControllerBase.State);
+        Assert.Contains("[txt_result] Defeat", Commands.Show());
     }
 
     [Fact]
