@@ -187,6 +187,9 @@ public class DamageController : ControllerBase
                 // (25). The spawned pieces are always Stars.
                 if (SplitObjects && receiverObj!=null && damage.splitMass >= minMassToSplit)
                 {
+                    // A split share that leaves no mass kills the receiver, by the hit's sender.
+                    if (receiverObj.Body.Mass <= damage.splitMass)
+                        receiverObj.Kill(damage.sender, ObjectKillType.Destroy, false);
                     PlayObjectType _typeToSplit = PlayObjectType.Star;
                     SplitData splitData = Split(damage.receiver.Body, _typeToSplit, damage.splitMass, collision.point, damage.force);
                     if (OnCreateNewSplit != null)

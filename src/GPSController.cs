@@ -12,6 +12,7 @@ public class GPSController : ControllerBase
     [SerializeField] private string _leaderboardId = "rating";
 
     private int _bestRating;
+    private int _arenaPlace;
 
     public static GPSController Instance { get; protected set; }
 
@@ -42,6 +43,7 @@ public class GPSController : ControllerBase
     public override void EnableController()
     {
         base.EnableController();
+        _bestRating = LocalPlayerData.GetRating();
         if (!IsAuthenticated())
             PlayGamesPlatform.Instance.Authenticate(success => Debug.Log("GPS sign-in: " + success));
     }
@@ -63,13 +65,13 @@ public class GPSController : ControllerBase
     }
 
     /// <summary>
-    /// Reports the achievement's progress, in percent, while signed in.
+    /// Adds the progress of one award, in percent, to the achievement's progress while signed in.
     /// </summary>
     public void TryOpenAchievement(string key, int progress)
     {
         if (!IsAuthenticated())
             return;
-        PlayGamesPlatform.Instance.ReportProgress(key, progress, success => Debug.Log("achievement " + key + " reported: " + success));
+        PlayGamesPlatform.Instance.IncrementAchievement(key, progress, success => Debug.Log("achievement " + key + " reported: " + success));
     }
 
     private void ShowAchievements()
@@ -85,7 +87,7 @@ public class GPSController : ControllerBase
     }
 
     /// <summary>
-    /// The rating goes to the leaderboard; a new best raises the player's place on the arena to it.
+    /// The rating goes to the leaderboard; after a new best the player's place there is looked up.
     /// </summary>
     private void ReportRating(int total)
     {
@@ -95,6 +97,18 @@ public class GPSController : ControllerBase
         if (total <= _bestRating)
             return;
         _bestRating = total;
-        OnPlayerUpPositionOnArena?.Invoke(total);
+        PlayGamesPlatform.Instance.LoadScores(_leaderboardId, UpdateArenaPlace);
+    }
+
+    /// <summary>
+    /// The place is the player's rank on the leaderboard, raised when it is new or goes up.
+    /// </summary>
+    private void UpdateArenaPlace(IScore[] scores)
+    {
+        IScore own = Array.Find(scores, score => score.userID == GetLocalUser().id);
+        if (own == null || (_arenaPlace > 0 && own.rank >= _arenaPlace))
+            return;
+        _arenaPlace = own.rank;
+        OnPlayerUpPositionOnArena?.Invoke(_arenaPlace);
     }
 }

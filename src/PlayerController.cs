@@ -27,8 +27,12 @@ public class PlayerController : ControllerBase
         Instance = null;
     }
 
+    /// <summary>
+    /// A player joins the match waiting for play, whatever state a match before left it in.
+    /// </summary>
     public void AddNewPlayer(Player player)
     {
+        player.SetState(PlayerState.WaitForPlay);
         if (!_players.Contains(player))
             _players.Add(player);
     }

@@ -25,6 +25,32 @@ public class QuickGameTests
     }
 
     [Fact]
+    public void StatisticsCountTheLaunchesTheEnergyAndAGiantDestroyedByASplittingHit()
+    {
+        Commands game = Match.StartQuickGame();
+        Player local = PlayerController.Instance.GetLocalPlayer();
+        int launched = 0, spent = 0;
+        EnergyController.Instance.OnCreateNewObject += (obj, energy) => { launched++; spent += energy; };
+        for (int i = 0; i < 3; i++)
+            game.Run("press OrbitsAutoLauncher.TryLaunchNewOrbitObjectLocal");
+
+        // Its mass left is all split off by the hit: the hit's sender kills it.
+        PhysicObject giant = Match.Computer().GetObjectsList(PlayObjectType.StarGiant)[0];
+        giant.Body.Mass = 60f;
+        PhysicObject star = Spawner.SpawnPhysicObject(PlayObjectType.Star, local.GetTeam(), giant.transform.position - new Vector3(14f, 0f, 0f), 100f, false);
+        star.Body.SetForce(new Vector2(5f, 0f));
+        game.Run("wait 3");
+
+        PlayerStatistic stat = StatisticController.Instance.GetStatistic(local);
+        Assert.Equal(PlayerState.Win, local.GetState());
+        Assert.Equal(3, launched);
+        Assert.Equal(spent, stat.totalUsedEnergy);
+        Assert.Equal(launched + 1, stat.dwarfsCreated);
+        Assert.Equal(1, stat.giantsDestroyed);
+        Assert.Contains("[txt_giantsDestroyed] <color=#00FFFFFF>1</color>", Commands.Show());
+    }
+
+    [Fact]
     public void DragFromTheOwnGiantLaunchesTheSelectedStarAndSpendsItsEnergy()
     {
         Commands game = Match.StartQuickGame();

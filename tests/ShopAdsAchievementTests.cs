@@ -60,24 +60,31 @@ public class ShopAdsAchievementTests
     }
 
     [Fact]
-    public void AWinAgainstOneEasyComputerReportsItsAchievement()
+    public void EachWinAgainstOneEasyComputerAddsItsAchievementStep()
     {
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
-        Commands game = Match.StartQuickGame();
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
+        Commands game = SignedIn(Match.StartQuickGame);
         PlayGamesPlatform.Instance.Achievements.Clear();
 
         Match.Destroy(game, Match.Computer());
-
         Assert.Equal(50.0, PlayGamesPlatform.Instance.Achievements["achievement_first_blood_beginner"]);
+        game.Run("press GameControllerBase.RestartGame");
+        game.Run("wait 3");
+        Match.Destroy(game, Match.Computer());
+
+        Assert.Equal(100.0, PlayGamesPlatform.Instance.Achievements["achievement_first_blood_beginner"]);
+    }
+
+    static Commands SignedIn(System.Func<Commands> start)
+    {
+        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
+        try { return start(); }
+        finally { System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null); }
     }
 
     [Fact]
     public void NoAchievementOutsideTheStandardGame()
     {
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
-        Commands game = Match.StartCampaignLevel(Play.Start());
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
+        Commands game = SignedIn(() => Match.StartCampaignLevel(Play.Start()));
         PlayGamesPlatform.Instance.Achievements.Clear();
 
         Match.Destroy(game, Match.Computer());
@@ -97,19 +104,14 @@ public class ShopAdsAchievementTests
     }
 
     [Fact]
-    public void ANewRatingRecordIsReportedAndRaisesTheArenaPlace()
+    public void ANewRatingRecordIsReportedAndShowsThePlaceOnTheLeaderboard()
     {
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
-        Commands game = Match.StartCampaignLevel(Play.Start());
-        System.Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
-        int place = 0;
-        System.Action<int> onUp = p => place = p;
-        GPSController.OnPlayerUpPositionOnArena += onUp;
+        Commands game = SignedIn(() => Match.StartCampaignLevel(Play.Start()));
+        PlayGamesPlatform.Instance.Scores["rating"] = new System.Collections.Generic.Dictionary<string, long> { { "Bob", 150 }, { "Carol", 60 } };
 
         Match.Destroy(game, Match.Computer());
-        GPSController.OnPlayerUpPositionOnArena -= onUp;
 
-        Assert.Equal(100, place);
-        Assert.Equal(100, PlayGamesPlatform.Instance.Scores["rating"]);
+        Assert.Equal(100, PlayGamesPlatform.Instance.Scores["rating"]["Alice"]);
+        Assert.Contains("[txt_arenaPosition] 2", Commands.Show());
     }
 }

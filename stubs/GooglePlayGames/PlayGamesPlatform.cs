@@ -24,9 +24,9 @@ namespace GooglePlayGames
 
         public ILocalUser localUser { get; } = new LocalUser();
 
-        /// <summary>Achievement id to progress in percent, and leaderboard id to best score.</summary>
+        /// <summary>Achievement id to progress in percent, and leaderboard id to each user's best score.</summary>
         public Dictionary<string, double> Achievements { get; } = new Dictionary<string, double>();
-        public Dictionary<string, long> Scores { get; } = new Dictionary<string, long>();
+        public Dictionary<string, Dictionary<string, long>> Scores { get; } = new Dictionary<string, Dictionary<string, long>>();
 
         internal static void Log(string line) { Debug.Log("[GooglePlayGames] " + line); }
 
@@ -37,28 +37,43 @@ namespace GooglePlayGames
             Dispatcher.Post(() => callback?.Invoke(localUser.authenticated));
         }
 
-        public void ReportProgress(string achievementId, double progress, Action<bool> callback)
+        /// <summary>The steps are added to the progress so far, up to 100.</summary>
+        public void IncrementAchievement(string achievementId, int steps, Action<bool> callback)
         {
             bool ok = localUser.authenticated;
-            if (ok) Achievements[achievementId] = Math.Max(progress, Achievements.TryGetValue(achievementId, out double p) ? p : 0);
-            Log("achievement " + achievementId + " progress " + progress + (ok ? "" : " refused: not signed in"));
+            if (ok) Achievements[achievementId] = Math.Min(100, steps + (Achievements.TryGetValue(achievementId, out double p) ? p : 0));
+            Log("achievement " + achievementId + " up " + steps + (ok ? " to " + Achievements[achievementId] : " refused: not signed in"));
             Dispatcher.Post(() => callback?.Invoke(ok));
         }
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             bool ok = localUser.authenticated;
-            if (ok) Scores[board] = Math.Max(score, Scores.TryGetValue(board, out long s) ? s : long.MinValue);
+            if (ok)
+            {
+                if (!Scores.TryGetValue(board, out Dictionary<string, long> best)) Scores[board] = best = new Dictionary<string, long>();
+                best[localUser.id] = Math.Max(score, best.TryGetValue(localUser.id, out long s) ? s : long.MinValue);
+            }
             Log("leaderboard " + board + " score " + score + (ok ? "" : " refused: not signed in"));
             Dispatcher.Post(() => callback?.Invoke(ok));
+        }
+
+        /// <summary>Each user's best score on the board, ranked from 1, the highest first.</summary>
+        public void LoadScores(string board, Action<IScore[]> callback)
+        {
+            Dictionary<string, long> best = Scores.TryGetValue(board, out Dictionary<string, long> b) ? b : new Dictionary<string, long>();
+            IScore[] scores = best.Select(user => (IScore)new Score(user.Key, 1 + best.Values.Count(value => value > user.Value))).ToArray();
+            Dispatcher.Post(() => callback(scores));
         }
 
         public void ShowAchievementsUI() { Log("achievements board opened"); }
 
         public void ShowLeaderboardUI() { Log("leaderboard opened"); }
 
+        /// <summary>The user's name is its id here.</summary>
         class LocalUser : ILocalUser
         {
+            public string id { get { return userName; } }
             public string userName { get; private set; } = "";
             public bool authenticated { get; private set; }
 
@@ -67,6 +82,14 @@ namespace GooglePlayGames
                 authenticated = !string.IsNullOrEmpty(name);
                 userName = authenticated ? name : "";
             }
+        }
+
+        class Score : IScore
+        {
+            public Score(string userID, int rank) { this.userID = userID; this.rank = rank; }
+
+            public string userID { get; }
+            public int rank { get; }
         }
     }
 

@@ -356,12 +356,19 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
+        string id { get; }
         string userName { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
         bool authenticated { get; }
+    }
+
+    public interface IScore
+    {
+        string userID { get; }
+        int rank { get; }
     }
 }
 
