@@ -128,6 +128,7 @@ public class ApplicationController : ControllerBase
 		CameraController.Instance?.EnableController ();
 
 		UIPanelController.Instance?.EnableController ();
+		UILoadingPanel.Instance?.EnableController ();
 		UIMenu.Instance?.EnableController ();
         SoundController.Instance.EnableController();
 		PhysicsController.Instance?.EnableController ();

@@ -28,7 +28,7 @@ public static class NTHandlerServer
     }
 
     /// <summary>
-    /// The host opens its listeners; a client its udp socket. Returns the socket's id.
+    /// The host opens its listeners; a client its udp socket, on any local address. Returns the socket's id.
     /// </summary>
     public static int SetupSocket(ServerConfig config)
     {
@@ -41,7 +41,7 @@ public static class NTHandlerServer
         }
         else
         {
-            _udp = new UdpClient(new IPEndPoint(address, 0));
+            _udp = new UdpClient(0, address.AddressFamily);
         }
         return ++_sockets;
     }
@@ -106,7 +106,10 @@ public static class NTHandlerServer
     public static void ListenNetwork()
     {
         while (_listener != null && _listener.Pending())
+        {
             Add(_listener.AcceptTcpClient());
+            UnityEngine.Debug.Log("LAN client joined from " + _peers[_peers.Count - 1].Client.RemoteEndPoint);
+        }
         for (int i = 0; i < _peers.Count; i++)
         {
             TcpClient peer = _peers[i];

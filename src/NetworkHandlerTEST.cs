@@ -247,11 +247,11 @@ public class NetworkHandlerTEST : ControllerBase
         List<Player> players = new List<Player>();
 
         Player player1 = new Player(PlayerControlType.Human, IsHost, PlayerState.WaitForPlay);
-        player1.Name = !IsHost ? "Host" : "Client";
+        player1.Name = "Host";
         players.Add(player1);
 
         Player player2 = new Player(PlayerControlType.Human, !IsHost, PlayerState.WaitForPlay);
-        player2.Name = IsHost ? "Host" : "Client";
+        player2.Name = "Client";
         players.Add(player2);
 
         LevelData ld = LevelController.Instance.NewNetworkGameLevel(players, mapData);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -95,6 +97,68 @@ public class NetworkTests
         NTHandlerServer.CleanData();
 
         Assert.Equal(new[] { "9|Red|1.5|" }, received);
+    }
+
+    /// <summary>
+    /// The host is a second run of the start, on this machine; this run is its client.
+    /// </summary>
+    [Fact]
+    public void ALanClientMirrorsTheHostsGiants()
+    {
+        string port = FreePort().ToString();
+        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "host-" + Guid.NewGuid() + ".txt");
+        System.IO.File.WriteAllText(prefs, "Tips\t0\n");
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", System.IO.Path.Combine(AppContext.BaseDirectory, "Example.dll"))
+            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        start.Environment["TEST_NETWORK"] = "host";
+        start.Environment["TEST_NETWORK_PORT"] = port;
+        start.Environment["PLAYERPREFS_PATH"] = prefs;
+        BlockingCollection<string> log = new BlockingCollection<string>();
+        using (Process host = Process.Start(start))
+        {
+            host.OutputDataReceived += (sender, line) => { if (line.Data != null) log.Add(line.Data); };
+            host.BeginOutputReadLine();
+            try
+            {
+                host.StandardInput.WriteLine("show");
+                Until(log, "[txt_version]");
+                Environment.SetEnvironmentVariable("TEST_NETWORK", "client");
+                Environment.SetEnvironmentVariable("TEST_NETWORK_PORT", port);
+                Commands game;
+                try { game = Play.Start(); }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TEST_NETWORK", null);
+                    Environment.SetEnvironmentVariable("TEST_NETWORK_PORT", null);
+                }
+                host.StandardInput.WriteLine("wait 0.5");
+                Until(log, "LAN client joined");
+                host.StandardInput.WriteLine("press NetworkHandlerTEST.StartGame");
+                host.StandardInput.WriteLine("wait 3");
+                host.StandardInput.WriteLine("show");
+                List<string> hostGiants = new List<string> { Until(log, "StarGiant_"), Until(log, "StarGiant_") };
+                game.Run("wait 3");
+
+                List<string> clientGiants = Giants().Select(g => g.transform.position.ToString()).ToList();
+                Assert.Equal(hostGiants.Select(line => line.Substring(line.IndexOf(" at ") + 4)).OrderBy(p => p), clientGiants.OrderBy(p => p));
+                Assert.Equal(GameState.Started, GameControllerBase.State);
+            }
+            finally
+            {
+                host.StandardInput.WriteLine("quit");
+                if (!host.WaitForExit(5000))
+                    host.Kill();
+            }
+        }
+    }
+
+    static string Until(BlockingCollection<string> log, string text)
+    {
+        string line;
+        while (log.TryTake(out line, 20000))
+            if (line.StartsWith(text))
+                return line;
+        throw new TimeoutException("the host did not log " + text);
     }
 
     static int FreePort()
