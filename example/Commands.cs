@@ -55,6 +55,10 @@ public class Commands
         {
             Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
         }
+        catch (Exception e)
+        {
+            PlayerLoop.Report(e is TargetInvocationException ? e.InnerException : e);
+        }
         return true;
     }
 

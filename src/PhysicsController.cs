@@ -230,9 +230,12 @@ public class PhysicsController : ControllerBase
         OnCollisionCalculated?.Invoke(new CollisionData(new[] { a, b }, point, impulses, velocities, directions));
     }
 
+    /// <summary>
+    /// -1 for an object that is not held, null included.
+    /// </summary>
     public int GetObjectArrayId(PhysicObject obj)
     {
-        return Array.IndexOf(GetPhysicBodies(), obj.Body);
+        return obj == null ? -1 : Array.IndexOf(GetPhysicBodies(), obj.Body);
     }
 
     public PhysicObject GetRandomObject()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +49,40 @@ public class QuickGameTests
         Assert.Equal(launched + 1, stat.dwarfsCreated);
         Assert.Equal(1, stat.giantsDestroyed);
         Assert.Contains("[txt_giantsDestroyed] <color=#00FFFFFF>1</color>", Commands.Show());
+    }
+
+    [Fact]
+    public void MatchControlsPauseSwitchTheViewStepTheTargetRestartAndExit()
+    {
+        Commands game = Match.StartQuickGame();
+        Camera3D camera3D = CameraController.Instance.GetCamera3D();
+        game.Run("press GameControllerBase.Pause");
+        Assert.Equal(0f, Time.timeScale);
+        game.Run("press GameControllerBase.ReturnToGame");
+        Assert.Equal(1f, Time.timeScale);
+
+        game.Run("press CameraController.NextTarget");
+        game.Run("press CameraController.PrevTarget");
+        Assert.True(CameraController.Instance.GetMainCamera().isActiveAndEnabled);
+        game.Run("press GameControllerBase.SetViewMode View3D");
+        Assert.True(camera3D.isActiveAndEnabled);
+        PhysicObject first = camera3D.GetTarget();
+        game.Run("press CameraController.NextTarget");
+        Assert.NotSame(first, camera3D.GetTarget());
+        game.Run("press CameraController.PrevTarget");
+        Assert.Same(first, camera3D.GetTarget());
+        game.Run("press GameControllerBase.SetViewMode View2D");
+        Assert.True(CameraController.Instance.GetMainCamera().isActiveAndEnabled);
+
+        game.Run("press GameControllerBase.RestartGame");
+        game.Run("wait 3");
+        Assert.Equal(GameState.Started, GameControllerBase.State);
+        Assert.Equal(2, PhysicsController.Instance.GetPhysicBodies().Count(b => b.Obj.Type == PlayObjectType.StarGiant && !b.Obj.IsLayout));
+        game.Run("press GameControllerBase.ExitToMenu");
+        game.Run("wait 0.5");
+        Assert.Null(LevelController.Instance.GetCurrentLevel());
+        Assert.Contains("[txt_version]", Commands.Show());
+        Assert.Empty(PlayerLoop.Exceptions);
     }
 
     [Fact]

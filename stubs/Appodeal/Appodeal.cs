@@ -40,8 +40,8 @@ namespace AppodealAds.Unity.Api
         static IRewardedVideoAdListener rewardedListener;
 
         /// <summary>The ad types initialized, and the banner shown (0 for none).</summary>
-        public static int Initialized { get; private set; }
-        public static int ShownBanner { get; private set; }
+        static int initialized;
+        static int shownBanner;
 
         static void Log(string line) { Debug.Log("[Appodeal] " + line); }
 
@@ -53,7 +53,7 @@ namespace AppodealAds.Unity.Api
 
         public static void initialize(string appKey, int adTypes)
         {
-            Initialized = adTypes;
+            initialized = adTypes;
             Log("initialize " + adTypes);
         }
 
@@ -65,14 +65,14 @@ namespace AppodealAds.Unity.Api
         {
             if (adTypes == BANNER_TOP || adTypes == BANNER_BOTTOM)
             {
-                if ((Initialized & BANNER) != BANNER) return false;
-                ShownBanner = adTypes;
+                if ((initialized & BANNER) != BANNER) return false;
+                shownBanner = adTypes;
                 Log("show banner " + (adTypes == BANNER_TOP ? "top" : "bottom"));
                 return true;
             }
             if (adTypes == INTERSTITIAL)
             {
-                if ((Initialized & INTERSTITIAL) != INTERSTITIAL) { interstitialListener?.onInterstitialFailedToLoad(); return false; }
+                if ((initialized & INTERSTITIAL) != INTERSTITIAL) { interstitialListener?.onInterstitialFailedToLoad(); return false; }
                 Log("show interstitial");
                 interstitialListener?.onInterstitialLoaded(false);
                 interstitialListener?.onInterstitialShown();
@@ -81,7 +81,7 @@ namespace AppodealAds.Unity.Api
             }
             if (adTypes == REWARDED_VIDEO)
             {
-                if ((Initialized & REWARDED_VIDEO) != REWARDED_VIDEO) { rewardedListener?.onRewardedVideoFailedToLoad(); return false; }
+                if ((initialized & REWARDED_VIDEO) != REWARDED_VIDEO) { rewardedListener?.onRewardedVideoFailedToLoad(); return false; }
                 Log("show rewarded video");
                 rewardedListener?.onRewardedVideoLoaded();
                 rewardedListener?.onRewardedVideoShown();
@@ -94,9 +94,9 @@ namespace AppodealAds.Unity.Api
 
         public static void hide(int adTypes)
         {
-            if ((adTypes & BANNER) == BANNER && ShownBanner != 0)
+            if ((adTypes & BANNER) == BANNER && shownBanner != 0)
             {
-                ShownBanner = 0;
+                shownBanner = 0;
                 Log("hide banner");
             }
         }

@@ -15,10 +15,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -91,8 +88,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
 
         public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(); } }
 
@@ -100,7 +95,7 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float aspect = (float)Screen.width / Screen.height;
-            float halfHeight = orthographic ? orthographicSize : position.z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+            float halfHeight = position.z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
             float nx = position.x / Screen.width * 2f - 1f;
             float ny = position.y / Screen.height * 2f - 1f;
             Vector3 local = new Vector3(nx * halfHeight * aspect, ny * halfHeight, position.z);
@@ -113,16 +108,15 @@ namespace UnityEngine
         internal virtual bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
     }
 
-    /// <summary>A sphere around its object's position, its radius scaled by the object's scale.</summary>
+    /// <summary>A sphere around its object's position, of radius 0.5 scaled by the object's scale.</summary>
     public class SphereCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
 
         internal override bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
         {
             Vector3 d = direction.normalized;
             Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+            float r = 0.5f * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
             Vector3 m = origin - transform.position;
             float b = Vector3.Dot(m, d);
             float c = m.sqrMagnitude - r * r;
@@ -213,7 +207,6 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
-        public bool isDone { get { return true; } }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -272,8 +265,6 @@ namespace UnityEngine
         {
             if (index >= 0 && index < positions.Length) positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class TrailRenderer : Renderer

@@ -219,7 +219,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
-            get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return _activeSelf && (transform._parent == null || transform._parent.gameObject.activeInHierarchy); }
         }
 
         public void SetActive(bool value)
@@ -253,8 +253,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-
         public T[] GetComponentsInChildren<T>()
         {
             List<T> found = new List<T>();
@@ -280,7 +278,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentsInChildren<T>().FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
@@ -325,27 +323,16 @@ namespace UnityEngine
             if (!co.done) PlayerLoop.coroutines.Add(co);
             return co;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in PlayerLoop.coroutines.Where(c => c.owner == (object)this)) co.done = true;
-        }
     }
 
     public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
-        private Transform _parent;
+        internal Transform _parent;
 
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index) { return children[index]; }
 
         public Vector3 lossyScale
         {
@@ -370,19 +357,9 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
+        public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value, Vector3.up); }
-        }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point)
         {

@@ -87,7 +87,8 @@ namespace UnityEngine
             }
         }
 
-        static void Report(Exception e)
+        /// <summary>Stand-in only: logs an exception thrown by the game's code, as Unity does, and goes on.</summary>
+        public static void Report(Exception e)
         {
             Exceptions.Add(e);
             Debug.Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
@@ -215,14 +216,14 @@ namespace UnityEngine
         {
             string name = SceneManager.pending;
             SceneManager.pending = null;
-            foreach (GameObject go in Live.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            foreach (GameObject go in Live.Where(g => g.transform._parent == null).ToList()) DestroyNow(go);
             coroutines.Clear();
             destroys.Clear();
             SceneManager.active = new Scene(name);
             loading = true;
             try { SceneManager.Builder?.Invoke(name); }
             finally { loading = false; }
-            foreach (GameObject go in Live.Where(g => g.transform.parent == null).ToList()) Awaken(go);
+            foreach (GameObject go in Live.Where(g => g.transform._parent == null).ToList()) Awaken(go);
         }
 
         internal static void Quit()

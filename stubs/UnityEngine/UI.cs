@@ -117,10 +117,11 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-        /// <summary>Stand-in only: what a tap on the button does.</summary>
+        /// <summary>Stand-in only: what a tap on the button does; an exception of a listener is logged, as the event system does.</summary>
         public void Click()
         {
-            if (interactable && isActiveAndEnabled) onClick.Invoke();
+            try { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+            catch (Exception e) { PlayerLoop.Report(e); }
         }
     }
 
