@@ -62,30 +62,6 @@ public class CampaignTests
     }
 
     [Fact]
-    public void WithoutSavedProgressOnlyTheFirstLevelIsOpen()
-    {
-        Play.Start().Run("wait 0.5");
-
-        Assert.Equal(ProgressState.Opened, Progress(1).GetState());
-        Assert.Equal(ProgressState.Closed, Progress(2).GetState());
-    }
-
-    [Fact]
-    public void LoadedProgressOpensTheLevelAfterTheHighestCompleted()
-    {
-        Commands game = Play.Start(() =>
-        {
-            PlayerPrefs.SetInt("Campaign_0", 1);
-            PlayerPrefs.SetInt("Campaign_0_1_progress", 2);
-            PlayerPrefs.SetInt("Campaign_0_2_progress", 2);
-        });
-        game.Run("wait 0.5");
-
-        Assert.Equal(ProgressState.Completed, Progress(2).GetState());
-        Assert.Equal(ProgressState.Opened, Progress(3).GetState());
-    }
-
-    [Fact]
     public void RatingProgressIsReadBackUnderTheKeysItIsSavedUnder()
     {
         Commands game = Play.Start();

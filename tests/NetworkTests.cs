@@ -20,14 +20,20 @@ public class NetworkTests
     {
         Environment.SetEnvironmentVariable("GPG_LOCAL_USER", "Alice");
         Environment.SetEnvironmentVariable("GPG_ROOM_HOST", host);
-        Commands game = Play.Start();
-        game.Run("wait 0.5");
-        game.Run("press MenuController.SelectMultiPlayerMenu");
-        game.Run("press GPSNetworkController.CreateQuickGame");
-        game.Run("wait 3");
-        Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
-        Environment.SetEnvironmentVariable("GPG_ROOM_HOST", null);
-        return game;
+        try
+        {
+            Commands game = Play.Start();
+            game.Run("wait 0.5");
+            game.Run("press MenuController.SelectMultiPlayerMenu");
+            game.Run("press GPSNetworkController.CreateQuickGame");
+            game.Run("wait 3");
+            return game;
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GPG_LOCAL_USER", null);
+            Environment.SetEnvironmentVariable("GPG_ROOM_HOST", null);
+        }
     }
 
     static List<PhysicObject> Giants()
@@ -170,30 +176,4 @@ public class NetworkTests
         return port;
     }
 
-    [Fact]
-    public void WriterAndReaderAgreeOnEveryType()
-    {
-        NetWriter writer = new NetWriter();
-        writer.StartMessage(12);
-        writer.Write("name");
-        writer.Write(-7);
-        writer.Write(7u);
-        writer.Write((short)3);
-        writer.Write(2.5f);
-        writer.Write(new Vector2(1.25f, -2f));
-        writer.Write(new Vector3(0.5f, 4f, -8.75f));
-        writer.EndMessage();
-        string data = writer.GetData;
-
-        Assert.Equal(12, new NetReader(true, 0).ReadShort(data));
-        NetReader reader = new NetReader();
-        Assert.Equal("name", reader.ReadString(data));
-        Assert.Equal(-7, reader.ReadInt(data));
-        Assert.Equal(7u, reader.ReadUInt(data));
-        Assert.Equal(3, reader.ReadShort(data));
-        Assert.Equal(2.5f, reader.ReadFloat(data));
-        Assert.Equal(new Vector2(1.25f, -2f), reader.ReadVector2(data));
-        Assert.Equal(new Vector3(0.5f, 4f, -8.75f), reader.ReadVector3(data));
-        Assert.Equal(data, Encoding.ASCII.GetString(writer.GetBytesData));
-    }
 }

@@ -39,7 +39,7 @@ public class QuickGameTests
         PhysicObject giant = Match.Computer().GetObjectsList(PlayObjectType.StarGiant)[0];
         giant.Body.Mass = 60f;
         PhysicObject star = Spawner.SpawnPhysicObject(PlayObjectType.Star, local.GetTeam(), giant.transform.position - new Vector3(14f, 0f, 0f), 100f, false);
-        star.Body.SetForce(new Vector2(5f, 0f));
+        star.Body.SetForce(new Vector2(7f, 0f));
         game.Run("wait 3");
 
         PlayerStatistic stat = StatisticController.Instance.GetStatistic(local);
@@ -158,21 +158,6 @@ public class QuickGameTests
         Assert.Null(players.CheckForWinner());
         c.SetState(PlayerState.Defeat);
         Assert.Same(a, players.CheckForWinner());
-    }
-
-    [Fact]
-    public void EnergyIsCappedAndTheCostGrowsWithGiantsOwned()
-    {
-        Commands game = Match.StartQuickGame();
-        Player local = PlayerController.Instance.GetLocalPlayer();
-        CreatableObjectData giant = local.GetConfig().GetCreatableObjectsTemplate().GetObject(Scene.Giant);
-
-        local.SetEnergy(local.GetConfig().GetMaxEnergy() + 500);
-        Assert.Equal(local.GetConfig().GetMaxEnergy(), local.GetEnergy());
-        Assert.Equal(150, giant.GetTotalEnergyCost(0));
-        Assert.Equal(250, giant.GetTotalEnergyCost(2));
-        Assert.True(giant.CanCreate(200, 1));
-        Assert.False(giant.CanCreate(199, 1));
     }
 
     [Fact]

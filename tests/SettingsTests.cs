@@ -29,10 +29,15 @@ public class SettingsTests
     [Fact]
     public void AnUnknownSavedLanguageFallsBackToTheSystemLanguage()
     {
-        Commands game = Play.Start(() => PlayerPrefs.SetInt("Language", 7));
-        game.Run("wait 0.5");
+        Application.systemLanguage = SystemLanguage.Russian;
+        try
+        {
+            Commands game = Play.Start(() => PlayerPrefs.SetInt("Language", 7));
+            game.Run("wait 0.5");
+        }
+        finally { Application.systemLanguage = SystemLanguage.English; }
 
-        Assert.Equal(GameLanguage.English, GameSettingsController.Instance.Language());
+        Assert.Equal(GameLanguage.Russian, GameSettingsController.Instance.Language());
     }
 
     [Fact]
@@ -90,18 +95,25 @@ public class SettingsTests
         game.Run("wait 0.5");
         PhysicsController.gravityFactor = 2.5f;
         DamageController.damageRate = 4.5f;
-        game.Run("press PhysicsConfig.Save");
-        game.Run("press DamageConfig.Save");
-        PhysicsController.gravityFactor = 1f;
-        DamageController.damageRate = 3.2f;
+        try
+        {
+            game.Run("press PhysicsConfig.Save");
+            game.Run("press DamageConfig.Save");
+            PhysicsController.gravityFactor = 1f;
+            DamageController.damageRate = 3.2f;
 
-        game.Run("press PhysicsConfig.Load");
-        game.Run("press DamageConfig.Load");
+            game.Run("press PhysicsConfig.Load");
+            game.Run("press DamageConfig.Load");
 
-        Assert.Equal(2.5f, PhysicsController.gravityFactor);
-        Assert.Equal(4.5f, DamageController.damageRate);
-        File.Delete(Path.Combine(Application.streamingAssetsPath, "gravityConfig.xml"));
-        PhysicsController.gravityFactor = 1f;
-        DamageController.damageRate = 3.2f;
+            Assert.Equal(2.5f, PhysicsController.gravityFactor);
+            Assert.Equal(4.5f, DamageController.damageRate);
+        }
+        finally
+        {
+            File.Delete(Path.Combine(Application.streamingAssetsPath, "gravityConfig.xml"));
+            File.Delete(Path.Combine(Application.streamingAssetsPath, "damageConfig.xml"));
+            PhysicsController.gravityFactor = 1f;
+            DamageController.damageRate = 3.2f;
+        }
     }
 }

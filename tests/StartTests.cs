@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,5 +23,27 @@ public class StartTests
         Assert.Equal("v " + Application.version + " alpha", UIMenu.Instance.txt_version.text);
         Assert.True(UIMenu.Instance.txt_version.gameObject.activeInHierarchy);
         Assert.Contains("[txt_version] v 1.0 alpha", Commands.Show());
+    }
+
+    [Fact]
+    public void TheMenuBackgroundMovesUnderGravityAndGoesWhenALevelLoads()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        List<PhysicObject> background = PhysicsController.Instance.GetPhysicBodies().Select(b => b.Obj).ToList();
+        PhysicObject giant = background.Single(o => o.Type == PlayObjectType.StarGiant);
+        List<PhysicObject> stars = background.FindAll(o => o.Type == PlayObjectType.Star);
+        List<float> before = stars.ConvertAll(s => (s.transform.position - giant.transform.position).magnitude);
+
+        game.Run("wait 1");
+        Assert.Equal(3, stars.Count);
+        for (int i = 0; i < stars.Count; i++)
+            Assert.True((stars[i].transform.position - giant.transform.position).magnitude < before[i]);
+
+        game.Run("press MenuController.SelectSinglePlayerMenu");
+        game.Run("press LevelController.NewStandartGameLevel");
+        game.Run("press GameControllerBase.StartGame");
+        game.Run("wait 0.5");
+        Assert.All(background, o => Assert.True(o == null));
     }
 }
