@@ -107,8 +107,9 @@ public static class NTHandlerServer
     {
         while (_listener != null && _listener.Pending())
         {
-            Add(_listener.AcceptTcpClient());
-            UnityEngine.Debug.Log("LAN client joined from " + _peers[_peers.Count - 1].Client.RemoteEndPoint);
+            TcpClient peer = _listener.AcceptTcpClient();
+            Add(peer);
+            UnityEngine.Debug.Log("LAN client joined from " + peer.Client.RemoteEndPoint);
         }
         for (int i = 0; i < _peers.Count; i++)
         {
