@@ -2,8 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The level menu: the selected campaign level becomes the current one, its name is shown, and
-/// the start button starts its game unless the level is still closed.
+/// The level menu: the selected campaign level becomes the current one when the campaign is chosen
+/// or the selection changes; the current level's name is shown, and the start button starts its
+/// game unless it is a campaign level still closed.
 /// </summary>
 public class UILevel : ControllerBase
 {
@@ -35,7 +36,8 @@ public class UILevel : ControllerBase
     protected override void ConnectToEvents()
     {
         base.ConnectToEvents();
-        MenuController.OnSelectLevelMenu += ShowSelectedLevel;
+        MenuController.OnSelectLevelMenu += ShowCurrentLevel;
+        UISinglePlayer.OnSelectCampaign += ShowSelectedLevel;
         if (CampaignController.Instance != null)
             CampaignController.Instance.OnSelectNewLevel += UpdateLevel;
     }
@@ -43,7 +45,8 @@ public class UILevel : ControllerBase
     protected override void DisconnectFromEvents()
     {
         base.DisconnectFromEvents();
-        MenuController.OnSelectLevelMenu -= ShowSelectedLevel;
+        MenuController.OnSelectLevelMenu -= ShowCurrentLevel;
+        UISinglePlayer.OnSelectCampaign -= ShowSelectedLevel;
         if (CampaignController.Instance != null)
             CampaignController.Instance.OnSelectNewLevel -= UpdateLevel;
     }
@@ -66,6 +69,14 @@ public class UILevel : ControllerBase
         if (level == null || GameControllerBase.State != GameState.NotStarted)
             return;
         LevelController.Instance.NewSelectedCampaignLevel();
+        ShowCurrentLevel();
+    }
+
+    private void ShowCurrentLevel()
+    {
+        LevelData level = LevelController.Instance.GetCurrentLevel();
+        if (level == null || GameControllerBase.State != GameState.NotStarted)
+            return;
         txt_levelName.text = level.GetName();
         ProgressState state = CampaignController.Instance.GetSelectedCampaignProgressData().GetLevelProgressState(level.GetNumber());
         button_start.interactable = state != ProgressState.Closed;

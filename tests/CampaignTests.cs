@@ -50,6 +50,21 @@ public class CampaignTests
     }
 
     [Fact]
+    public void AfterAClosedLevelIsSeenTheQuickGamesLevelMenuStartsTheStandardLevel()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        game.Run("press UISinglePlayer.SelectCampaign");
+        game.Run("press CampaignController.SelectNextLevel");
+        game.Run("press MenuController.ReturnBack");
+
+        Match.StartQuickGame(game);
+
+        Assert.Equal(GameState.Started, GameControllerBase.State);
+        Assert.Equal(LevelType.Standart, LevelController.Instance.GetCurrentLevel().GetLevelType());
+    }
+
+    [Fact]
     public void LostLevelIsPlayedButNotCompleted()
     {
         Commands game = Match.StartCampaignLevel(Play.Start());

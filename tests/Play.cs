@@ -55,15 +55,20 @@ public static class Play
 public static class Match
 {
     /// <summary>
-    /// Single player, the standard level, start: as the menu's buttons do.
+    /// Single player, the standard level, the level menu's start button: as the menu's buttons do.
     /// </summary>
     public static Commands StartQuickGame()
     {
-        Commands game = Play.Start();
+        return StartQuickGame(Play.Start());
+    }
+
+    public static Commands StartQuickGame(Commands game)
+    {
         game.Run("wait 0.5");
         game.Run("press MenuController.SelectSinglePlayerMenu");
         game.Run("press LevelController.NewStandartGameLevel");
-        game.Run("press GameControllerBase.StartGame");
+        game.Run("press MenuController.SelectLevelMenu");
+        game.Run("click button_start");
         game.Run("wait 3");
         return game;
     }

@@ -199,7 +199,8 @@ public class QuickGameTests
         LevelData level = LevelController.Instance.NewStandartGameLevel();
         Scene.Set(level.GetGeneralPlayerConfig(), "_spawnPointRelativeType", rule);
         Scene.Set(level.GetGeneralPlayerConfig(), "_spawnPointNumber", 2);
-        game.Run("press GameControllerBase.StartGame");
+        game.Run("press MenuController.SelectLevelMenu");
+        game.Run("click button_start");
         game.Run("wait 3");
 
         Player local = PlayerController.Instance.GetLocalPlayer();

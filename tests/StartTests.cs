@@ -42,7 +42,8 @@ public class StartTests
 
         game.Run("press MenuController.SelectSinglePlayerMenu");
         game.Run("press LevelController.NewStandartGameLevel");
-        game.Run("press GameControllerBase.StartGame");
+        game.Run("press MenuController.SelectLevelMenu");
+        game.Run("click button_start");
         game.Run("wait 0.5");
         Assert.All(background, o => Assert.True(o == null));
     }
