@@ -91,9 +91,11 @@ public class AIBase : OverridableMonoBehaviour {
 	public void UpdateAILevelModule(){
 		// Unity's bool conversion is false for a missing or destroyed component.
 		if(_levelModule){
+			// Destroy is deferred, so the old module would still be found below.
 			Destroy(_levelModule);
+			_levelModule = null;
 		}
-		_levelModule = GetComponent<AILevelModuleBase>();
+		else _levelModule = GetComponent<AILevelModuleBase>();
 		// A module already on the GameObject is used as is, and no module for the current level is
 		// added.
 		if(_levelModule != null)return;
@@ -151,6 +153,7 @@ public class AIBase : OverridableMonoBehaviour {
 		while(true){
 			if(time <= 0){
 				time = updateObjectsTime;
+				UpdateObjects();
 			}
 			time -= Time.deltaTime;
 			yield return null;

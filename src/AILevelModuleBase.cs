@@ -13,6 +13,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
     protected bool _isEnable;
 
     protected bool _timerIsStarted;
+    private Coroutine _updateAITimer;
 
     [SerializeField]
     protected Sprite _icon;
@@ -292,7 +293,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
     }
 
     /// <summary>
-    /// This only clears the flag; the running coroutine notices it on its next frame and stops.
+    /// The running timer stops at once, so a StartAI in the same frame leaves one timer running.
     /// </summary>
     public virtual void StopAI()
     {
@@ -611,7 +612,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         Player player = AiBase.GetPlayer();
         int ownGensCount = GetOwnGenerators().Count;
         string objDataName = ownGensCount >= _minGensToAttackBigStar &&
-                            Random.Range(0, 100) <= _chanceToAttackBigStar ? _starAverageName : _starSmallName;
+                            Random.Range(0, 100) < _chanceToAttackBigStar ? _starAverageName : _starSmallName;
         CreatableObjectData planetData = player.GetConfig().GetCreatableObjectsTemplate().GetObject(objDataName);
         // The affordability check uses the chosen star, which is picked before it is known whether
         // any enemy giant exists.
@@ -914,7 +915,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             return;
         }
         _timerIsStarted = true;
-        StartCoroutine(UpdateAITimer());
+        _updateAITimer = StartCoroutine(UpdateAITimer());
     }
 
     protected virtual void StopUpdateAITimer()
@@ -924,6 +925,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             return;
         }
         _timerIsStarted = false;
+        StopCoroutine(_updateAITimer);
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ public class AIModuleRatingGame : AILevelModuleBase
 		if (localPlayer == null) {
 			return null;
 		}
-		// Targets are the enemies of the local player's team, not of the AI's team.
+		// GetEnemyGenerators gives the giants of the player on the given team: the local player's own.
 		List<PhysicObject> generators = GetEnemyGenerators(localPlayer.GetTeam());
 		if (generators == null || generators.Count == 0) {
 			return null;

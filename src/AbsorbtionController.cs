@@ -27,11 +27,11 @@ public class AbsorbtionData{
     }
 	
 	/// <summary>
-	/// Sums both hashes, so (A, B) and (B, A) give the same key. One dictionary entry stands for
-	/// the pair in either direction. The sum wraps on overflow in unchecked C#.
+	/// Combines both hashes in order, so (A, B) and (B, A) give two keys: each direction of a pair
+	/// has its own dictionary entry, and ending one leaves the other's.
 	/// </summary>
 	public override int GetHashCode(){
-		return donar.GetHashCode () + absorber.GetHashCode ();
+		return HashCode.Combine (donar.GetHashCode (), absorber.GetHashCode ());
 	}
 
     /// <summary>
@@ -205,7 +205,7 @@ public class AbsorbtionController : ControllerBase
         }
 
         //Check absorbtion for light object
-        if (!lightObj.AbsorbOnlySmaller && heavyObj.CanBeAbsorbed)
+        if (lightObj.CanAbsorb && !lightObj.AbsorbOnlySmaller && heavyObj.CanBeAbsorbed)
         {
             absorberObj = lightObj;
             donatorObj = heavyObj;
@@ -300,7 +300,7 @@ public class AbsorbtionController : ControllerBase
 			yield return null;
 		}
 
-		// Removal is by pair key, so it also drops an entry started later for the same pair.
+		// Removal is by this direction's key, so the reverse direction's entry stays while it runs.
 		if (_absorbtionsCurrent.ContainsKey (data.GetHashCode())) {
 			_absorbtionsCurrent.Remove (data.GetHashCode());
 		}

@@ -40,6 +40,8 @@ public class BlackHoleCollisionController : ControllerBase {
     /// triggers between the same holes start one blast, and the key is cleared once it goes off.
     /// </summary>
     List<int> bigBlustList = new List<int>();
+    // The holes of the blasts being charged: a hole takes part in one blast at a time.
+    List<PhysicBody> bigBlustHoles = new List<PhysicBody>();
 
     public static Action OnPrepareToCreteNewBigBlust;
     public static Action OnCreateNewBigBlast;
@@ -71,14 +73,14 @@ public class BlackHoleCollisionController : ControllerBase {
 
     /// <summary>
     /// Takes bodies with mass up to maxObjectMassToGetForce, each on a roll of Range(0, 100) &lt;=
-    /// chance, so 50 gives 51 in 100. Returns null when the physics controller returns no array.
+    /// chance, so 50 gives 51 in 100. Returns an empty list when the physics controller returns no array.
     /// </summary>
     public List<PhysicBody> GetBodiesToGiveForce(){
         List<PhysicBody> resultList = new List<PhysicBody>();
 
         PhysicBody[] bodies = PhysicsController.Instance.GetPhysicBodies();
         if (bodies == null)
-            return null;
+            return resultList;
         // get all small objects
         for (int i = 0; i < bodies.Length; i++){
             PhysicBody body = bodies[i];
@@ -97,8 +99,10 @@ public class BlackHoleCollisionController : ControllerBase {
         int triggerHash = body1.GetHashCode() + body2.GetHashCode();
 
         if( body1.Obj.Type == PlayObjectType.BlackHole && body2.Obj.Type == PlayObjectType.BlackHole &&
-            !bigBlustList.Contains(triggerHash) ){
+            !bigBlustList.Contains(triggerHash) && !bigBlustHoles.Contains(body1) && !bigBlustHoles.Contains(body2) ){
             bigBlustList.Add(triggerHash);
+            bigBlustHoles.Add(body1);
+            bigBlustHoles.Add(body2);
             StartCreatingNewBigBlust(body1, body2);
         }
     }
@@ -151,6 +155,8 @@ public class BlackHoleCollisionController : ControllerBase {
 
         if (bigBlustList.Contains(triggerHash))
             bigBlustList.Remove(triggerHash);
+        bigBlustHoles.Remove(hole1);
+        bigBlustHoles.Remove(hole2);
         if (OnCreateNewBigBlast != null) OnCreateNewBigBlast.Invoke();
     }
 

@@ -20,6 +20,7 @@ public class EnergyBonusCounter : ComponentBase
     float _energyMaxRateLifeTime=1.2f;
 
     float _currentEnergyRate=1;
+    Coroutine _countTimer;
 
 
     public float GetEnergyRateMax()
@@ -73,7 +74,9 @@ public class EnergyBonusCounter : ComponentBase
         _currentEnergyRate = 1;
         _currentLifeTime = 0;
         IsCounting = true;
-        StartCoroutine(CountTimer());
+        // A count stopped in this frame has not yet seen the flag; it ends here, not beside the new one.
+        if (_countTimer != null) StopCoroutine(_countTimer);
+        _countTimer = StartCoroutine(CountTimer());
 
 
     }

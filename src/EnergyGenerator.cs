@@ -39,8 +39,8 @@ public class EnergyGenerator : PhysicComponent
     {
         get
         {
-            // True as soon as the current time reaches the stored time.
-            return Time.time >= _lastGenerationTime ? true : false;
+            // True once energyProductionFrequency has passed since the last generation.
+            return Time.time >= _lastGenerationTime + energyProductionFrequency ? true : false;
         }
     }
 

@@ -146,6 +146,7 @@ public class Nebula : OverridableMonoBehaviour
         around.axis = Vector3.forward;
         around.speed = speed;
         around.isRotate = true;
+        IsRotate = true;
     }
 
     /// <summary>
@@ -158,5 +159,6 @@ public class Nebula : OverridableMonoBehaviour
         {
             Destroy(around);
         }
+        IsRotate = false;
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// An object held by a dominant one. Objects are known by their hash, as OrbitController keys them;
-/// the orbit's id is the sum of both hashes.
+/// the orbit's id holds both hashes, the smaller in its high half, so it is the same whichever is dominant.
 /// </summary>
 public class Orbit
 {
@@ -21,9 +21,9 @@ public class Orbit
         _startTime = Time.time;
     }
 
-    public int GetID()
+    public long GetID()
     {
-        return _dominantHash + _objHash;
+        return OrbitController.GetOrbitID(_dominantHash, _objHash);
     }
 
     public PhysicObject GetObject()

@@ -18,7 +18,7 @@ public class OrbitController : ControllerBase
     public static event Action<Orbit> OnRemoveOrbit;
 
     // local values
-    private Dictionary<int, Orbit> _orbits = new Dictionary<int, Orbit>();
+    private Dictionary<long, Orbit> _orbits = new Dictionary<long, Orbit>();
 
     // getters & setters
     public static OrbitController Instance { get; protected set; }
@@ -26,9 +26,14 @@ public class OrbitController : ControllerBase
     /// <summary>
     /// Returns the live dictionary, so callers see later adds and removes.
     /// </summary>
-    public Dictionary<int, Orbit> GetOrbits()
+    public Dictionary<long, Orbit> GetOrbits()
     {
         return _orbits;
+    }
+
+    public static long GetOrbitID(int hash1, int hash2)
+    {
+        return ((long)System.Math.Min(hash1, hash2) << 32) | (uint)System.Math.Max(hash1, hash2);
     }
 
     public bool IsStableOrbit(Orbit orbit)
@@ -45,7 +50,7 @@ public class OrbitController : ControllerBase
     public List<Orbit> GetStableOrbits()
     {
         var orbits = new List<Orbit>();
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (IsStableOrbit(pair.Value) == false)
                 continue;
@@ -61,7 +66,7 @@ public class OrbitController : ControllerBase
         var orbits = new List<Orbit>();
 
         var dominantId = dominant.GetHashCode();
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (pair.Value.IsDominant(dominantId) == true)
             {
@@ -77,7 +82,7 @@ public class OrbitController : ControllerBase
         var orbits = new List<Orbit>();
 
         var objId = obj.GetHashCode();
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (pair.Value.Contains(objId))
             {
@@ -93,7 +98,7 @@ public class OrbitController : ControllerBase
     /// </summary>
     public Orbit GetOrbitWithAny(PhysicObject obj)
     {
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (pair.Value.Contains(obj.GetHashCode()))
             {
@@ -106,7 +111,7 @@ public class OrbitController : ControllerBase
 
     public Orbit GetOrbitWithObjectDominant(PhysicObject obj)
     {
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (pair.Value.IsDominant(obj.GetHashCode()) == true)
             {
@@ -119,7 +124,7 @@ public class OrbitController : ControllerBase
 
     public Orbit GetOrbitWithObject(PhysicObject obj)
     {
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (pair.Value.IsOrbitObject(obj.GetHashCode()) == true)
             {
@@ -188,9 +193,9 @@ public class OrbitController : ControllerBase
 
     public void TryCreateNewOrbit(PhysicBody body, PhysicBody dominant)
     {
-        // The key is order-independent: hash codes 10 and 32 give 42 whichever is dominant. The
-        // int sum wraps on overflow rather than throwing.
-        var orbitId = dominant.Obj.GetHashCode() + body.Obj.GetHashCode();
+        // The key is order-independent: hash codes 10 and 32 give the same id whichever is dominant,
+        // and no other pair gives it.
+        var orbitId = GetOrbitID(dominant.Obj.GetHashCode(), body.Obj.GetHashCode());
         if (GetOrbits().ContainsKey(orbitId) == true)
         {
             return;
@@ -273,7 +278,7 @@ public class OrbitController : ControllerBase
 
     public void RemoveAll()
     {
-        foreach (KeyValuePair<int, Orbit> pair in _orbits)
+        foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
             if (OnRemoveOrbit == null)
                 continue;
@@ -283,7 +288,7 @@ public class OrbitController : ControllerBase
 
         // The dictionary is replaced after the loop because removing entries during the foreach
         // would throw.
-        _orbits = new Dictionary<int, Orbit>();
+        _orbits = new Dictionary<long, Orbit>();
     }
 
     public void UpdateDraw()

@@ -8,7 +8,7 @@ public class OrbitDrawer : DrawerBase
     /// <summary>
     /// Keyed by orbit.GetID() in Draw and Clear.
     /// </summary>
-    Dictionary<int, LineRenderer> _renderers = new Dictionary<int, LineRenderer>();
+    Dictionary<long, LineRenderer> _renderers = new Dictionary<long, LineRenderer>();
 
 
   
@@ -26,7 +26,7 @@ public class OrbitDrawer : DrawerBase
 
     public LineRenderer GetRenderer(Orbit orbit)
     {
-        int id = orbit.GetHashCode();
+        long id = orbit.GetID();
         return _renderers.ContainsKey(id) ? _renderers[id] : null;
     }
 
@@ -46,7 +46,7 @@ public class OrbitDrawer : DrawerBase
 
     public void Draw(Orbit orbit)
     {
-        int id = orbit.GetID();
+        long id = orbit.GetID();
         if (_renderers.ContainsKey(id))
         {
             var rend = _renderers[id];
@@ -66,7 +66,7 @@ public class OrbitDrawer : DrawerBase
 
     public void Clear(Orbit orbit)
     {
-        int id = orbit.GetID();
+        long id = orbit.GetID();
         if (!_renderers.ContainsKey(id))
             return;
 

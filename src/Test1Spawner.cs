@@ -21,6 +21,7 @@ public class Test1Spawner : MonoBehaviour
 
         var ngo = Instantiate(pref.gameObject);
         var ncomp = ngo.GetComponent<Test1>();
+        testList.Add(ncomp);
 
         var netId = ngo.AddComponent<NetIdentifier>();
         Debug.Log("NetIdentifier added to test gameobject");
@@ -30,8 +31,7 @@ public class Test1Spawner : MonoBehaviour
     {
         for (int i=0; i<testList.Count; i++)
         {
-            // Destroy on a component removes only the Test1 component, not its GameObject.
-            Destroy(testList[i]);
+            Destroy(testList[i].gameObject);
         }
 
         testList = new List<Test1>();

@@ -1,21 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Total is base plus modifiers. For example, base 10 with mods -3 gives 7. The sum is plain int
-/// addition.
+/// Total is base plus modifiers. For example, base 10 with mods -3.5 gives 6.5.
 /// </summary>
 public struct FloatModifycable
 {
-    public int baseValue;
-    public int modsValue;
+    public float baseValue;
+    public float modsValue;
 
-    public FloatModifycable(int baseValue, int modsValue = 0)
+    public FloatModifycable(float baseValue, float modsValue = 0)
     {
         this.baseValue = baseValue;
         this.modsValue = modsValue;
     }
 
-    public int Total { get { return this.baseValue + this.modsValue; } }
+    public float Total { get { return this.baseValue + this.modsValue; } }
 }
 
 public struct IntModifycable

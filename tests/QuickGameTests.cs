@@ -26,6 +26,19 @@ public class QuickGameTests
     }
 
     [Fact]
+    public void AGiantMakesEnergyOnceInEachOfItsProductionPeriods()
+    {
+        Commands game = Match.StartQuickGame();
+        EnergyGenerator generator = PlayerController.Instance.GetLocalPlayer().GetObjectsList(PlayObjectType.StarGiant)[0].GetComponent<EnergyGenerator>();
+        int generated = 0;
+        EnergyController.Instance.OnGenerateEnergy += gen => { if (gen == generator) generated++; };
+
+        game.Run("wait 6");
+
+        Assert.Equal(6 / (int)generator.energyProductionFrequency, generated);
+    }
+
+    [Fact]
     public void StatisticsCountTheLaunchesTheEnergyAndAGiantDestroyedByASplittingHit()
     {
         Commands game = Match.StartQuickGame();

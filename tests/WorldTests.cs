@@ -50,6 +50,32 @@ public class WorldTests
     }
 
     [Fact]
+    public void ALighterBodyAbsorbsAHeavierOneOnlyWhileItMayAbsorbAndEachDirectionEndsAlone()
+    {
+        Commands game = Play.Start();
+        List<PhysicObject> absorbers = new List<PhysicObject>();
+        System.Action<AbsorbtionData> onStarted = data => absorbers.Add(data.absorber);
+        AbsorbtionController.OnNewAbsorbtionStarted += onStarted;
+        PhysicObject giant = Spawn(PlayObjectType.StarGiant, TeamClass.Red, Vector3.zero, 200f);
+        PhysicObject hole = Spawn(PlayObjectType.BlackHole, TeamClass.Blue, new Vector3(8f, 0f, 0f), 50f);
+        hole.CanAbsorb = false;
+        game.Run("wait 0.3");
+        Assert.Contains(giant, absorbers);
+        Assert.DoesNotContain(hole, absorbers);
+
+        PhysicObject other = Spawn(PlayObjectType.StarGiant, TeamClass.Red, new Vector3(60f, 0f, 0f), 200f);
+        PhysicObject otherHole = Spawn(PlayObjectType.BlackHole, TeamClass.Blue, new Vector3(68f, 0f, 0f), 50f);
+        game.Run("wait 0.3");
+        Assert.Contains(otherHole, absorbers);
+        // The hole's side ends; the giant's goes on alone and is not started again beside itself.
+        other.CanBeAbsorbed = false;
+        game.Run("wait 0.3");
+        AbsorbtionController.OnNewAbsorbtionStarted -= onStarted;
+        Assert.True(AbsorbtionController.Instance.IsActingAbsorbtion(other, otherHole));
+        Assert.Single(absorbers, absorber => absorber == other);
+    }
+
+    [Fact]
     public void StrikeDamagesAndSplitsTheStruckBody()
     {
         Commands game = Play.Start();
@@ -87,6 +113,18 @@ public class WorldTests
 
         Assert.Equal(1, blasts);
         Assert.True(first == null && second == null);
+
+        // A hole touching two others at once takes part in one blast; the third stays.
+        PhysicObject middle = Spawn(PlayObjectType.BlackHole, TeamClass.Red, new Vector3(0f, 60f, 0f), 300f);
+        PhysicObject right = Spawn(PlayObjectType.BlackHole, TeamClass.Blue, new Vector3(15f, 60f, 0f), 300f);
+        PhysicObject left = Spawn(PlayObjectType.BlackHole, TeamClass.White, new Vector3(-15f, 60f, 0f), 300f);
+        BlackHoleCollisionController.OnCreateNewBigBlast += onBlast;
+        game.Run("wait 5");
+        BlackHoleCollisionController.OnCreateNewBigBlast -= onBlast;
+
+        Assert.Equal(2, blasts);
+        Assert.True(middle == null && (right == null) != (left == null));
+        Assert.Empty(PlayerLoop.Exceptions);
     }
 
     [Fact]
@@ -104,5 +142,7 @@ public class WorldTests
         Assert.NotNull(orbit);
         Assert.True(orbit.GetDominant() == giant);
         Assert.InRange(orbit.GetRadius(), 25f, 35f);
+        game.Run("wait 2");
+        Assert.NotNull(OrbitDrawer.Instance.GetRenderer(orbit));
     }
 }

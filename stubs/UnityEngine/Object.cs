@@ -323,6 +323,8 @@ namespace UnityEngine
             if (!co.done) PlayerLoop.coroutines.Add(co);
             return co;
         }
+
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
     }
 
     public class Transform : Component
