@@ -92,7 +92,8 @@ public class AdsManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 		InterstitialIsFinished = false;
 		InterstitialIsFailedToLoad = false;
 		Debug.Log("SHOW INTERSTITIAL!!!");
-		AppodealAds.Unity.Api.Appodeal.show (AppodealAds.Unity.Api.Appodeal.INTERSTITIAL);
+		// An ad not shown, e.g. not loaded yet, sends no callback: it counts as failed to load.
+		if (!AppodealAds.Unity.Api.Appodeal.show (AppodealAds.Unity.Api.Appodeal.INTERSTITIAL)) InterstitialIsFailedToLoad = true;
 	}
 
 	public void ShowRewarded(){
@@ -101,7 +102,7 @@ public class AdsManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 		// Restores normal time before the video, undoing any pause set through timeScale.
 		Time.timeScale = 1;
 		Debug.Log("Show rewaraded");
-		AppodealAds.Unity.Api.Appodeal.show (AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO);
+		if (!AppodealAds.Unity.Api.Appodeal.show (AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO)) RewardedIsFailedToLoad = true;
 	}
 	
 	// Implementation of interstitial callbacks interface
@@ -147,9 +148,11 @@ public class AdsManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 	}
 
 	/// <summary>
-	/// Closing sets no flag, so only onRewardedVideoFinished marks completion.
+	/// Only onRewardedVideoFinished marks completion; a video closed before its end counts as
+	/// failed, so the wait for it ends.
 	/// </summary>
 	public void onRewardedVideoClosed (bool finished) {			
+		if (!finished) RewardedIsFailedToLoad = true;
 	}
 
 }

@@ -132,6 +132,7 @@ public class GameSettingsController : ControllerBase
         // Volume changes are not saved here; they reach PlayerPrefs only on the next Save.
         soundVolume = volume;
 
+        if (SoundManager.Instance == null) return;
         SoundManager.Instance.SetSoundVolume(soundVolume / 100f);
     }
 
@@ -143,6 +144,7 @@ public class GameSettingsController : ControllerBase
     {
         musicVolume = volume;
 
+        if (SoundManager.Instance == null) return;
         SoundManager.Instance.SetMusicVolume(musicVolume / 100f);
     }
     #endregion

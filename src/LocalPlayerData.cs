@@ -44,8 +44,8 @@ public static class LocalPlayerData
     static List<GameData> _campaignProgressData = new List<GameData>();
     
     /// <summary>
-    /// The GameData entries are built once from the field defaults at class load. Later changes to
-    /// _rating, _showAd and the rest are not copied into them.
+    /// The GameData entries are built from the field defaults at class load; GetPlayerDataList
+    /// copies the fields' current values into them.
     /// </summary>
     static GameData rating_data = new GameData(rating_name, _rating.ToString(), DataStorageType.Both, DataPrimaryStorage.Local);
     static GameData isFirstGame_data = new GameData(isFirstGame_name, _isFirstGame ? 1.ToString() : 0.ToString(), DataStorageType.Both, DataPrimaryStorage.Local);
@@ -60,7 +60,7 @@ public static class LocalPlayerData
     static GameData networkSkillPoints_data = new GameData(networkSkillPoints_name, _networkSkillPoints.ToString(), DataStorageType.Cloud, DataPrimaryStorage.Cloud);
 
     /// <summary>
-    /// Filled lazily by GetPlayerDataList and never rebuilt once it is non-empty.
+    /// Filled lazily by GetPlayerDataList, and again after a new campaign entry is added.
     /// </summary>
     static List<GameData> _allDataList = new List<GameData>();
 
@@ -76,8 +76,8 @@ public static class LocalPlayerData
     #region all player data
 
     /// <summary>
-    /// Builds the combined list only on the first call. Campaign entries added later by
-    /// UpdateCampaignProgressData are not added to an already-filled list.
+    /// Builds the combined list on the first call, and again once UpdateCampaignProgressData has
+    /// added campaign entries. The records take the fields' current values on each call.
     /// </summary>
     public static List<GameData> GetPlayerDataList()
     {
@@ -113,6 +113,17 @@ public static class LocalPlayerData
             _allDataList.Add(networkDefeats_data);
             _allDataList.Add(networkSkillPoints_data);
         }
+
+        rating_data.UpdateData(GetRating().ToString());
+        isFirstGame_data.UpdateData(_isFirstGame ? 1.ToString() : 0.ToString());
+        showAd_data.UpdateData(_showAd ? 1.ToString() : 0.ToString());
+        ratedApp_data.UpdateData(_ratedApp ? 1.ToString() : 0.ToString());
+        gameCurrency_data.UpdateData(_gameCurrency.ToString());
+        networkLevel_data.UpdateData(_networkLevel.ToString());
+        networkExperience_data.UpdateData(_networkExperience.ToString());
+        networkWins_data.UpdateData(_networkWins.ToString());
+        networkDefeats_data.UpdateData(_networkDefeats.ToString());
+        networkSkillPoints_data.UpdateData(_networkSkillPoints.ToString());
 
         return _allDataList;
     }
@@ -151,16 +162,18 @@ public static class LocalPlayerData
         GameData networkDefeats_gameData = GameData.FindByName(newData, networkDefeats_name);
         GameData networkSkillPoints_gameData = GameData.FindByName(newData, networkSkillPoints_name);
 
-        // Only the GameData entries are updated here. The matching static fields (_rating, _showAd
-        // and others) are not changed.
+        // Each GameData entry and its static field (_rating, _ratedApp and others) take the new
+        // value; _showAd, which the no-ads purchase sets, is left to LoadShowAd.
         if(rate_gameData != null)
         {
             rating_data.UpdateData(rate_gameData.ReadStringData());
+            _rating = rating_data.ReadIntData();
         }
 
         if (firstGame_gameData != null)
         {
             isFirstGame_data.UpdateData(firstGame_gameData.ReadStringData());
+            _isFirstGame = isFirstGame_data.ReadBoolData();
         }
 
         if (ad_gameData != null)
@@ -171,36 +184,43 @@ public static class LocalPlayerData
         if (ratedApp_gameData != null)
         {
             ratedApp_data.UpdateData(ratedApp_gameData.ReadStringData());
+            _ratedApp = ratedApp_data.ReadBoolData();
         }
 
         if (currency_gameData != null)
         {
             gameCurrency_data.UpdateData(currency_gameData.ReadStringData());
+            _gameCurrency = gameCurrency_data.ReadIntData();
         }
 
         if (networkLevel_gameData != null)
         {
             networkLevel_data.UpdateData(networkLevel_gameData.ReadStringData());
+            _networkLevel = networkLevel_data.ReadIntData();
         }
 
         if (networkExperienec_gameData != null)
         {
             networkExperience_data.UpdateData(networkExperienec_gameData.ReadStringData());
+            _networkExperience = networkExperience_data.ReadIntData();
         }
 
         if (networkWins_gameData != null)
         {
             networkWins_data.UpdateData(networkWins_gameData.ReadStringData());
+            _networkWins = networkWins_data.ReadIntData();
         }
 
         if (networkDefeats_gameData != null)
         {
             networkDefeats_data.UpdateData(networkDefeats_gameData.ReadStringData());
+            _networkDefeats = networkDefeats_data.ReadIntData();
         }
 
         if (networkSkillPoints_gameData != null)
         {
             networkSkillPoints_data.UpdateData(networkSkillPoints_gameData.ReadStringData());
+            _networkSkillPoints = networkSkillPoints_data.ReadIntData();
         }
     }
 
@@ -224,8 +244,9 @@ public static class LocalPlayerData
             else
             {
                 // The incoming GameData object itself is stored, not a copy, so later changes to
-                // it are visible here.
+                // it are visible here. The combined list is rebuilt to take it in.
                 _campaignProgressData.Add(gameData);
+                _allDataList.Clear();
             }
 
             ++i;
@@ -318,7 +339,7 @@ public static class LocalPlayerData
     public static void SetSelectedTeam(Team team)
     {
         _selectedTeam = team;
-        // Stores the team's Id. Load does not read this key back and always selects the red team.
+        // Stores the team's Id; Load selects that team again, the red team when none is saved.
         PlayerPrefs.SetInt("Team", GetSelectedTeam().Id);
     }
 
@@ -587,11 +608,12 @@ public static class LocalPlayerData
             PlayerPrefs.SetInt("IsFirstGame", 1);
         }
 
-        // Both save calls run after the TotalRating write, but SaveRatingProgress itself does not
-        // call PlayerPrefs.Save.
+        // Both save calls run after the TotalRating write; SaveRatingProgress itself does not call
+        // PlayerPrefs.Save, so the keys are flushed after it.
         SaveCampaignProgress();
 
         SaveRatingProgress();
+        PlayerPrefs.Save();
 
         if(OnDataSaved == null)
         {
@@ -611,7 +633,7 @@ public static class LocalPlayerData
             SetTotalScore(total);
         }
 
-        Team team = TeamController.Instance.GetTeam(TeamClass.Red);
+        Team team = PlayerPrefs.HasKey("Team") ? TeamController.Instance.GetTeam(PlayerPrefs.GetInt("Team")) : TeamController.Instance.GetTeam(TeamClass.Red);
         _selectedTeam = team;
         // First game means the IsFirstGame key has never been written by Save.
         _isFirstGame = PlayerPrefs.HasKey("IsFirstGame") ? false : true;

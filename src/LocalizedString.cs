@@ -39,11 +39,15 @@ public class LocalizedString
                         break;
                     }
                 }
+                if(_currentLocalizationData == null)
+                {
+                    _currentLocalizationData = _localizationDataList[0];
+                }
             }
         }
 
-        // If no entry matches the language, a cached entry for another language, or null, is used
-        // here.
+        // If no entry matches the language, a cached entry for another language, or the first, is
+        // used here.
         return _currentLocalizationData.GetText();
     }
 }

@@ -193,14 +193,13 @@ public class SoundManager : OverridableMonoBehaviour
 			return;
 
 		AudioSource audio = frontAudio ? GetSound() : GetMusic();
-		float volume = frontAudio ? soundVolume : musicVolume;
 
 		audio.dopplerLevel = dopplerLevel;
 		// This changes the shared source, so later plays on it stay 2D too.
 		audio.spatialBlend = 0f;
 		// PlayOneShot layers over anything already playing and leaves the source's assigned clip
-		// untouched.
-		audio.PlayOneShot(clip, volume);
+		// untouched. The source's own volume is already the sound or music volume.
+		audio.PlayOneShot(clip, 1f);
 	}
 
 	/// <summary>
@@ -227,11 +226,10 @@ public class SoundManager : OverridableMonoBehaviour
 			return;
 
 		AudioSource audio = frontAudio ? GetSound() : GetMusic();
-		float volume = frontAudio ? soundVolume : musicVolume;
 
 		audio.dopplerLevel = dopplerLevel;
 		audio.spatialBlend = 0f;
-		audio.PlayOneShot(clip, volume);
+		audio.PlayOneShot(clip, 1f);
 	}
 
 	/// <summary>
@@ -472,6 +470,7 @@ public class SoundManager : OverridableMonoBehaviour
 		ResourceRequest request = Resources.LoadAsync(path);
 		yield return request;
 		AudioClip clip = request.asset as AudioClip;
+		if (clip == null) yield break;
 		audio.clip = clip;
 		audio.Play();
 	}

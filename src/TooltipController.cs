@@ -74,6 +74,6 @@ public class TooltipController : PopupMessageControllerBase
 		if (!GameSettingsController.Instance.TipsIsEnable())
 			return;
 
-		base.OpenPopup(name, time, oneTime);
+		base.OpenPopup(name, time, oneTime, action);
 	}
 }

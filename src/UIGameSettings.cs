@@ -19,9 +19,14 @@ public class UIGameSettings : OverridableMonoBehaviour
 	protected override void Awake ()
 	{
 		base.Awake ();
-		// Refreshes the controls whenever the settings screen is selected; there is no matching
-		// unsubscribe here.
+		// Refreshes the controls whenever the settings screen is selected, until this panel goes.
 		ApplicationController.OnSelectSettings += GetSettings;
+	}
+
+	protected override void OnDestroy ()
+	{
+		base.OnDestroy ();
+		ApplicationController.OnSelectSettings -= GetSettings;
 	}
 
 	//use it in button UI event

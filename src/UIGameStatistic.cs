@@ -204,9 +204,8 @@ public class UIGameStatistic : ControllerBase
 		txt_totalTakeAbsorb.text = str_absorbedMass.GetText() + ": " + statistic.totalTakeAbsorb.ToString().SetStringColor(valueColor);
 		txt_totalUsedEnergy.text = str_usedEnergy.GetText() + ": " + statistic.totalUsedEnergy.ToString().SetStringColor(valueColor);
 		TimeSpan timeSpan = TimeSpan.FromSeconds(statistic.totalTime);
-		// Only minutes and seconds of the hour are used, so 3725 seconds shows "02:05" and whole
-		// hours are dropped.
-		string time = string.Format("{0:D2}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
+		// Whole minutes and seconds, so 3725 seconds shows "62:05".
+		string time = string.Format("{0:D2}:{1:D2}", (int)timeSpan.TotalMinutes, timeSpan.Seconds);
 		txt_totalTime.text = str_playTime.GetText() + ": " + time.SetStringColor(valueColor);
 		txt_totalScore.text = str_totalScore.GetText() + ": " + statistic.totalScore.ToString().SetStringColor(valueColor);
 		txt_rating.text = statistic.GetRating().ToString();

@@ -20,6 +20,8 @@ public class RatingGameTests
         Assert.Equal(90, level.GetRating());
         Assert.Equal(90, LocalPlayerData.GetRating());
         Assert.True(StatisticController.Instance.GetStatistic(PlayerController.Instance.GetLocalPlayer()).IsNewRecord());
+        // Already on disk, as the app may be killed before another save.
+        Assert.Contains("Campaign_0_1_rating\t90", System.IO.File.ReadAllLines(System.Environment.GetEnvironmentVariable("PLAYERPREFS_PATH")));
     }
 
     [Fact]

@@ -26,6 +26,19 @@ public class StartTests
     }
 
     [Fact]
+    public void TheSelectedTeamIsSelectedAgainByANewRun()
+    {
+        Commands game = Play.Start();
+        game.Run("wait 0.5");
+        LocalPlayerData.SetSelectedTeam(TeamController.Instance.GetTeam(TeamClass.Blue));
+
+        game = Play.Restart();
+        game.Run("wait 0.5");
+
+        Assert.Equal(TeamClass.Blue, LocalPlayerData.GetSelectedTeam().TeamClass);
+    }
+
+    [Fact]
     public void TheMenuBackgroundMovesUnderGravityAndGoesWhenALevelLoads()
     {
         Commands game = Play.Start();
