@@ -63,9 +63,9 @@ public class Camera3D : OverridableMonoBehaviour {
 		_lookAtCoordinator.LookAt (_lastTargetPos);
 
 		Vector3 dir = (transform.position - _lastTargetPos).normalized;
-		// Target is dereferenced here, so a null target throws despite the fallback above.
-		float minDist = target.Body.GetSize () * _targetSizeFactor + _minDistanceToTarget;
-		Vector3 nextPos = target.transform.position + dir * minDist;
+		// With no target the camera keeps the least distance from the last target position.
+		float minDist = target == null ? _minDistanceToTarget : target.Body.GetSize () * _targetSizeFactor + _minDistanceToTarget;
+		Vector3 nextPos = _lastTargetPos + dir * minDist;
 		transform.position = nextPos;
 	}
 
@@ -75,10 +75,9 @@ public class Camera3D : OverridableMonoBehaviour {
 		_lastTargetPos = _target == null? _lastTargetPos : _target.transform.position;
 		_lookAtCoordinator.LookAt (_lastTargetPos);
 
-		// dir is not normalized, so the offset scales with the current distance times minDist.
-		Vector3 dir = transform.position - _lastTargetPos;
-		float minDist = _target.Body.GetSize () * _targetSizeFactor + _minDistanceToTarget;
-		Vector3 nextPos = _target.transform.position + dir * minDist;
+		Vector3 dir = (transform.position - _lastTargetPos).normalized;
+		float minDist = _target == null ? _minDistanceToTarget : _target.Body.GetSize () * _targetSizeFactor + _minDistanceToTarget;
+		Vector3 nextPos = _lastTargetPos + dir * minDist;
 		transform.position = nextPos;
 	}
 

@@ -199,9 +199,7 @@ public class CameraController : ControllerBase
     /// </summary>
     private void TryAutoControlNewObject(PlayObject obj)
     {
-        // This compares a Camera with a Camera3D, so it holds only when the two refer to the same
-        // object.
-        if (GetActiveCamera() != GetCamera3D() || obj.GetType() != typeof(PhysicObject))
+        if (GetActiveCamera() != GetCamera3D()?.GetCamera() || obj.GetType() != typeof(PhysicObject))
             return;
 
         GetCamera3D().UpdateTarget((PhysicObject)obj);

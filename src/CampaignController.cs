@@ -190,12 +190,12 @@ public class CampaignController : ControllerBase
 
     public bool IsLastCampaignSelected()
     {
-        return GetPrevCampaign() == null;
+        return GetNextCampaign() == null;
     }
 
     public bool IsFirstCampaignSelected()
     {
-        return GetNextCampaign() == null;
+        return GetPrevCampaign() == null;
     }
 
     public bool IsSelectedCampaign (Campaign campaign)

@@ -358,8 +358,8 @@ public class GameControllerBase : ControllerBase
 
     protected virtual void DisableGameControllers()
     {
-        MapTouchHandler.Instance.DisableController();
-        ObjectTouchHandler.Instance.DisableController();
+        MapTouchHandler.Instance?.DisableController();
+        ObjectTouchHandler.Instance?.DisableController();
 
         ObjectCreationController.Instance?.DisableController();
 
@@ -423,7 +423,7 @@ public class GameControllerBase : ControllerBase
         }
 
         ApplicationController.Instance.EnableLoading(false);
-        ApplicationController.Instance.SetLoadingState(AppLoadingState.LoadingGame);
+        ApplicationController.Instance.SetLoadingState(AppLoadingState.NoState);
 
         yield return null;
     }

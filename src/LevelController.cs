@@ -96,14 +96,16 @@ public class LevelController : ControllerBase
 
     public LevelData NewRatingGameLevel()
     {
-        LevelData level = NewGameLevel(GetRatingGameTemplate());
+        LevelData level = CreateNewLevelData(GetRatingGameTemplate());
         OnNewGameLevelCreated?.Invoke();
         return level;
     }
 
     public LevelData NewNetworkGameLevel( List<Player> players, MapSizeData mapSize)
     {
-        return CreateNewNetworkGameLevel(players, mapSize);
+        LevelData level = CreateNewNetworkGameLevel(players, mapSize);
+        OnNewGameLevelCreated?.Invoke();
+        return level;
     }
 
     public LevelData NewGameLevel(LevelData pref)

@@ -127,9 +127,9 @@ public class LevelData : OverridableMonoBehaviour
     {
         foreach (var slot in GetSlotsData())
         {
-            // Matches by TeamClass, not by reference. A slot with a null team, or a null team
-            // argument, throws.
-            if (slot.GetTeam().TeamClass == team.TeamClass) return slot;
+            // Matches by TeamClass, not by reference. A slot with no team matches none; a null team
+            // argument throws.
+            if (slot.GetTeam() != null && slot.GetTeam().TeamClass == team.TeamClass) return slot;
         }
         return null;
     }
@@ -254,9 +254,8 @@ public class LevelData : OverridableMonoBehaviour
             {
                 foreach (var sd in GetSlotsData())
                 {
-                    // This inner check assumes every slot already has a team. A null team throws
-                    // here. Reassigned teams may be null once free teams run out.
-                    if (sd.GetTeam().TeamClass != TeamClass.NoSelect && sd != slotData
+                    // Reassigned teams may be null once free teams run out; such a slot is skipped.
+                    if (sd.GetTeam() != null && sd.GetTeam().TeamClass != TeamClass.NoSelect && sd != slotData
                                                                      && sd.GetTeam().TeamClass ==
                                                                      slotData.GetTeam().TeamClass)
                         sd.SetTeam(GetNearestFreeTeam());

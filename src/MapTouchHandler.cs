@@ -104,7 +104,8 @@ public class MapTouchHandler : TouchHandler
 
     public void ReturnToCentr()
     {
-        MainCam.transform.position = (Vector3)GetCameraCentr();
+        // The camera keeps its z, its zoom distance from the map plane.
+        MainCam.transform.position = new Vector3(GetCameraCentr().x, GetCameraCentr().y, MainCam.transform.position.z);
         _moveSmoothEnd = Vector2.zero;
     }
 
@@ -180,6 +181,10 @@ public class MapTouchHandler : TouchHandler
     protected override void OnSwap(Touch[] touches, float deltaDistance)
     {
         base.OnSwap(touches, deltaDistance);
+        if (ObjectTouchHandler.Instance.IsAiming)
+        {
+            return;
+        }
         // The drag delta is negated: pinching apart gives a positive deltaDistance, which shrinks
         // the distance and zooms in.
         float zoomDelta = -deltaDistance * this.touchZoomSpeed;

@@ -57,12 +57,14 @@ public class MoveDrawer : DrawerBase
         //LIMIT CONTROL
         int newcount = 0;
 
-        // Counts the points within _lineMaxLength of the first point. The first newcount entries
-        // are drawn, so a far point early in the array cuts off later near ones.
+        // Counts the points within _lineMaxLength of the first point, up to the first one beyond
+        // it; those first newcount entries are drawn.
         for (int i = 0; i < points.Length; i++)
         {
             if ((points[i] - points[0]).magnitude <= _lineMaxLength)
                 newcount++;
+            else
+                break;
         }
         _rend.positionCount = newcount;
 

@@ -72,14 +72,16 @@ public class ObjectTouchHandler : TouchHandler
     }
 
     /// <summary>
-    /// Once the launch distance exceeds maxDistance, the point is pushed back along the launch
-    /// direction by the excess. This caps the stored drag.
+    /// Once the new point's launch distance exceeds maxDistance, the point is pushed back toward the
+    /// start point by the excess. This caps the stored drag.
     /// </summary>
     protected Vector3 CorrectedEndPoint(Vector3 endPoint)
     {
-		if (GetLaunchDistance() <= this.maxDistance) return endPoint;
-		float excess = GetLaunchDistance() - this.maxDistance;
-		Vector3 result = endPoint + this.GetLaunchDirection() * excess;
+		Vector2 toStart = StartPoint - (Vector2)endPoint;
+		float launchDistance = toStart.magnitude - this.minDistance;
+		if (launchDistance <= this.maxDistance) return endPoint;
+		float excess = launchDistance - this.maxDistance;
+		Vector3 result = endPoint + (Vector3)(toStart.normalized * excess);
 		return result;
     }
 

@@ -104,8 +104,9 @@ public class SpawnPoint : OverridableMonoBehaviour
         // A layout with no team, or with NoSelect, takes the player's team.
         Team teamPom = layout.team == null || layout.team.TeamClass == TeamClass.NoSelect ? playerPom.GetTeam() : layout.team;
         Skin skinPom = layout.Skin ?? playerPom.GetSkinPack().GetSkin(layout.Type);
-        // The layout is kept so the same start layout can serve later calls.
-        PhysicObject pPom = Spawner.SpawnPhysicObject(layout, teamPom, skinPom, destroyLayout: false);
+        // An assigned start layout is kept so it can serve later calls; one made from the template
+        // goes once its object is spawned.
+        PhysicObject pPom = Spawner.SpawnPhysicObject(layout, teamPom, skinPom, destroyLayout: GetStartObjectLayout() == null);
         return pPom;
     }
 }

@@ -28,6 +28,7 @@ public class TouchHandler : ControllerBase
     private float _swapLastDistance;
     private Vector2 _mouseLeftStartPosition = Vector2.zero;
     private Vector2 _mouseLeftLastPosition = Vector2.zero;
+    private Vector2 _lastTapPosition;
 
     public TouchHandler()
     {
@@ -158,9 +159,10 @@ public class TouchHandler : ControllerBase
                             float elapsed = Time.time - this._mouseLeftLastTime;
                             this._mouseLeftLastTime = Time.time;
                             this._mouseLeftStartPosition = touch.position;
-                            // deltaPosition at Began is usually zero, so the distance limit in
-                            // practice rarely rejects a double tap.
-                            if ((((touch.deltaPosition.magnitude <= this._doubleClickMaxDistance) && (elapsed > 0f)) && (elapsed <= this._doubleClickMaxTime)))
+                            // The distance limit is from the previous tap to this one.
+                            float tapDistance = (touch.position - this._lastTapPosition).magnitude;
+                            this._lastTapPosition = touch.position;
+                            if ((((tapDistance <= this._doubleClickMaxDistance) && (elapsed > 0f)) && (elapsed <= this._doubleClickMaxTime)))
                             {
                                 this.OnDoubleClick(touch);
                             }

@@ -121,6 +121,40 @@ public class QuickGameTests
     }
 
     [Fact]
+    public void AnOverlongDragIsHeldAtTheMaximumAndFollowsTheFingerBack()
+    {
+        Commands game = Match.StartQuickGame();
+        PhysicObject giant = PlayerController.Instance.GetLocalPlayer().GetObjectsList(PlayObjectType.StarGiant)[0];
+        ObjectTouchHandler aim = ObjectTouchHandler.Instance;
+        game.Run("press UIGame.SelectObjectToLaunch " + Scene.Dwarf);
+        Vector2 from = Match.ToScreen(giant.transform.position + new Vector3(30f, 0f, 0f));
+
+        Finger(from, TouchPhase.Began);
+        Finger(from + new Vector2(0f, 600f), TouchPhase.Moved);
+        Assert.Equal(aim.maxDistance, aim.GetLaunchDistance(), 0.01f);
+        Finger(from + new Vector2(0f, 100f), TouchPhase.Moved);
+        Assert.Equal(100f - aim.minDistance, aim.GetLaunchDistance(), 0.01f);
+        Finger(from + new Vector2(0f, 100f), TouchPhase.Ended);
+    }
+
+    static void Finger(Vector2 position, TouchPhase phase)
+    {
+        Input.SetTouches(new Touch { position = position, phase = phase });
+        PlayerLoop.Frame();
+    }
+
+    [Fact]
+    public void AMatchStartsWithTheCameraOffTheMapPlaneAndNoStartLayoutLeft()
+    {
+        Commands game = Play.Start();
+        MapTouchHandler.Instance.smoothZoom = false;
+        Match.StartQuickGame(game);
+
+        Assert.True(CameraController.Instance.GetMainCamera().transform.position.z < 0f);
+        Assert.DoesNotContain("_objectLayout_", Commands.Show());
+    }
+
+    [Fact]
     public void ShortDragLaunchesNothing()
     {
         Commands game = Match.StartQuickGame();
