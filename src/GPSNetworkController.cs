@@ -451,7 +451,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		if (!isHost)
 			return;
 
-		if (updateMassFrequency > 0 || body == null)
+		if (_updateMassCurTime > 0 || body == null)
 			return;
 
 		var netIdentifier = body.gameObject.GetComponent<NetIdentifier> ();
@@ -1065,7 +1065,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var local = PlayerController.Instance.GetLocalPlayer ();
 		var receiver = _networkObjects [netId_receiver];
 
-		if (receiver.Type != PlayObjectType.StarGiant)
+		if (receiver == null || receiver.Type != PlayObjectType.StarGiant)
 			return;
 
 		UIGame.Instance?.ShowDamage (receiverPos, damage);
@@ -1128,6 +1128,8 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		}
 
 		var o = _networkObjects [netId];
+		if (o == null)
+			return;
 
 		Send_Host_CreateObject (o, "null", netId);
 	}

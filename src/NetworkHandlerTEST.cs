@@ -146,6 +146,8 @@ public class NetworkHandlerTEST : ControllerBase
 
     public override void EnableController()
     {
+        // The message handlers that a disable after a game removed come back.
+        RegisterMessageHandlers();
         base.EnableController();
     }
     public override void DisableController()
@@ -319,7 +321,7 @@ public class NetworkHandlerTEST : ControllerBase
             return;
         }
 
-        if (updateMassFrequency > 0 || body == null)
+        if (_updateMassCurTime > 0 || body == null)
             return;
 
         NetIdentifier netId = body.gameObject.GetComponent<NetIdentifier>();
@@ -1062,7 +1064,7 @@ public class NetworkHandlerTEST : ControllerBase
         Player localPlayer = PlayerController.Instance.GetLocalPlayer();
         PhysicObject receiver = _networkObjects[receiverId];
 
-        if (receiver.Type != PlayObjectType.StarGiant)
+        if (receiver == null || receiver.Type != PlayObjectType.StarGiant)
         {
             return;
         }
@@ -1138,6 +1140,10 @@ public class NetworkHandlerTEST : ControllerBase
         }
 
         PhysicObject obj = _networkObjects[netId];
+        if (obj == null)
+        {
+            return;
+        }
 
         Send_Host_CreateObject(obj, "null", netId);
     }

@@ -80,6 +80,15 @@ public class NetworkTests
     }
 
     [Fact]
+    public void AnEmptyFieldLeavesTheFieldsAfterItInPlace()
+    {
+        NetReader reader = new NetReader();
+
+        Assert.Equal("", reader.ReadString("1||5|"));
+        Assert.Equal(5, reader.ReadInt("1||5|"));
+    }
+
+    [Fact]
     public void TheTestTransportHandsAPeersMessageToItsHandler()
     {
         Play.Start();
@@ -155,6 +164,46 @@ public class NetworkTests
                 if (!host.WaitForExit(5000))
                     host.Kill();
             }
+        }
+    }
+
+    [Fact]
+    public void ALanHostSendsAGiantsNewMassAtOnce()
+    {
+        int port = FreePort();
+        Environment.SetEnvironmentVariable("TEST_NETWORK", "host");
+        Environment.SetEnvironmentVariable("TEST_NETWORK_PORT", port.ToString());
+        Commands game;
+        try { game = Play.Start(); }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TEST_NETWORK", null);
+            Environment.SetEnvironmentVariable("TEST_NETWORK_PORT", null);
+        }
+        IPAddress address = Dns.GetHostAddresses("localhost")[0];
+        using (TcpClient peer = new TcpClient(address.AddressFamily))
+        using (UdpClient udp = new UdpClient(0, address.AddressFamily))
+        {
+            peer.Connect(address, port);
+            udp.Send(Encoding.ASCII.GetBytes("-1|"), 3, new IPEndPoint(address, port + 1));
+            game.Run("wait 0.5");
+            game.Run("press NetworkHandlerTEST.StartGame");
+            game.Run("wait 3.5");
+            PhysicObject giant = Giants()[0];
+            string expected = "4|" + giant.GetComponent<NetIdentifier>().Id + "|123|";
+
+            giant.Body.Mass = 123f;
+
+            List<string> datagrams = new List<string>();
+            for (int i = 0; i < 100 && !datagrams.Contains(expected); i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                while (udp.Available > 0)
+                    datagrams.Add(Encoding.ASCII.GetString(udp.Receive(ref from)));
+            }
+            NTHandlerServer.CleanData();
+            Assert.Contains(expected, datagrams);
         }
     }
 

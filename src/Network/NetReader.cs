@@ -25,9 +25,9 @@ namespace Network
         public byte ReadByte(string data)
         {
             byte res = 0;
-            // Empty entries are removed, so an empty field such as "a||b" shifts every later field
-            // down by one index.
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty fields are kept, so an empty field such as "a||b" leaves every later field at its
+            // index.
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 // A missing or unparsable field yields 0, and the index still advances, so the
@@ -47,7 +47,7 @@ namespace Network
                 return null;
             }
             var arrData = string.Empty;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 arrData = tmpData[splitNum];
@@ -67,7 +67,7 @@ namespace Network
         public int ReadInt(string data)
         {
             int res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 int.TryParse(tmpData[splitNum], out res);
@@ -79,7 +79,7 @@ namespace Network
         public short ReadShort(string data)
         {
             short res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 short.TryParse(tmpData[splitNum], out res);
@@ -91,7 +91,7 @@ namespace Network
         public uint ReadUInt(string data)
         {
             uint res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 uint.TryParse(tmpData[splitNum], out res);
@@ -103,7 +103,7 @@ namespace Network
         public float ReadFloat(string data)
         {
             float res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 // Parses with the current culture, so a field like "1.5" may fail and read as 0
@@ -117,7 +117,7 @@ namespace Network
         public double ReadDouble(string data)
         {
             double res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 double.TryParse(tmpData[splitNum], out res);
@@ -129,7 +129,7 @@ namespace Network
         public string ReadString(string data)
         {
             string res = string.Empty;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 res = tmpData[splitNum];
@@ -149,7 +149,7 @@ namespace Network
         {
             float r = 0, g = 0, b = 0, a = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 float.TryParse(tmpData[splitNum], out r);
@@ -180,7 +180,7 @@ namespace Network
         {
             byte r = 0, g = 0, b = 0, a = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 byte.TryParse(tmpData[splitNum], out r);
@@ -211,7 +211,7 @@ namespace Network
         public Vector3 ReadVector3(string data)
         {
             float x = 0, y = 0, z = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 float.TryParse(tmpData[splitNum], out x);
@@ -237,7 +237,7 @@ namespace Network
         {
             float x = 0, y = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
             if (tmpData.Length > splitNum)
             {
                 float.TryParse(tmpData[splitNum], out x);
