@@ -171,7 +171,7 @@ public class Commands
     /// <summary>
     /// One frame of a finger on the screen; the mouse follows it, as Unity simulates it.
     /// </summary>
-    static void Finger(Vector2 position, Vector2 delta, TouchPhase phase)
+    public static void Finger(Vector2 position, Vector2 delta, TouchPhase phase)
     {
         Input.SetTouches(new Touch { position = position, deltaPosition = delta, phase = phase });
         Input.mousePosition = position;

@@ -129,18 +129,13 @@ public class QuickGameTests
         game.Run("press UIGame.SelectObjectToLaunch " + Scene.Dwarf);
         Vector2 from = Match.ToScreen(giant.transform.position + new Vector3(30f, 0f, 0f));
 
-        Finger(from, TouchPhase.Began);
-        Finger(from + new Vector2(0f, 600f), TouchPhase.Moved);
+        Commands.Finger(from, Vector2.zero, TouchPhase.Began);
+        Commands.Finger(from + new Vector2(0f, 600f), new Vector2(0f, 600f), TouchPhase.Moved);
         Assert.Equal(aim.maxDistance, aim.GetLaunchDistance(), 0.01f);
-        Finger(from + new Vector2(0f, 100f), TouchPhase.Moved);
+        Commands.Finger(from + new Vector2(0f, 100f), new Vector2(0f, -500f), TouchPhase.Moved);
         Assert.Equal(100f - aim.minDistance, aim.GetLaunchDistance(), 0.01f);
-        Finger(from + new Vector2(0f, 100f), TouchPhase.Ended);
-    }
-
-    static void Finger(Vector2 position, TouchPhase phase)
-    {
-        Input.SetTouches(new Touch { position = position, phase = phase });
-        PlayerLoop.Frame();
+        Commands.Finger(from + new Vector2(0f, 100f), Vector2.zero, TouchPhase.Ended);
+        Input.SetTouches();
     }
 
     [Fact]
