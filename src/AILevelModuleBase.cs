@@ -555,7 +555,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         }
         int genInd = Random.Range(0, ownGen.Count);
         PhysicObject gen = ownGen[genInd];
-        List<Orbit> orbits = OrbitController.Instance.GetOrbitsWitnDominant(gen);
+        List<Orbit> orbits = OrbitController.Instance.GetOrbitsWithDominant(gen);
         // With no orbit objects created the same giant can come up again on later checks, so
         // giants are topped up one object per check.
         if (orbits.Count < _minOrbitsByGenerator)

@@ -193,23 +193,16 @@ public class AbsorbtionController : ControllerBase
 		PhysicObject heavyObj = obj1.Body.Mass > obj2.Body.Mass? obj1: obj2;
 		PhysicObject lightObj = (heavyObj.GetHashCode () == obj2.GetHashCode ())? obj1: obj2;
 
-        PhysicObject absorberObj = null;
-        PhysicObject donatorObj = null;
-
         //Check absorbtion for heavy object
         if (heavyObj.CanAbsorb && lightObj.CanBeAbsorbed)
         {
-            absorberObj = heavyObj;
-            donatorObj = lightObj;
-            StartAbsorbtion(donatorObj, absorberObj);
+            StartAbsorbtion(lightObj, heavyObj);
         }
 
         //Check absorbtion for light object
         if (lightObj.CanAbsorb && !lightObj.AbsorbOnlySmaller && heavyObj.CanBeAbsorbed)
         {
-            absorberObj = lightObj;
-            donatorObj = heavyObj;
-            StartAbsorbtion(donatorObj, absorberObj);
+            StartAbsorbtion(heavyObj, lightObj);
         }
 	}
 
@@ -224,10 +217,10 @@ public class AbsorbtionController : ControllerBase
 
 		_absorbtionsCurrent.Add(data.GetHashCode(), data);
 		if (OnNewAbsorbtionStarted != null) OnNewAbsorbtionStarted.Invoke(data);
-		StartCoroutine(AbsorbCoroutune(data));
+		StartCoroutine(AbsorbCoroutine(data));
 	}
 	
-	IEnumerator AbsorbCoroutune(AbsorbtionData data){
+	IEnumerator AbsorbCoroutine(AbsorbtionData data){
 		PhysicObject absorber = data.absorber;
 		PhysicObject donar = data.donar;
 		float curDistance = (donar.Body.ThisTransform.position - absorber.Body.ThisTransform.position).magnitude;

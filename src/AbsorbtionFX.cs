@@ -31,7 +31,7 @@ public class AbsorbtionFX : OverridableMonoBehaviour
             // Drops the roll that LookAt can leave, so only X and Y rotation remain.
             transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
             float coreRadius = data.absorber.Body.GetSize() / 4f;
-            Vector3 pointBoreCurrectPos = target.position + perpendicular * coreRadius;
+            Vector3 sidePoint = target.position + perpendicular * coreRadius;
             // GetParticles fills at most the array length, so the buffer is grown to maxParticles
             // first.
             Initialize();
@@ -47,12 +47,12 @@ public class AbsorbtionFX : OverridableMonoBehaviour
                 // side point at the full field speed.
                 if (distance < coreRadius + 1f)
                 {
-                    Vector3 speed = new Vector3(0,0,90) * Time.deltaTime;
-                    m_Particles[i].position = MathExt.RotateAroundPivot(m_Particles[i].position, target.transform.position, speed);
-                    m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, target.position, Time.deltaTime * this.speed / 7f);
+                    Vector3 rotation = new Vector3(0,0,90) * Time.deltaTime;
+                    m_Particles[i].position = MathExt.RotateAroundPivot(m_Particles[i].position, target.transform.position, rotation);
+                    m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, target.position, Time.deltaTime * speed / 7f);
                 }
                 else
-                    m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, pointBoreCurrectPos, Time.deltaTime * speed);
+                    m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, sidePoint, Time.deltaTime * speed);
             }
             fx.SetParticles(m_Particles, numParticlesAlive);
         }

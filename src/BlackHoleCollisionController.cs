@@ -39,11 +39,11 @@ public class BlackHoleCollisionController : ControllerBase {
     /// Holds pair keys made from the sum of both body hashes, which ignores direction. Repeated
     /// triggers between the same holes start one blast, and the key is cleared once it goes off.
     /// </summary>
-    List<int> bigBlustList = new List<int>();
+    List<int> bigBlastList = new List<int>();
     // The holes of the blasts being charged: a hole takes part in one blast at a time.
-    List<PhysicBody> bigBlustHoles = new List<PhysicBody>();
+    List<PhysicBody> bigBlastHoles = new List<PhysicBody>();
 
-    public static Action OnPrepareToCreteNewBigBlust;
+    public static Action OnPrepareToCreateNewBigBlast;
     public static Action OnCreateNewBigBlast;
 
     public static BlackHoleCollisionController Instance { get; protected set; }
@@ -86,8 +86,7 @@ public class BlackHoleCollisionController : ControllerBase {
             PhysicBody body = bodies[i];
             if (body.Mass > maxObjectMassToGetForce)
                 continue;
-            bool getForce = UnityEngine.Random.Range(0, 100) <= chanceToAddForceSmallObjects ? true : false;
-            if (getForce){
+            if (UnityEngine.Random.Range(0, 100) <= chanceToAddForceSmallObjects){
                 resultList.Add(body);
             }
         }
@@ -99,15 +98,15 @@ public class BlackHoleCollisionController : ControllerBase {
         int triggerHash = body1.GetHashCode() + body2.GetHashCode();
 
         if( body1.Obj.Type == PlayObjectType.BlackHole && body2.Obj.Type == PlayObjectType.BlackHole &&
-            !bigBlustList.Contains(triggerHash) && !bigBlustHoles.Contains(body1) && !bigBlustHoles.Contains(body2) ){
-            bigBlustList.Add(triggerHash);
-            bigBlustHoles.Add(body1);
-            bigBlustHoles.Add(body2);
-            StartCreatingNewBigBlust(body1, body2);
+            !bigBlastList.Contains(triggerHash) && !bigBlastHoles.Contains(body1) && !bigBlastHoles.Contains(body2) ){
+            bigBlastList.Add(triggerHash);
+            bigBlastHoles.Add(body1);
+            bigBlastHoles.Add(body2);
+            StartCreatingNewBigBlast(body1, body2);
         }
     }
 
-    void StartCreatingNewBigBlust(PhysicBody hole1, PhysicBody hole2){
+    void StartCreatingNewBigBlast(PhysicBody hole1, PhysicBody hole2){
         Vector3 blastPoint = (hole1.transform.position + hole2.transform.position) / 2;
         if(fx_bigBlustCreatingPref != null){
             for(int i = 0; i < creatingBlustFxCount; i++){
@@ -136,7 +135,7 @@ public class BlackHoleCollisionController : ControllerBase {
         if (fx_bigBlustPref != null){
             for (int i = 0; i < blustFxCount; i++)
             {
-                GameObject fxCreating = Instantiate(fx_bigBlustPref, point, Quaternion.identity);
+                Instantiate(fx_bigBlustPref, point, Quaternion.identity);
             }
         }
 
@@ -153,10 +152,10 @@ public class BlackHoleCollisionController : ControllerBase {
             body.AddForce(massForceDir);
         }
 
-        if (bigBlustList.Contains(triggerHash))
-            bigBlustList.Remove(triggerHash);
-        bigBlustHoles.Remove(hole1);
-        bigBlustHoles.Remove(hole2);
+        if (bigBlastList.Contains(triggerHash))
+            bigBlastList.Remove(triggerHash);
+        bigBlastHoles.Remove(hole1);
+        bigBlastHoles.Remove(hole2);
         if (OnCreateNewBigBlast != null) OnCreateNewBigBlast.Invoke();
     }
 

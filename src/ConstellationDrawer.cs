@@ -120,18 +120,18 @@ public class ConstellationDrawer : DrawerBase {
             {
                 var obj = d.objectToConnect;
 
-                //check is objToConnect to noObjToConnect Connections
-                bool isNoObjToConnect = false;
+                //check whether objToConnect already is a connector of the team
+                bool isConnector = false;
                 foreach (var item2 in data)
                 {
                     if (item2.Value.connector==obj && item2.Value.connector.team.TeamClass==teamClass)
                     {
-                        isNoObjToConnect = true;
+                        isConnector = true;
                         break;
                     }
 
                 }
-                if(!isNoObjToConnect)
+                if(!isConnector)
                     return obj;
 
             }
@@ -375,11 +375,9 @@ public class ConstellationDrawer : DrawerBase {
             return;
         //star
         rend.gameObject.transform.position = unitData.connector.transform.position;
-        int count = 0;
-        rend.SetPosition(count, rend.gameObject.transform.position);
+        rend.SetPosition(0, rend.gameObject.transform.position);
         //planet
-        count++;
-        rend.SetPosition(count, unitData.objectToConnect.transform.position);
+        rend.SetPosition(1, unitData.objectToConnect.transform.position);
     }
 
   

@@ -72,9 +72,9 @@ public class ConstellationHitController : ControllerBase
         }
 
         PlayObject connector = unitData.connector;
-        PlayObject teatherPoint=unitData.objectToConnect;
-        float distance = (connector.transform.position - teatherPoint.transform.position).magnitude;
-        Vector3 dir = (teatherPoint.transform.position-connector.transform.position).normalized;
+        PlayObject linkedObject=unitData.objectToConnect;
+        float distance = (connector.transform.position - linkedObject.transform.position).magnitude;
+        Vector3 dir = (linkedObject.transform.position-connector.transform.position).normalized;
         // The ray length equals the link length, so only colliders along the link segment are
         // returned.
         RaycastHit [] hits = Physics.RaycastAll(connector.transform.position, dir, distance);

@@ -14,11 +14,11 @@ public class FX_AbsorbedObject : MonoBehaviour
     {
         if (moved) return;
         moved = true;
-        StartCoroutine(MoveCoroutune(obj));
+        StartCoroutine(MoveCoroutine(obj));
     }
 
 
-    private IEnumerator MoveCoroutune(GameObject obj)
+    private IEnumerator MoveCoroutine(GameObject obj)
     {
         while (obj != null)
         {

@@ -10,14 +10,14 @@ public static class MathExt
     /// </summary>
     public static Vector2 RotateVector2(Vector2 baseVec, float angle, Vector2 baseDirection)
     {
-        float AAA = Vector2.Angle(baseVec, baseDirection);
+        float angleToDirection = Vector2.Angle(baseVec, baseDirection);
 
-        if (AAA > 360)
-            AAA = AAA % 360;
+        if (angleToDirection > 360)
+            angleToDirection = angleToDirection % 360;
 
 
-        float x = ((float)System.Math.Round(Mathf.Cos(AAA * Mathf.Deg2Rad), 4)) * baseVec.x;
-        float y = ((float)System.Math.Round(Mathf.Sin(AAA * Mathf.Deg2Rad), 4)) * baseVec.y;
+        float x = ((float)System.Math.Round(Mathf.Cos(angleToDirection * Mathf.Deg2Rad), 4)) * baseVec.x;
+        float y = ((float)System.Math.Round(Mathf.Sin(angleToDirection * Mathf.Deg2Rad), 4)) * baseVec.y;
         return new Vector2(x, y);
     }
     /// <summary>
@@ -34,30 +34,21 @@ public static class MathExt
 
         // Uses the camera's distance from z = 0 as depth. For a camera on the z axis facing it,
         // the point lands on the z = 0 plane.
-        float loginesticWorldZpos = Mathf.Abs(cam.transform.position.z);
+        float cameraDistance = Mathf.Abs(cam.transform.position.z);
 
 
-
-        var temp_screenToWorldPos = cam.ScreenToWorldPoint(new Vector3(screenPos.x,
-                                                                    screenPos.y,
-                                                                    loginesticWorldZpos));
-
-
-        return temp_screenToWorldPos;
+        return cam.ScreenToWorldPoint(new Vector3(screenPos.x,
+                                                  screenPos.y,
+                                                  cameraDistance));
     }
     public static Vector3 ScreenToWorldPos(Camera cam, Vector2 screenPos, float camDistance)
     {
         if (cam == null)
             return Vector3.zero;
 
-
-
-        var temp_screenToWorldPos = cam.ScreenToWorldPoint(new Vector3(screenPos.x,
-                                                                    screenPos.y,
-                                                                    camDistance));
-
-
-        return temp_screenToWorldPos;
+        return cam.ScreenToWorldPoint(new Vector3(screenPos.x,
+                                                  screenPos.y,
+                                                  camDistance));
     }
 
 

@@ -40,7 +40,7 @@ public class Nebula3DCreator : NebulaCreator
 
         Map playingMap = MapController.Instance.GetCurrentMap();
 
-        float mapSizeKof = mapSizeFactor * playingMap.Size;
+        float mapScale = mapSizeFactor * playingMap.Size;
 
         // Unlike the base class, the count does not scale with map size; Range on ints excludes
         // the upper bound, hence the +1.
@@ -59,7 +59,7 @@ public class Nebula3DCreator : NebulaCreator
 
         for (int i = 0; i < count; i++)
         {
-            float size = Random.Range(sizeMin, sizeMax) * mapSizeKof;
+            float size = Random.Range(sizeMin, sizeMax) * mapScale;
 
             // Normalised random vector gives a direction; a zero vector stays zero and puts that
             // nebula at the centre.

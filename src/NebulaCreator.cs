@@ -68,11 +68,11 @@ public class NebulaCreator : OverridableMonoBehaviour
 
         Map playingMap = MapController.Instance.GetCurrentMap();
 
-        float mapSizeKof = mapSizeFactor * playingMap.Size;
+        float mapScale = mapSizeFactor * playingMap.Size;
 
         // With countMin 2, countMax 4 and a factor of 2, the result ranges from 4 to 8; Range on
         // ints excludes its upper bound, hence the +1.
-        int count = Mathf.CeilToInt(Random.Range(countMin, countMax + 1) * mapSizeKof);
+        int count = Mathf.CeilToInt(Random.Range(countMin, countMax + 1) * mapScale);
 
         if(Nebulas != null)
         {
@@ -86,7 +86,7 @@ public class NebulaCreator : OverridableMonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            float size = Random.Range(sizeMin, sizeMax) * mapSizeKof;
+            float size = Random.Range(sizeMin, sizeMax) * mapScale;
 
             float distance = Random.Range(distanceMin, distanceMax);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the live orbits, keyed by the sum of the body's and dominant's hash codes. It raises
+/// Keeps the live orbits, keyed by an id made of the body's and dominant's hash codes. It raises
 /// OnCreateNewOrbit and OnRemoveOrbit as orbits form and break, and draws the stable ones on every
 /// update.
 /// </summary>
@@ -39,7 +39,7 @@ public class OrbitController : ControllerBase
     public bool IsStableOrbit(Orbit orbit)
     {
         // A lifetime exactly equal to the threshold already counts as stable.
-        if (orbit.IsActiveOrbit() != true || orbit.GetLifeTime() < timeToSetOrbitIsStable)
+        if (!orbit.IsActiveOrbit() || orbit.GetLifeTime() < timeToSetOrbitIsStable)
         {
             return false;
         }
@@ -52,7 +52,7 @@ public class OrbitController : ControllerBase
         var orbits = new List<Orbit>();
         foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
-            if (IsStableOrbit(pair.Value) == false)
+            if (!IsStableOrbit(pair.Value))
                 continue;
 
             orbits.Add(pair.Value);
@@ -61,14 +61,14 @@ public class OrbitController : ControllerBase
         return orbits;
     }
 
-    public List<Orbit> GetOrbitsWitnDominant(PhysicObject dominant)
+    public List<Orbit> GetOrbitsWithDominant(PhysicObject dominant)
     {
         var orbits = new List<Orbit>();
 
         var dominantId = dominant.GetHashCode();
         foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
-            if (pair.Value.IsDominant(dominantId) == true)
+            if (pair.Value.IsDominant(dominantId))
             {
                 orbits.Add(pair.Value);
             }
@@ -77,7 +77,7 @@ public class OrbitController : ControllerBase
         return orbits;
     }
 
-    public List<Orbit> GetOrbitsWitnObject(PhysicObject obj)
+    public List<Orbit> GetOrbitsWithObject(PhysicObject obj)
     {
         var orbits = new List<Orbit>();
 
@@ -113,7 +113,7 @@ public class OrbitController : ControllerBase
     {
         foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
-            if (pair.Value.IsDominant(obj.GetHashCode()) == true)
+            if (pair.Value.IsDominant(obj.GetHashCode()))
             {
                 return pair.Value;
             }
@@ -126,7 +126,7 @@ public class OrbitController : ControllerBase
     {
         foreach (KeyValuePair<long, Orbit> pair in _orbits)
         {
-            if (pair.Value.IsOrbitObject(obj.GetHashCode()) == true)
+            if (pair.Value.IsOrbitObject(obj.GetHashCode()))
             {
                 return pair.Value;
             }
@@ -181,7 +181,7 @@ public class OrbitController : ControllerBase
     public void RemoveAllOrbitsWithObject(PlayObject obj)
     {
         // retry remove
-        var orbits = GetOrbitsWitnObject((PhysicObject)obj);
+        var orbits = GetOrbitsWithObject((PhysicObject)obj);
         // This loops over a separate list, so removing entries from _orbits inside the loop does
         // not break enumeration.
         for (int i = 0; i < orbits.Count; i++)
@@ -196,7 +196,7 @@ public class OrbitController : ControllerBase
         // The key is order-independent: hash codes 10 and 32 give the same id whichever is dominant,
         // and no other pair gives it.
         var orbitId = GetOrbitID(dominant.Obj.GetHashCode(), body.Obj.GetHashCode());
-        if (GetOrbits().ContainsKey(orbitId) == true)
+        if (GetOrbits().ContainsKey(orbitId))
         {
             return;
         }
@@ -249,7 +249,7 @@ public class OrbitController : ControllerBase
         var orbitId = orbit.GetID();
         // An orbit already gone from the dictionary is ignored, so a repeated removal raises
         // OnRemoveOrbit only once.
-        if (orbit == null || GetOrbits().ContainsKey(orbitId) == false)
+        if (orbit == null || !GetOrbits().ContainsKey(orbitId))
         {
             return;
         }
