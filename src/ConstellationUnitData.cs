@@ -17,11 +17,11 @@ public class ConstellationUnitData
     /// </summary>
     public bool IsObjectToConnect(PlayObject objectToConnect)
     {
-        return this.objectToConnect == objectToConnect ? true : false;
+        return this.objectToConnect == objectToConnect;
     }
 
     public bool IsConnector(PlayObject connector)
     {
-        return this.connector == connector ? true : false;
+        return this.connector == connector;
     }
 }

@@ -65,7 +65,7 @@ public class DamageController : ControllerBase
 
     static public float Damage(float impulse)
     {
-        return impulse * damageRate; ;
+        return impulse * damageRate;
     }
 
     protected override void Awake()
@@ -190,8 +190,7 @@ public class DamageController : ControllerBase
                     // A split share that leaves no mass kills the receiver, by the hit's sender.
                     if (receiverObj.Body.Mass <= damage.splitMass)
                         receiverObj.Kill(damage.sender, ObjectKillType.Destroy, false);
-                    PlayObjectType _typeToSplit = PlayObjectType.Star;
-                    SplitData splitData = Split(damage.receiver.Body, _typeToSplit, damage.splitMass, collision.point, damage.force);
+                    SplitData splitData = Split(damage.receiver.Body, PlayObjectType.Star, damage.splitMass, collision.point, damage.force);
                     if (OnCreateNewSplit != null)
                         OnCreateNewSplit(splitData);
                 }
@@ -215,7 +214,7 @@ public class DamageController : ControllerBase
         // A split needs receiver mass ≥ 25 and damage ≥ 16. Then 40% of the damage destroys mass
         // and the other 60% is split off, capped at the mass left and never negative. Example:
         // damage 20 on mass 30 destroys 8 and splits 12, under the cap of 22.
-        bool needSplit = receiver.Body.Mass >= minMassToSplit && totalDamage >= minImpulseToSplit ? true : false;
+        bool needSplit = receiver.Body.Mass >= minMassToSplit && totalDamage >= minImpulseToSplit;
 
         float damageToDestroying = needSplit ? totalDamage / 100f * percentOfDestroyMass : totalDamage;
 
@@ -233,8 +232,7 @@ public class DamageController : ControllerBase
         // Keeps 55% of the sender's speed as the force later passed to the split pieces; a speed
         // of 10 gives 5.5.
         float forceToSave = data.bodyActualVelocity[senderIndex] / 100 * saveImpulsePercent;
-        DamageData newDamage = new DamageData(sender, receiver, forceToSave, totalDamage, damageToDestroying, damageForSplitting);
-        return newDamage;
+        return new DamageData(sender, receiver, forceToSave, totalDamage, damageToDestroying, damageForSplitting);
     }
 
     protected virtual SplitData Split(PhysicBody body, PlayObjectType type, float mass, Vector3 spawnPoint, float force)
@@ -304,9 +302,7 @@ public class DamageController : ControllerBase
         body.Mass -= mass;
         body.UpdateSizeRelativeToMass();
 
-        SplitData data = new SplitData(body, spawnPoint, bodies, mass, force);
-
-        return data;
+        return new SplitData(body, spawnPoint, bodies, mass, force);
     }
 
     public void StartIgnoreDamageTimer(PhysicObject obj)

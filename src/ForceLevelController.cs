@@ -29,7 +29,7 @@ public class ForceLevelController : ControllerBase {
 	}
 	#endregion
 
-	#region enable / disablel
+	#region enable / disable
 	protected override void Awake()
 	{
 		base.Awake();
@@ -44,14 +44,14 @@ public class ForceLevelController : ControllerBase {
 
     public override void EnableController()
     {
-        PhysicObject.OnNewPhysicObjectCreated += new System.Action<PhysicObject>(UpdateBodyForceLevel);
+        PhysicObject.OnNewPhysicObjectCreated += UpdateBodyForceLevel;
 
         base.EnableController();
     }
 
     public override void DisableController()
     {
-        PhysicObject.OnNewPhysicObjectCreated -= new System.Action<PhysicObject>(UpdateBodyForceLevel);
+        PhysicObject.OnNewPhysicObjectCreated -= UpdateBodyForceLevel;
 
         base.DisableController();
     }

@@ -15,7 +15,7 @@ public class OrbitDrawer : DrawerBase
 
     public int GetVertexCount()
     {
-        return Mathf.CeilToInt((2 * Mathf.PI) / thetaScale); ;
+        return Mathf.CeilToInt((2 * Mathf.PI) / thetaScale);
     }
 
     public static OrbitDrawer Instance
