@@ -229,10 +229,10 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             {
                 if (player.GetTeam().IsFriend(AiBase.GetPlayer().GetTeam()))
                 {
-                    List<PhysicObject> enemyGens = GetEnemyGenerators(player.GetTeam());
-                    for (int i = 0; i < enemyGens.Count; i++)
+                    List<PhysicObject> friendGens = GetEnemyGenerators(player.GetTeam());
+                    for (int i = 0; i < friendGens.Count; i++)
                     {
-                        playerGens.Add(enemyGens[i]);
+                        playerGens.Add(friendGens[i]);
                     }
                 }
             }
@@ -358,8 +358,8 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         {
             return null;
         }
-        int enemyInd = Random.Range(0, friendPlayers.Count);
-        return friendPlayers[enemyInd];
+        int friendInd = Random.Range(0, friendPlayers.Count);
+        return friendPlayers[friendInd];
     }
 
     /// <summary>
@@ -433,7 +433,6 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         {
             PhysicBody body = bodies[i];
             float distance = (point - body.ThisTransform.position).magnitude;
-            EnergyGenerator generator = body.gameObject.GetComponent<EnergyGenerator>();
             if (!body.Obj.IsLayout && !body.Obj.team.IsFriend(team) &&
                 distance < minDistance)
             {
@@ -457,7 +456,6 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         }
         PhysicObject result = null;
 
-        PhysicBody[] bodies = PhysicsController.Instance.GetPhysicBodies();
         // Starting at 0 means objects whose mass is zero or less are never picked, and the result
         // is null if every object is like that.
         float topMass = 0;
@@ -465,7 +463,6 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         foreach (KeyValuePair<int, PhysicObject> pair in enemy.GetObjects())
         {
             PhysicObject obj = pair.Value;
-            EnergyGenerator generator = obj.gameObject.GetComponent<EnergyGenerator>();
 
             if (obj.Body.Mass > topMass)
             {
@@ -479,7 +476,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
     /// <summary>
     /// Null when the player has no giants.
     /// </summary>
-    public virtual PhysicObject GetNearesOwnGenerator(Vector3 point)
+    public virtual PhysicObject GetNearestOwnGenerator(Vector3 point)
     {
         PhysicObject result = null;
 
@@ -591,9 +588,8 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         {
             // Worked example: with a template mass of 200 and a setting of 25, this gives 200 /
             // 100 * 75 = 150.
-            float minMassToFullRecovery = starGiantData.GetMass() / 100 * (100 - _damagePercentToRecoveryGenerator);
-            float minMassToLowRecovery = starGiantData.GetMass() / 100 * (100 - _damagePercentToFullRecoveryGenerator);
-            if (gen.Body.Mass <= minMassToFullRecovery)
+            float minMassToRecovery = starGiantData.GetMass() / 100 * (100 - _damagePercentToRecoveryGenerator);
+            if (gen.Body.Mass <= minMassToRecovery)
             {
                 gensForLowRecovery.Add(gen);
             }
@@ -621,13 +617,12 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             return;
         }
 
-        List<PhysicObject> ownGen = GetOwnGenerators();
         PhysicObject enemy = GetRandomEnemyGenerator();
         if (enemy == null)
         {
             return;
         }
-        PhysicObject gen = _attackNearest ? GetNearesOwnGenerator(enemy.transform.position) : GetOwnRandomGenerator();
+        PhysicObject gen = _attackNearest ? GetNearestOwnGenerator(enemy.transform.position) : GetOwnRandomGenerator();
         if (gen == null)
         {
             return;
@@ -661,11 +656,11 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         Vector2 dirToGen = (objPoint - (Vector2)creator.transform.position).normalized;
         // Turning the outward direction by -90 degrees gives a tangent, so the object is launched
         // sideways to go into orbit.
-        Vector2 orbit = ((Vector2)(objPoint - (Vector2)creator.transform.position).normalized).RotateVector2(-90);
+        Vector2 orbit = dirToGen.RotateVector2(-90);
         float objImpulse = MovePrediction.Instance.GetOptimalImpulseToLaunchOnOrbit(obj, 
             creator.transform.position, objData.minLaunchImpulse, objData.maxLaunchImpulse, orbit, 0.5f, 0.05f, 1.5f);
         // -1 means no impulse in the min..max range gave a usable orbit, so nothing is launched.
-        if (objImpulse == -1)
+        if (objImpulse == MovePrediction.incorrectImpulse)
         {
             return null;
         }
@@ -693,14 +688,13 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
 
         player.SelectedObjectToLaunch = objData;
 
-        float startSpawnScale = PhysicBody.GetStandartScaleByMass(objData.GetMass());
         // The object spawns on the giant's own position at the minimum impulse so that it merges
         // into the giant and adds to its mass.
         Vector2 objPoint = creator.transform.position;
 
-        PhysicObject obj = objData.CreateLayout(objPoint);
+        objData.CreateLayout(objPoint);
         Vector2 dirToGen = (objPoint - (Vector2)creator.transform.position).normalized;
-        Vector2 orbit = ((Vector2)(objPoint - (Vector2)creator.transform.position).normalized).RotateVector2(-90);
+        Vector2 orbit = dirToGen.RotateVector2(-90);
         float objImpulse = objData.minLaunchImpulse;
         if (_useEnergy)
         {
@@ -726,7 +720,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
             return null;
         }
         Debug.Log($"GetBiggestEnemyGenerator team: {enemy.team.TeamClass}");
-        PhysicObject gen = GetNearesOwnGenerator(enemy.transform.position);
+        PhysicObject gen = GetNearestOwnGenerator(enemy.transform.position);
         if (gen == null)
         {
             return null;
@@ -759,7 +753,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
         {
             return null;
         }
-        PhysicObject launchedObj = player.SelectedObjectToLaunch.CreateLayout(position);
+        player.SelectedObjectToLaunch.CreateLayout(position);
         if (_useEnergy)
         {
             return EnergyController.Instance.CreateAndLaunchPhysicObject(player, position, 
@@ -827,7 +821,7 @@ public abstract class AILevelModuleBase : OverridableMonoBehaviour
 
         player.SelectedObjectToLaunch = objData;
 
-        PhysicObject createdObj = objData.CreateLayout(position);
+        objData.CreateLayout(position);
 
         Vector2 force = Vector2.one;
         float impulse = objData.minLaunchImpulse;

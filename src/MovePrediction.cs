@@ -88,9 +88,7 @@ public class MovePrediction : ControllerBase
             float offset = Mathf.Abs(firstDis - lastDis);
 
             // E.g. start 10 and end 10.4 give 0.4 / 10.4 ≈ 0.038, within the default 0.05.
-            bool correctOffset = (offset / bigDis) <= offsetFactor ? true : false;
-
-            if (correctOffset) return force;
+            if (offset / bigDis <= offsetFactor) return force;
         }
 
         return incorrectImpulse;

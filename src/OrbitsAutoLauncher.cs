@@ -99,7 +99,7 @@ public class OrbitsAutoLauncher : ControllerBase
     public virtual void CreateNewOrbitObject(Player player, ObjectCreator creator, CreatableObjectData objData, bool useEnergy = true)
     {
         // With useEnergy false, no affordability check is made and EnergyController is bypassed.
-        if (useEnergy == true && player.CanCreateObject(objData) == false)
+        if (useEnergy && !player.CanCreateObject(objData))
         {
             return;
         }
@@ -118,7 +118,7 @@ public class OrbitsAutoLauncher : ControllerBase
         var launchDir = (inAreaLaunchPoint - creator.transform.position).normalized;
         // The launch point's direction from the creator, turned -90, gives a sideways push that
         // suits an orbit.
-        var launchNormal = MathExt.RotateVector2((Vector2)(inAreaLaunchPoint - creator.transform.position).normalized, -90);
+        var launchNormal = MathExt.RotateVector2((Vector2)launchDir, -90);
 
         var impulse = MovePrediction.Instance.GetOptimalImpulseToLaunchOnOrbit(phObject, creator.transform.position,
                                                                                         objData.minLaunchImpulse, objData.maxLaunchImpulse, launchNormal,
@@ -126,12 +126,12 @@ public class OrbitsAutoLauncher : ControllerBase
 
         // -1 means no impulse in the min–max range gives an orbit, so nothing is launched and no
         // energy is spent.
-        if (impulse == -1)
+        if (impulse == MovePrediction.incorrectImpulse)
         {
             return;
         }
 
-        if (useEnergy == true)
+        if (useEnergy)
             EnergyController.Instance.CreateAndLaunchPhysicObject(player, objData, inAreaLaunchPoint, launchNormal, impulse);
         else
             ObjectLauncher.Launch(player, objData, inAreaLaunchPoint, launchNormal, impulse);
@@ -144,7 +144,7 @@ public class OrbitsAutoLauncher : ControllerBase
             return;
         }
 
-        if (useEnergy == true && player.CanCreateObject(objData) == false)
+        if (useEnergy && !player.CanCreateObject(objData))
         {
             return;
         }
@@ -167,18 +167,18 @@ public class OrbitsAutoLauncher : ControllerBase
 
         Vector2 attackPoint = creator.transform.position + (Vector3)(creatorToTargetDir*attackRadius);
         // Picks at random which side of the creator-to-target line the launch point lies on.
-        int inversPoint = Random.Range(0, 2) == 0 ? -90 : 90;
+        int sideAngle = Random.Range(0, 2) == 0 ? -90 : 90;
         float attackToLaunchDistance = Random.Range(0, launchRadius);
-        Vector2 launchPoint = attackPoint + (Vector2)MathExt.RotateVector2(creatorToTargetDir, inversPoint) * attackToLaunchDistance;
+        Vector2 launchPoint = attackPoint + (Vector2)MathExt.RotateVector2(creatorToTargetDir, sideAngle) * attackToLaunchDistance;
 
         Vector2 launchDir = ((Vector2)target.transform.position - launchPoint).normalized;
-        float minus = Random.Range(0, 2) == 0 ? offset : -offset;
+        float signedOffset = Random.Range(0, 2) == 0 ? offset : -offset;
         Debug.Log("offset: " + offset);
         // The aim is turned by ±offset, in the same angle units as the ±90 turns. An offset of 0
         // fires straight at the target.
-        launchDir = offset != 0 ? (Vector2)MathExt.RotateVector2(launchDir, minus) : launchDir;
+        launchDir = offset != 0 ? (Vector2)MathExt.RotateVector2(launchDir, signedOffset) : launchDir;
 
-        if (useEnergy == true)
+        if (useEnergy)
             EnergyController.Instance.CreateAndLaunchPhysicObject(player, objData, launchPoint, launchDir, launchImpulse);
         else
             ObjectLauncher.Launch(player, objData, launchPoint, launchDir, launchImpulse);
