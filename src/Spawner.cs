@@ -88,31 +88,31 @@ public class Spawner : OverridableMonoBehaviour
         PhysicObject pref = Instance.GetPrefabByObjectType(type);
 
         GameObject newObjectGO = GameObject.Instantiate(pref.gameObject, pos, Quaternion.identity);
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.Type = type;
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.Type = type;
         // The team is resolved through TeamController from the requested class and the team the
         // prefab already carries.
-        newObjectPom.team = TeamController.UpdateTeam(team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
         // Mass is set before the force-level and size updates, so both see the final mass.
-        bodyPom.Mass = mass;
-        ForceLevelController.Instance.UpdateBodyForceLevel(newObjectPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        body.Mass = mass;
+        ForceLevelController.Instance.UpdateBodyForceLevel(newObject);
+        body.UpdateSizeRelativeToMass();
 
         // The id comes from the caller, so every peer can tag the same object with the same value.
-        NetIdentifier netIdPom = newObjectPom.gameObject.AddComponent<NetIdentifier>();
-        netIdPom.SetId(objectNetId);
+        NetIdentifier netId = newObject.gameObject.AddComponent<NetIdentifier>();
+        netId.SetId(objectNetId);
 
         // Here the launch notification runs before the spawn event. The positional overload below
         // raises the event first.
         if (asLaunch)
-            ObjectLauncher.ForceCall_OnLaunchNewObject(newObjectPom);
+            ObjectLauncher.ForceCall_OnLaunchNewObject(newObject);
 
-        OnNetwork_SpawnPhysicObject?.Invoke(newObjectPom);
+        OnNetwork_SpawnPhysicObject?.Invoke(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     /// <summary>
@@ -127,20 +127,20 @@ public class Spawner : OverridableMonoBehaviour
 
         GameObject newObjectGO = GameObject.Instantiate(pref.gameObject, pos, Quaternion.identity);
 
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.Type = type;
-        newObjectPom.team = TeamController.UpdateTeam(team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.Type = type;
+        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = mass;
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
+        body.Mass = mass;
 
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObject);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObject?.Invoke(newObjectPom);
+        OnSpawnNewPhysicObject?.Invoke(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     static public PhysicObject SpawnPhysicObject(PlayObjectType type, Team team, Vector3 pos, float mass,
@@ -154,22 +154,22 @@ public class Spawner : OverridableMonoBehaviour
         PhysicObject pref = Instance.GetPrefabByObjectType(type);
 
         GameObject newObjectGO = GameObject.Instantiate(pref.gameObject, pos, Quaternion.identity);
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.Type = type;
-        newObjectPom.team = TeamController.UpdateTeam(team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.Type = type;
+        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = mass;
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
+        body.Mass = mass;
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObject);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObject?.Invoke(newObjectPom);
+        OnSpawnNewPhysicObject?.Invoke(newObject);
 
         if (asLaunch)
-            ObjectLauncher.ForceCall_OnLaunchNewObject(newObjectPom);
+            ObjectLauncher.ForceCall_OnLaunchNewObject(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     /// <summary>
@@ -187,20 +187,20 @@ public class Spawner : OverridableMonoBehaviour
         newObjectLayoutGO.transform.position = pos;
         newObjectLayoutGO.transform.rotation = Quaternion.identity;
 
-        PhysicObject newObjectLayoutPom = newObjectLayoutGO.GetComponent<PhysicObject>();
-        newObjectLayoutPom.Type = type;
-        newObjectLayoutPom.IsLayout = true;
+        PhysicObject newObjectLayout = newObjectLayoutGO.GetComponent<PhysicObject>();
+        newObjectLayout.Type = type;
+        newObjectLayout.IsLayout = true;
 
-        PhysicBody bodyPom = newObjectLayoutGO.GetComponent<PhysicBody>();
-        bodyPom.UpdateSizeFactor(pref.Body.GetSizeFactor());
-        bodyPom.Mass = mass;
+        PhysicBody body = newObjectLayoutGO.GetComponent<PhysicBody>();
+        body.UpdateSizeFactor(pref.Body.GetSizeFactor());
+        body.Mass = mass;
 
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayoutPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayout);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayoutPom);
+        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayout);
 
-        return newObjectLayoutPom;
+        return newObjectLayout;
     }
 
     /// <summary>
@@ -216,18 +216,18 @@ public class Spawner : OverridableMonoBehaviour
         newObjectLayoutGO.name = "_objectLayout_" + type;
         newObjectLayoutGO.transform.rotation = Quaternion.identity;
 
-        PhysicObject newObjectLayoutPom = newObjectLayoutGO.GetComponent<PhysicObject>();
-        newObjectLayoutPom.Type = type;
-        newObjectLayoutPom.IsLayout = true;
+        PhysicObject newObjectLayout = newObjectLayoutGO.GetComponent<PhysicObject>();
+        newObjectLayout.Type = type;
+        newObjectLayout.IsLayout = true;
 
-        PhysicBody bodyPom = newObjectLayoutGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = mass;
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayoutPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectLayoutGO.GetComponent<PhysicBody>();
+        body.Mass = mass;
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayout);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayoutPom);
+        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayout);
 
-        return newObjectLayoutPom;
+        return newObjectLayout;
     }
 
     /// <summary>
@@ -243,17 +243,17 @@ public class Spawner : OverridableMonoBehaviour
         newObjectLayoutGO.name = "_objectLayout_" + pref.Type;
         newObjectLayoutGO.transform.rotation = Quaternion.identity;
 
-        PhysicObject newObjectLayoutPom = newObjectLayoutGO.GetComponent<PhysicObject>();
-        newObjectLayoutPom.IsLayout = true;
+        PhysicObject newObjectLayout = newObjectLayoutGO.GetComponent<PhysicObject>();
+        newObjectLayout.IsLayout = true;
 
-        PhysicBody bodyPom = newObjectLayoutGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = mass;
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayoutPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectLayoutGO.GetComponent<PhysicBody>();
+        body.Mass = mass;
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayout);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayoutPom);
+        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayout);
 
-        return newObjectLayoutPom;
+        return newObjectLayout;
     }
 
     static public PhysicObject CreateObjectLayout(PhysicObject pref, float mass, bool updateForceLevel = true)
@@ -265,17 +265,17 @@ public class Spawner : OverridableMonoBehaviour
         newObjectLayoutGO.name = "_objectLayout_" + pref.Type;
         newObjectLayoutGO.transform.rotation = Quaternion.identity;
 
-        PhysicObject newObjectLayoutPom = newObjectLayoutGO.GetComponent<PhysicObject>();
-        newObjectLayoutPom.IsLayout = true;
+        PhysicObject newObjectLayout = newObjectLayoutGO.GetComponent<PhysicObject>();
+        newObjectLayout.IsLayout = true;
 
-        PhysicBody bodyPom = newObjectLayoutGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = mass;
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayoutPom);
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectLayoutGO.GetComponent<PhysicBody>();
+        body.Mass = mass;
+        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObjectLayout);
+        body.UpdateSizeRelativeToMass();
 
-        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayoutPom);
+        OnSpawnNewPhysicObjectLayout?.Invoke(newObjectLayout);
 
-        return newObjectLayoutPom;
+        return newObjectLayout;
     }
 
     /// <summary>
@@ -286,8 +286,7 @@ public class Spawner : OverridableMonoBehaviour
     static public PhysicObject SpawnPhysicObject(PhysicObject layout, Team team = null, Skin skin = null,
         bool destroyLayout = true)
     {
-        PhysicObject layoutPom = layout;
-        if (layoutPom == null) return null;
+        if (layout == null) return null;
 
         Vector3 layoutPos = layout.gameObject.transform.position;
         Quaternion layoutRot = layout.gameObject.transform.rotation;
@@ -296,24 +295,24 @@ public class Spawner : OverridableMonoBehaviour
 
         if (skin == null)
         {
-            SkinPack skPackPom = SkinController.Instance.GetStandartTeamSkinPack(team);
-            if (skPackPom != null) skin = skPackPom.GetSkin(layout.Type);
+            SkinPack skinPack = SkinController.Instance.GetStandartTeamSkinPack(team);
+            if (skinPack != null) skin = skinPack.GetSkin(layout.Type);
         }
 
-        GameObject newObjectGO = GameObject.Instantiate(layoutPom.gameObject, layoutPos, layoutRot);
+        GameObject newObjectGO = GameObject.Instantiate(layout.gameObject, layoutPos, layoutRot);
         // The hash code only helps tell names apart; it is not guaranteed unique.
-        newObjectGO.name = layoutPom.Type + "_" + team.TeamClass + "_" + newObjectGO.GetHashCode();
+        newObjectGO.name = layout.Type + "_" + team.TeamClass + "_" + newObjectGO.GetHashCode();
 
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.IsLayout = false;
-        newObjectPom.team = TeamController.UpdateTeam(team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.IsLayout = false;
+        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = layout.Body.Mass;
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
+        body.Mass = layout.Body.Mass;
+        body.UpdateSizeRelativeToMass();
 
-        newObjectPom.EnableAfterSpawnObjects();
+        newObject.EnableAfterSpawnObjects();
 
         if (destroyLayout)
         {
@@ -323,9 +322,9 @@ public class Spawner : OverridableMonoBehaviour
                 Destroy(layout.gameObject);
         }
 
-        OnSpawnNewPhysicObject?.Invoke(newObjectPom);
+        OnSpawnNewPhysicObject?.Invoke(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     /// <summary>
@@ -335,32 +334,29 @@ public class Spawner : OverridableMonoBehaviour
     static public PhysicObject SpawnPhysicObject(PhysicObject layout, Vector3 pos, Team team = null, Skin skin = null,
         bool destroyLayout = true)
     {
-        PhysicObject layoutPom = layout;
-        if (layoutPom == null) return null;
+        if (layout == null) return null;
 
         if (team == null) team = layout.team;
 
         if (skin == null)
         {
-            SkinPack skPackPom = SkinController.Instance.GetStandartTeamSkinPack(team);
-            if (skPackPom != null) skin = skPackPom.GetSkin(layout.Type);
+            SkinPack skinPack = SkinController.Instance.GetStandartTeamSkinPack(team);
+            if (skinPack != null) skin = skinPack.GetSkin(layout.Type);
         }
 
-        Quaternion layoutRot = Quaternion.identity;
+        GameObject newObjectGO = GameObject.Instantiate(layout.gameObject, pos, Quaternion.identity);
+        newObjectGO.name = layout.Type + "_" + team.TeamClass + "_" + newObjectGO.GetHashCode();
 
-        GameObject newObjectGO = GameObject.Instantiate(layoutPom.gameObject, pos, layoutRot);
-        newObjectGO.name = layoutPom.Type + "_" + team.TeamClass + "_" + newObjectGO.GetHashCode();
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.IsLayout = false;
+        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.IsLayout = false;
-        newObjectPom.team = TeamController.UpdateTeam(team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
+        body.Mass = layout.Body.Mass;
+        body.UpdateSizeRelativeToMass();
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = layout.Body.Mass;
-        bodyPom.UpdateSizeRelativeToMass();
-
-        newObjectPom.EnableAfterSpawnObjects();
+        newObject.EnableAfterSpawnObjects();
 
         if (destroyLayout)
         {
@@ -368,9 +364,9 @@ public class Spawner : OverridableMonoBehaviour
                 Destroy(layout.gameObject);
         }
 
-        OnSpawnNewPhysicObject?.Invoke(newObjectPom);
+        OnSpawnNewPhysicObject?.Invoke(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     /// <summary>
@@ -378,31 +374,30 @@ public class Spawner : OverridableMonoBehaviour
     /// </summary>
     static public PhysicObject SpawnPhysicObject(PhysicObject layout, Skin skin = null, bool destroyLayout = true)
     {
-        PhysicObject layoutPom = layout;
-        if (layoutPom == null) return null;
+        if (layout == null) return null;
 
         if (skin == null)
         {
-            SkinPack skPackPom = SkinController.Instance.GetStandartTeamSkinPack(layout.team);
-            if (skPackPom != null) skin = skPackPom.GetSkin(layout.Type);
+            SkinPack skinPack = SkinController.Instance.GetStandartTeamSkinPack(layout.team);
+            if (skinPack != null) skin = skinPack.GetSkin(layout.Type);
         }
 
         Vector3 layoutPos = layout.gameObject.transform.position;
         Quaternion layoutRot = layout.gameObject.transform.rotation;
 
-        GameObject newObjectGO = GameObject.Instantiate(layoutPom.gameObject, layoutPos, layoutRot);
-        newObjectGO.name = layoutPom.Type + "_" + layoutPom.team.TeamClass + "_" + newObjectGO.GetHashCode();
+        GameObject newObjectGO = GameObject.Instantiate(layout.gameObject, layoutPos, layoutRot);
+        newObjectGO.name = layout.Type + "_" + layout.team.TeamClass + "_" + newObjectGO.GetHashCode();
 
-        PhysicObject newObjectPom = newObjectGO.GetComponent<PhysicObject>();
-        newObjectPom.IsLayout = false;
-        newObjectPom.team = TeamController.UpdateTeam(layout.team.TeamClass, newObjectPom.team);
-        newObjectPom.UpdateSkin(skin);
+        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
+        newObject.IsLayout = false;
+        newObject.team = TeamController.UpdateTeam(layout.team.TeamClass, newObject.team);
+        newObject.UpdateSkin(skin);
 
-        PhysicBody bodyPom = newObjectGO.GetComponent<PhysicBody>();
-        bodyPom.Mass = layout.Body.Mass;
-        bodyPom.UpdateSizeRelativeToMass();
+        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
+        body.Mass = layout.Body.Mass;
+        body.UpdateSizeRelativeToMass();
 
-        newObjectPom.EnableAfterSpawnObjects();
+        newObject.EnableAfterSpawnObjects();
 
         if (destroyLayout)
         {
@@ -410,9 +405,9 @@ public class Spawner : OverridableMonoBehaviour
                 Destroy(layout.gameObject);
         }
 
-        OnSpawnNewPhysicObject?.Invoke(newObjectPom);
+        OnSpawnNewPhysicObject?.Invoke(newObject);
 
-        return newObjectPom;
+        return newObject;
     }
 
     public override void UpdateMe()
