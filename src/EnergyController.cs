@@ -88,8 +88,7 @@ public class EnergyController : ControllerBase {
 	public Dictionary<PlayObjectType, EnergyCounter> EnergyCounters { get { return _energyCounters; } }
 	
 	public bool CorrectObjectType (PlayObjectType type) {
-		if (EnergyCounters.ContainsKey(type)) return true;
-		else return false;
+		return EnergyCounters.ContainsKey(type);
 	}
 			
 	public bool IsGetEnergyByKill { get { return _getEnergyByKill; } }
@@ -97,9 +96,7 @@ public class EnergyController : ControllerBase {
 	// получить необходимую энергию для создания объекта
 	public int GetStandartEnergyCost(PlayObjectType type, int mass) {
 		if (!CorrectObjectType(type)) return 0;		
-		EnergyCounter counter = EnergyCounters[type];
-		int cost = counter.GetEnergyCost(mass);
-		return cost;		
+		return EnergyCounters[type].GetEnergyCost(mass);
 	}
 	
 	// может ли объект создаться, используя имеющуюся энергию?
@@ -145,25 +142,25 @@ public class EnergyController : ControllerBase {
 	}
 	
 	public override void  EnableController() {		
-		PlayObject.OnNewPlayObjectCreated += new Action<PlayObject>(AddNewGenerator);
-		PlayObject.OnNewPlayObjectCreated += new Action<PlayObject>(UpdateEnergyProduction);
-		PlayObject.OnNewPlayObjectCreated += new Action<PlayObject>(TryStartEnergyBonusCounter);
-		PlayObject.OnPlayObjectRemoved += new Action<PlayObject>(RemoveGenerator);
-		PhysicObject.OnKilled += new Action<PhysicObject, PhysicObject, ObjectKillType>(UpdateKillEvent);
-		GameControllerBase.OnGameStarted += new Action(RemoveAll);
-		AbsorbtionController.OnAbsorbtionEnded += new Action<AbsorbtionData>(UpdateEndAbsorbtionEvent);
+		PlayObject.OnNewPlayObjectCreated += AddNewGenerator;
+		PlayObject.OnNewPlayObjectCreated += UpdateEnergyProduction;
+		PlayObject.OnNewPlayObjectCreated += TryStartEnergyBonusCounter;
+		PlayObject.OnPlayObjectRemoved += RemoveGenerator;
+		PhysicObject.OnKilled += UpdateKillEvent;
+		GameControllerBase.OnGameStarted += RemoveAll;
+		AbsorbtionController.OnAbsorbtionEnded += UpdateEndAbsorbtionEvent;
 
 		base.EnableController();
 	}
 	
 	public override void  DisableController() {		
-		PlayObject.OnNewPlayObjectCreated -= new Action<PlayObject>(AddNewGenerator);
-		PlayObject.OnNewPlayObjectCreated -= new Action<PlayObject>(UpdateEnergyProduction);
-		PlayObject.OnNewPlayObjectCreated -= new Action<PlayObject>(TryStartEnergyBonusCounter);
-		PlayObject.OnPlayObjectRemoved -= new Action<PlayObject>(RemoveGenerator);
-		PhysicObject.OnKilled -= new Action<PhysicObject, PhysicObject, ObjectKillType>(UpdateKillEvent);
-		GameControllerBase.OnGameStarted -= new Action(RemoveAll);
-		AbsorbtionController.OnAbsorbtionEnded -= new Action<AbsorbtionData>(UpdateEndAbsorbtionEvent);
+		PlayObject.OnNewPlayObjectCreated -= AddNewGenerator;
+		PlayObject.OnNewPlayObjectCreated -= UpdateEnergyProduction;
+		PlayObject.OnNewPlayObjectCreated -= TryStartEnergyBonusCounter;
+		PlayObject.OnPlayObjectRemoved -= RemoveGenerator;
+		PhysicObject.OnKilled -= UpdateKillEvent;
+		GameControllerBase.OnGameStarted -= RemoveAll;
+		AbsorbtionController.OnAbsorbtionEnded -= UpdateEndAbsorbtionEvent;
 
 		base.DisableController();
 	}
@@ -228,14 +225,14 @@ public class EnergyController : ControllerBase {
 			}
 		}
 		            
-		foreach (KeyValuePair<Team, float> lastgen in _lastSummGenerated) {
-			if (_totalGenerated.ContainsKey(lastgen.Key)) {
-				_totalGenerated[lastgen.Key] += lastgen.Value;
+		foreach (KeyValuePair<Team, float> teamGenerated in _lastSummGenerated) {
+			if (_totalGenerated.ContainsKey(teamGenerated.Key)) {
+				_totalGenerated[teamGenerated.Key] += teamGenerated.Value;
 			} else {
-				_totalGenerated.Add (lastgen.Key, lastgen.Value);
+				_totalGenerated.Add (teamGenerated.Key, teamGenerated.Value);
 			}
 			
-			AddEnergyToPlayer (lastgen.Key, lastgen.Value);		
+			AddEnergyToPlayer (teamGenerated.Key, teamGenerated.Value);		
 		}
 		// Cleared after crediting so the next tick starts from zero; clearing earlier would credit
 		// nothing.
@@ -319,8 +316,6 @@ public class EnergyController : ControllerBase {
 	private void UpdateEnergyProduction (PlayObject obj) {
 		EnergyGenerator gen = obj.GetComponent<EnergyGenerator>();
 		if (!gen) return;
-		// This check is already covered by the Unity bool check on the line above.
-		if (gen == null) return;
 				
 		Player player = PlayerController.Instance.GetPlayer(gen.Obj.team);
 		if (player == null) return;

@@ -20,7 +20,7 @@ public class EnergyGenerator : PhysicComponent
     }
 
 
-    public float GetEnergyProdubtionFactor()
+    public float GetEnergyProductionFactor()
     {
         return _energyProductionFactor;
     }
@@ -40,7 +40,7 @@ public class EnergyGenerator : PhysicComponent
         get
         {
             // True once energyProductionFrequency has passed since the last generation.
-            return Time.time >= _lastGenerationTime + energyProductionFrequency ? true : false;
+            return Time.time >= _lastGenerationTime + energyProductionFrequency;
         }
     }
 
