@@ -62,9 +62,8 @@ public class GameData
 
     public bool ReadBoolData()
     {
-        int intValue = ReadIntData();
         // Only exactly 1 is true. "2", "true" or unparsable text read as false.
-        return intValue == 1 ? true : false;
+        return ReadIntData() == 1;
     }
     
     public void UpdateData(string value)
@@ -79,18 +78,16 @@ public class GameData
     /// </summary>
     public string ConvertToString()
     {
-        string result = outsideSeparator + name +
+        return outsideSeparator + name +
             insideSeparator + data +
             insideSeparator + (int)storageType +
             insideSeparator + (int)primaryStorage;
-        return result;
     }
     
     public byte[] ConvertToBytes()
     {
         // ASCII encoding turns non-ASCII characters, such as accented names, into '?'.
-        byte[] bytes = Encoding.ASCII.GetBytes(ConvertToString());
-        return bytes;
+        return Encoding.ASCII.GetBytes(ConvertToString());
     }
     
     public static byte[] ConvertDataListToBytes(List<GameData> dataList)
@@ -152,8 +149,8 @@ public class GameData
             }
             // Only ids 1 to 3 for storage and 1 to 2 for primary are accepted. 0 or any other id
             // maps to Unknown and fails the whole load.
-            DataStorageType storageType = GetStorageType((int)storageTypeInt);
-            DataPrimaryStorage primaryStorage = GetPrimaryStorage((int)primaryStorageInt);
+            DataStorageType storageType = GetStorageType(storageTypeInt);
+            DataPrimaryStorage primaryStorage = GetPrimaryStorage(primaryStorageInt);
             if (storageType == DataStorageType.Unknown || primaryStorage == DataPrimaryStorage.Unknown) {
                 Debug.Log("ERROR READING GAME DATA: unknown DataStorageType or DataPrimaryStorage");
                 return null;
@@ -190,8 +187,8 @@ public class GameData
                 Debug.Log("ERROR READING GAME DATA: _primaryStorage parse error value: " + subStringsData[3]);
                 return null;
             }
-            DataStorageType storageType = GetStorageType((int)storageTypeInt);
-            DataPrimaryStorage primaryStorage = GetPrimaryStorage((int)primaryStorageInt);
+            DataStorageType storageType = GetStorageType(storageTypeInt);
+            DataPrimaryStorage primaryStorage = GetPrimaryStorage(primaryStorageInt);
             if (storageType == DataStorageType.Unknown || primaryStorage == DataPrimaryStorage.Unknown) {
                 Debug.Log("ERROR READING GAME DATA: unknown DataStorageType or DataPrimaryStorage");
                 return null;

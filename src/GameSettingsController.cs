@@ -105,7 +105,7 @@ public class GameSettingsController : ControllerBase
     /// Включает (выключает) подсказки.
     /// </summary>
     /// <param name="enable"></param>
-    public void EnagleTips(bool enable)
+    public void EnableTips(bool enable)
     {
         enableTips = enable;
 
@@ -177,10 +177,8 @@ public class GameSettingsController : ControllerBase
 
     private void UpdateLanguageBySystem()
     {
-        SystemLanguage sL = Application.systemLanguage;
-
         // Russian system language selects Russian; anything else falls back to English.
-        if (sL == SystemLanguage.Russian)
+        if (Application.systemLanguage == SystemLanguage.Russian)
         {
             SetLanguage(GameLanguage.Russian);
         }
@@ -198,15 +196,9 @@ public class GameSettingsController : ControllerBase
     /// </summary>
     public void Save()
     {
-        int sIE, mIE, tE;
-
-        sIE = enableSound ? 1 : 0;
-        mIE = enableMusic ? 1 : 0;
-        tE = enableTips ? 1 : 0;
-
-        PlayerPrefs.SetInt("Sound", sIE);
-        PlayerPrefs.SetInt("Music", mIE);
-        PlayerPrefs.SetInt("Tips", tE);
+        PlayerPrefs.SetInt("Sound", enableSound ? 1 : 0);
+        PlayerPrefs.SetInt("Music", enableMusic ? 1 : 0);
+        PlayerPrefs.SetInt("Tips", enableTips ? 1 : 0);
         PlayerPrefs.SetInt("SoundVolume", soundVolume);
         PlayerPrefs.SetInt("MusicVolume", musicVolume);
         // Stored as the enum's integer; Load maps 1 and 2 back, so other values fall back to the
@@ -224,20 +216,17 @@ public class GameSettingsController : ControllerBase
         // to on.
         if (PlayerPrefs.HasKey("Sound"))
         {
-            int eI = PlayerPrefs.GetInt("Sound");
-            enableSound = eI == 0 ? false : true;
+            enableSound = PlayerPrefs.GetInt("Sound") != 0;
         }
 
         if (PlayerPrefs.HasKey("Music"))
         {
-            int eI = PlayerPrefs.GetInt("Music");
-            enableMusic = eI == 0 ? false : true;
+            enableMusic = PlayerPrefs.GetInt("Music") != 0;
         }
 
         if (PlayerPrefs.HasKey("Tips"))
         {
-            int pI = PlayerPrefs.GetInt("Tips");
-            enableTips = pI == 0 ? false : true;
+            enableTips = PlayerPrefs.GetInt("Tips") != 0;
         }
         else
         {
@@ -301,7 +290,7 @@ public class GameSettingsController : ControllerBase
         // Tips are turned off, and saved, when this controller is destroyed during a first game.
         if(LocalPlayerData.IsFirstGame())
         {
-            EnagleTips(false);
+            EnableTips(false);
         }
 
         Instance = null;

@@ -157,7 +157,7 @@ public static class LocalPlayerData
         GameData currency_gameData = GameData.FindByName(newData, gameCurrency_name);
 
         GameData networkLevel_gameData = GameData.FindByName(newData, networkLevel_name);
-        GameData networkExperienec_gameData = GameData.FindByName(newData, networkExperience_name);
+        GameData networkExperience_gameData = GameData.FindByName(newData, networkExperience_name);
         GameData networkWins_gameData = GameData.FindByName(newData, networkWins_name);
         GameData networkDefeats_gameData = GameData.FindByName(newData, networkDefeats_name);
         GameData networkSkillPoints_gameData = GameData.FindByName(newData, networkSkillPoints_name);
@@ -199,9 +199,9 @@ public static class LocalPlayerData
             _networkLevel = networkLevel_data.ReadIntData();
         }
 
-        if (networkExperienec_gameData != null)
+        if (networkExperience_gameData != null)
         {
-            networkExperience_data.UpdateData(networkExperienec_gameData.ReadStringData());
+            networkExperience_data.UpdateData(networkExperience_gameData.ReadStringData());
             _networkExperience = networkExperience_data.ReadIntData();
         }
 
@@ -458,8 +458,7 @@ public static class LocalPlayerData
         // A missing key means ads are shown by default.
         if (PlayerPrefs.HasKey("ShowAD"))
         {
-            int value = PlayerPrefs.GetInt("ShowAD");
-            _showAd = value > 0 ? true : false;
+            _showAd = PlayerPrefs.GetInt("ShowAD") > 0;
         }
         else
         {
@@ -471,8 +470,7 @@ public static class LocalPlayerData
     {
         if (PlayerPrefs.HasKey("RatedApp"))
         {
-            int value = PlayerPrefs.GetInt("RatedApp");
-            _ratedApp = value > 0 ? true : false;
+            _ratedApp = PlayerPrefs.GetInt("RatedApp") > 0;
         }
         else
         {
@@ -636,7 +634,7 @@ public static class LocalPlayerData
         Team team = PlayerPrefs.HasKey("Team") ? TeamController.Instance.GetTeam(PlayerPrefs.GetInt("Team")) : TeamController.Instance.GetTeam(TeamClass.Red);
         _selectedTeam = team;
         // First game means the IsFirstGame key has never been written by Save.
-        _isFirstGame = PlayerPrefs.HasKey("IsFirstGame") ? false : true;
+        _isFirstGame = !PlayerPrefs.HasKey("IsFirstGame");
 
         // Campaigns must be loaded before ratings, because rating load looks up the rating
         // campaign in the loaded list.

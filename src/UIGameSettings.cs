@@ -55,7 +55,7 @@ public class UIGameSettings : OverridableMonoBehaviour
 		if (toggle == null) { return; }
 		if (GameSettingsController.Instance != null)
 		{
-			GameSettingsController.Instance.EnagleTips(toggle.isOn);
+			GameSettingsController.Instance.EnableTips(toggle.isOn);
 		}
 	}
 
