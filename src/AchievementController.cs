@@ -73,18 +73,18 @@ public class AchievementController : ControllerBase {
 
         // Stays null for other enemy counts, unlisted AI levels, or names absent from the list,
         // and then nothing is reported.
-        AchievementData achurreny = null;
+        AchievementData achievement = null;
         switch(enemies.Count){
             case 1:
                 switch(curLevel.GetAILevel()){
                     case AILevel.Easy:
-                        achurreny = GetAchievementData("First Blood - BEGINNER");
+                        achievement = GetAchievementData("First Blood - BEGINNER");
                         break;
                     case AILevel.Normal:
-                        achurreny = GetAchievementData("First Blood - ADVANCED");
+                        achievement = GetAchievementData("First Blood - ADVANCED");
                         break;
                     case AILevel.Hard:
-                        achurreny = GetAchievementData("First Blood - MASTER");
+                        achievement = GetAchievementData("First Blood - MASTER");
                         break;
                 }
                 break;
@@ -95,21 +95,21 @@ public class AchievementController : ControllerBase {
                         // Two enemies on friendly teams give Rampage. Otherwise the win is a
                         // Double kill.
                         if(enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()))
-                            achurreny = GetAchievementData("Rampage - EASY!");
+                            achievement = GetAchievementData("Rampage - EASY!");
                         else
-                            achurreny = GetAchievementData("Double kill - BEGINNER");
+                            achievement = GetAchievementData("Double kill - BEGINNER");
                         break;
                     case AILevel.Normal:
                         if (enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()))
-                            achurreny = GetAchievementData("Rampage - ADVANCED!");
+                            achievement = GetAchievementData("Rampage - ADVANCED!");
                         else
-                            achurreny = GetAchievementData("Double kill - ADVANCED");
+                            achievement = GetAchievementData("Double kill - ADVANCED");
                         break;
                     case AILevel.Hard:
                         if (enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()))
-                            achurreny = GetAchievementData("Rampage - HARD!");
+                            achievement = GetAchievementData("Rampage - HARD!");
                         else
-                            achurreny = GetAchievementData("Double kill - MASTER");
+                            achievement = GetAchievementData("Double kill - MASTER");
                         break;
                 }
                 break;
@@ -120,30 +120,30 @@ public class AchievementController : ControllerBase {
                         // All three enemies must be friends of enemies[0] for GodLike. Otherwise
                         // the win is a Triple kill.
                         if (enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()) && enemies[0].GetTeam().IsFriend(enemies[2].GetTeam()))
-                            achurreny = GetAchievementData("GodLike - EASY!");
+                            achievement = GetAchievementData("GodLike - EASY!");
                         else
-                            achurreny = GetAchievementData("Triple kill - BEGINNER");
+                            achievement = GetAchievementData("Triple kill - BEGINNER");
                         break;
                     case AILevel.Normal:
                         if (enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()) && enemies[0].GetTeam().IsFriend(enemies[2].GetTeam()))
-                            achurreny = GetAchievementData("GodLike - ADVANCED!");
+                            achievement = GetAchievementData("GodLike - ADVANCED!");
                         else
-                            achurreny = GetAchievementData("Triple kill - ADVANCED");
+                            achievement = GetAchievementData("Triple kill - ADVANCED");
                         break;
                     case AILevel.Hard:
                         if (enemies[0].GetTeam().IsFriend(enemies[1].GetTeam()) && enemies[0].GetTeam().IsFriend(enemies[2].GetTeam()))
-                            achurreny = GetAchievementData("GodLike - HARD!");
+                            achievement = GetAchievementData("GodLike - HARD!");
                         else
-                            achurreny = GetAchievementData("Triple kill - MASTER");
+                            achievement = GetAchievementData("Triple kill - MASTER");
                         break;
                 }
                 break;
         }
 
-        if(achurreny != null){
-            int progress = GetAchievementProgressUp(achurreny);
-            GPSController.Instance.TryOpenAchievement(achurreny.GetKey(), progress);
-            Debug.Log("Get achievement: " + achurreny.GetName() + " in progress: " + progress);
+        if(achievement != null){
+            int progress = GetAchievementProgressUp(achievement);
+            GPSController.Instance.TryOpenAchievement(achievement.GetKey(), progress);
+            Debug.Log("Get achievement: " + achievement.GetName() + " in progress: " + progress);
         }
     }
 

@@ -21,7 +21,7 @@ public class AdsController : ControllerBase
     /// hits 51 of 100 values, 0 still hits one value, and 100 always shows.
     /// </summary>
     public bool ShowInterstitialOnClick(){
-        return UnityEngine.Random.Range(0, 100) <= _showInterstitialOnClickChance ? true : false;
+        return UnityEngine.Random.Range(0, 100) <= _showInterstitialOnClickChance;
     }
 
     protected override void Awake()

@@ -53,8 +53,8 @@ public class MenuBackgroundController : ControllerBase
             // Each template is switched on only while it is copied, so the copy starts active
             // while the template stays hidden.
             layout.gameObject.SetActive(true);
-            PhysicObject physLayout = Spawner.SpawnPhysicObject(layout, (Skin)null);
-            _physicObjectsList.Add(physLayout);
+            PhysicObject spawned = Spawner.SpawnPhysicObject(layout, (Skin)null);
+            _physicObjectsList.Add(spawned);
             layout.gameObject.SetActive(false);
         }
 
@@ -70,9 +70,9 @@ public class MenuBackgroundController : ControllerBase
     /// </summary>
     private void DestroyObjects()
     {
-        foreach (var layout in _physicObjectsList)
+        foreach (var spawned in _physicObjectsList)
         {
-            Destroy(layout.gameObject);
+            Destroy(spawned.gameObject);
         }
 
         foreach (var obj in _otherObjectsList)

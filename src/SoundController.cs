@@ -117,20 +117,20 @@ public class SoundController : ControllerBase {
     {
         // Object types without a case keep an empty name, which is still passed to the sound
         // manager.
-        var _soundName = string.Empty;
+        var soundName = string.Empty;
         switch (obj.Type)
         {
             case PlayObjectType.Star:
-                _soundName = this.launchStarDwarf;
+                soundName = this.launchStarDwarf;
                 break;
             case PlayObjectType.StarGiant:
-                _soundName = this.launchStarGiant;
+                soundName = this.launchStarGiant;
                 break;
                 case PlayObjectType.BlackHole:
-                _soundName = this.launchBlackHole;
+                soundName = this.launchBlackHole;
                 break;
         }
-        SoundManager.Instance.PlaySoundAtPoint(_soundName, obj.transform.position);
+        SoundManager.Instance.PlaySoundAtPoint(soundName, obj.transform.position);
     }
 
     void PlayCollision(CollisionData data)

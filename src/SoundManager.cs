@@ -425,12 +425,7 @@ public class SoundManager : OverridableMonoBehaviour
 	/// <param name="audio">Sound source</param> 
 	public bool IsPlaying(AudioSource audio)
 	{
-		if (audio.isPlaying)
-		{
-			return true;
-		}
-
-		return false;
+		return audio.isPlaying;
 	}
 	#endregion
 

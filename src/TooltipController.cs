@@ -20,18 +20,18 @@ public class TooltipController : PopupMessageControllerBase
 	};
 	System.Action OpenPopup_LaunchOrbitObjectInfo = () =>
 	{
-		GameControllerBase gcb = GameControllerBase.Instance;
+		GameControllerBase gameController = GameControllerBase.Instance;
 		// Skipped in multiplayer and when no game controller exists.
-		if (gcb == null || gcb.GetGameType() == GameType.MultiPlayer)
+		if (gameController == null || gameController.GetGameType() == GameType.MultiPlayer)
 			return;
 		// This and the victory hint both run on game start, with time arguments of 0.5 and 1.5.
 		Instance.OpenPopup("LaunchOrbitObjectInfo", 0.5f);
 	};
 
-	System.Action OpenPopup_ConditionOfVictoryInfoInfo = () =>
+	System.Action OpenPopup_ConditionOfVictoryInfo = () =>
 	{
-		GameControllerBase gcb = GameControllerBase.Instance;
-		if (gcb == null || gcb.GetGameType() == GameType.MultiPlayer)
+		GameControllerBase gameController = GameControllerBase.Instance;
+		if (gameController == null || gameController.GetGameType() == GameType.MultiPlayer)
 			return;
 		Instance.OpenPopup("ConditionOfVictoryInfo", 1.5f);
 	};
@@ -55,7 +55,7 @@ public class TooltipController : PopupMessageControllerBase
 		MenuController.OnSelectSinglePlayer += OpenPopup_SingleGameInfo;
 		UISinglePlayer.OnSelectCampaign += OpenPopup_RatingGameInfo;
 		GameControllerBase.OnGameStarted += OpenPopup_LaunchOrbitObjectInfo;
-		GameControllerBase.OnGameStarted += OpenPopup_ConditionOfVictoryInfoInfo;
+		GameControllerBase.OnGameStarted += OpenPopup_ConditionOfVictoryInfo;
 	}
 
 	protected override void DisconnectFromEvents()
@@ -64,7 +64,7 @@ public class TooltipController : PopupMessageControllerBase
 		MenuController.OnSelectSinglePlayer -= OpenPopup_SingleGameInfo;
 		UISinglePlayer.OnSelectCampaign -= OpenPopup_RatingGameInfo;
 		GameControllerBase.OnGameStarted -= OpenPopup_LaunchOrbitObjectInfo;
-		GameControllerBase.OnGameStarted -= OpenPopup_ConditionOfVictoryInfoInfo;
+		GameControllerBase.OnGameStarted -= OpenPopup_ConditionOfVictoryInfo;
 	}
 	#endregion
 

@@ -194,7 +194,7 @@ public class UIGameStatistic : ControllerBase
 	public void UpdateStatistic(PlayerStatistic statistic){
 		// Rating panel is shown only when the running controller is exactly RatingGameController;
 		// subclasses do not count.
-		bool is_RatingGame = GameControllerBase.Instance.GetType() == typeof(RatingGameController) ? true : false;
+		bool is_RatingGame = GameControllerBase.Instance.GetType() == typeof(RatingGameController);
 		txt_dwarfsCreated.text = statistic.dwarfsCreated.ToString().SetStringColor(valueColor);
 		txt_giantsCreated.text = statistic.giantsCreated.ToString().SetStringColor(valueColor);
 		txt_holesCreated.text = statistic.holesCreated.ToString().SetStringColor(valueColor);
