@@ -111,7 +111,7 @@ public class CampaignController : ControllerBase
     /// Rebuilds base progress when the list is null or empty, so callers get entries for every
     /// campaign, with the first campaign and its first level opened.
     /// </summary>
-    public List<CampaignProgressData> GetCampainsProgress()
+    public List<CampaignProgressData> GetCampaignsProgress()
     {
         if(_progressDataList == null || _progressDataList.Count==0)
         {
@@ -586,7 +586,6 @@ public class CampaignController : ControllerBase
         //***open first campaign and its level 1
         Campaign firstCampaign = GetFirstCampaign();
         // Requires at least one campaign, and that campaign must have at least one level.
-        LevelData firstLevel = firstCampaign.GetFirstLevel();
         CampaignProgressData firstCampProgress = GetCampaignProgressData(firstCampaign.GetId());
         firstCampProgress.SetState(ProgressState.Opened);
         firstCampProgress.GetLevels()[0].SetState(ProgressState.Opened);
@@ -596,7 +595,7 @@ public class CampaignController : ControllerBase
 
     public void UpdateLocalPlayerCampaignsProgress(bool saveData = true)
     {
-        LocalPlayerData.SetCampaigns(GetCampainsProgress());
+        LocalPlayerData.SetCampaigns(GetCampaignsProgress());
         LocalPlayerData.UpdateTotalScore(false);
         if(saveData){
             LocalPlayerData.Save();

@@ -6,7 +6,7 @@ public class LevelProgressData
     private int _number;
     private CampaignProgressData _campaignData;
     private bool _lastPlayed = false;
-    private int _usedEnergy;
+    private int _rating;
     private ProgressState _state = ProgressState.Closed;
 
     public LevelProgressData(int number, CampaignProgressData campaignData, ProgressState state)
@@ -32,12 +32,9 @@ public class LevelProgressData
         return _state;
     }
 
-    /// <summary>
-    /// The rating is the stored used-energy value.
-    /// </summary>
     public int GetRating()
     {
-        return _usedEnergy;
+        return _rating;
     }
 
     public bool IsLastPlayed()
@@ -57,6 +54,6 @@ public class LevelProgressData
 
     public void SetRating(int value)
     {
-        _usedEnergy = value;
+        _rating = value;
     }
 }

@@ -69,7 +69,7 @@ public class Player
         set { 
             // Fires only when the flag turns from false to true; clearing it or setting true twice
             // raises nothing.
-            bool isChange = (_isLocal != value && value) ? true : false;
+            bool isChange = _isLocal != value && value;
             _isLocal = value;
 
             if (isChange)
@@ -149,9 +149,9 @@ public class Player
         {
             for (int i = 0; i < objects.Count; i++)
             {
-                PhysicObject tempObj = objects[i];
-                if (tempObj != null && tempObj.Type == type)
-                    objectsNew.Add(tempObj);
+                PhysicObject obj = objects[i];
+                if (obj != null && obj.Type == type)
+                    objectsNew.Add(obj);
             }
         }
 
@@ -230,7 +230,7 @@ public class Player
     {
         // Compares by Id before storing a clone, so an equal-Id team replaces the stored copy
         // silently.
-        bool isChange = (value.Id != GetTeam().Id) ? true : false;
+        bool isChange = value.Id != GetTeam().Id;
 
         _team = value.Clone();
 
@@ -346,7 +346,7 @@ public class Player
     /// Replaces the dictionary rather than clearing it, so lists handed out earlier by GetObjects
     /// keep their contents.
     /// </summary>
-    public void ClealObjects()
+    public void ClearObjects()
     {
         _objects = new Dictionary<int, PhysicObject>();
     }

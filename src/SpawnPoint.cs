@@ -13,10 +13,10 @@ public class SpawnPoint : OverridableMonoBehaviour
 
     public static SpawnPoint Create(int num, Vector3 position, PhysicObject startObjectLayout = null)
     {
-        GameObject newSpawnPoGO = new GameObject();
-        newSpawnPoGO.name = "_spawnPoint-" + num;
-        newSpawnPoGO.transform.position = position;
-        SpawnPoint comp = newSpawnPoGO.AddComponent<SpawnPoint>();
+        GameObject newSpawnPointGO = new GameObject();
+        newSpawnPointGO.name = "_spawnPoint-" + num;
+        newSpawnPointGO.transform.position = position;
+        SpawnPoint comp = newSpawnPointGO.AddComponent<SpawnPoint>();
         comp.SetNumber(num);
         comp.SetStartObject(startObjectLayout);
 
@@ -28,7 +28,7 @@ public class SpawnPoint : OverridableMonoBehaviour
     /// <summary>
     /// Busy means a player is assigned.
     /// </summary>
-    public bool IsBusy { get { return _player != null ? true : false; } }
+    public bool IsBusy { get { return _player != null; } }
 
     public Player GetPlayer()
     {
@@ -88,8 +88,8 @@ public class SpawnPoint : OverridableMonoBehaviour
     /// </summary>
     public PhysicObject CreateStartObject()
     {
-        Player playerPom = GetPlayer();
-        if (playerPom == null) return null;
+        Player player = GetPlayer();
+        if (player == null) return null;
 
         // Start obj
         if (GetSpawnPointObjectData() == null && GetStartObjectLayout() == null) return null;
@@ -102,11 +102,10 @@ public class SpawnPoint : OverridableMonoBehaviour
         }
 
         // A layout with no team, or with NoSelect, takes the player's team.
-        Team teamPom = layout.team == null || layout.team.TeamClass == TeamClass.NoSelect ? playerPom.GetTeam() : layout.team;
-        Skin skinPom = layout.Skin ?? playerPom.GetSkinPack().GetSkin(layout.Type);
+        Team team = layout.team == null || layout.team.TeamClass == TeamClass.NoSelect ? player.GetTeam() : layout.team;
+        Skin skin = layout.Skin ?? player.GetSkinPack().GetSkin(layout.Type);
         // An assigned start layout is kept so it can serve later calls; one made from the template
         // goes once its object is spawned.
-        PhysicObject pPom = Spawner.SpawnPhysicObject(layout, teamPom, skinPom, destroyLayout: GetStartObjectLayout() == null);
-        return pPom;
+        return Spawner.SpawnPhysicObject(layout, team, skin, destroyLayout: GetStartObjectLayout() == null);
     }
 }

@@ -132,17 +132,17 @@ public class UpdateManager : MonoBehaviour
 	{
 		if (CheckIfArrayContainsItem(regularArray, behaviour))
 		{
-			regularArray = ShrinkAndRemoveItemToArray(regularArray, behaviour);
+			regularArray = ShrinkAndRemoveItemFromArray(regularArray, behaviour);
 			regularUpdateArrayCount--;
 		}
 		if (CheckIfArrayContainsItem(fixedArray, behaviour))
 		{
-			fixedArray = ShrinkAndRemoveItemToArray(fixedArray, behaviour);
+			fixedArray = ShrinkAndRemoveItemFromArray(fixedArray, behaviour);
 			fixedUpdateArrayCount--;
 		}
 		if (CheckIfArrayContainsItem(lateArray, behaviour))
 		{
-			lateArray = ShrinkAndRemoveItemToArray(lateArray, behaviour);
+			lateArray = ShrinkAndRemoveItemFromArray(lateArray, behaviour);
 			lateUpdateArrayCount--;
 		}
 	}
@@ -165,7 +165,7 @@ public class UpdateManager : MonoBehaviour
 		return false;
 	}
 
-	public OverridableMonoBehaviour[] ShrinkAndRemoveItemToArray(OverridableMonoBehaviour[] original, OverridableMonoBehaviour itemToRemove)
+	public OverridableMonoBehaviour[] ShrinkAndRemoveItemFromArray(OverridableMonoBehaviour[] original, OverridableMonoBehaviour itemToRemove)
 	{
 		int originalCount = original.Length;
 		int newArrIndex = -1;
