@@ -43,7 +43,7 @@ public class ApplicationController : ControllerBase
 
 	public string GetLocalPlayerName(){
 		// Uses the signed-in game services name, falling back to the localized default name.
-		if (GPSController.GetLocalUser().authenticated == true) {
+		if (GPSController.GetLocalUser().authenticated) {
 			return GPSController.GetLocalUser().userName;
 		}
 		return this.GetPlayerStandartName ();

@@ -62,7 +62,7 @@ public class CampaignProgressData
     /// </summary>
     public virtual bool IsRatingCampaign()
     {
-        return _teamClass == TeamClass.NoSelect ? true : false;
+        return _teamClass == TeamClass.NoSelect;
     }
 
     public void SetLastPlayed(bool value)

@@ -260,7 +260,6 @@ public class GameControllerBase : ControllerBase
             return;
         }
 
-        Player localPlayer = PlayerController.Instance.GetLocalPlayer();
         if (obj.IsLayout || obj.Type != PlayObjectType.StarGiant)
         {
             return;
@@ -287,15 +286,15 @@ public class GameControllerBase : ControllerBase
         if (generatorsLeft.Count == 0 || (generatorsLeft.Count == 1 && generatorsLeft[0].Obj == obj))
         {
             // all this team generators are destroyed or this is the last one
-            Player p = PlayerController.Instance.GetLocalPlayer();
-            Debug.Log("local player status before check is: " + p.GetState());
+            Player localPlayer = PlayerController.Instance.GetLocalPlayer();
+            Debug.Log("local player status before check is: " + localPlayer.GetState());
             Defeat(player);
             // Runs after Defeat so that the winner check already sees this team as defeated.
             CheckWinner();
-            Debug.Log("local player status after is: " + p.GetState());
+            Debug.Log("local player status after is: " + localPlayer.GetState());
             // The camera switches to 3D on this object only once the local player has finished,
             // whether by defeat or by win.
-            if(p.GetState() == PlayerState.Defeat || p.GetState() == PlayerState.Win)
+            if(localPlayer.GetState() == PlayerState.Defeat || localPlayer.GetState() == PlayerState.Win)
             {
                 CameraController.Instance.Enable3DVision((PhysicObject)obj);
             }

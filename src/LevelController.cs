@@ -15,7 +15,7 @@ public class LevelController : ControllerBase
     private LevelData _currentLevel = null;
     [SerializeField] private int _minPlayers = 2;
 
-    //sigletone
+    //singleton
     public static LevelController Instance { get; protected set; }
     public LevelData GetCurrentLevel() => _currentLevel;
     public int GetMinPlayers() => _minPlayers;
@@ -55,11 +55,11 @@ public class LevelController : ControllerBase
         // Unity's Destroy only takes effect at the end of the frame, so the old level object still
         // exists for the rest of this frame.
         DestroyCurrentGameLevel();
-        GameObject gm = Instantiate(dataPref.gameObject);
-        gm.name = "_levelTemplate";
-        LevelData level = gm.GetComponent<LevelData>();
+        GameObject levelObject = Instantiate(dataPref.gameObject);
+        levelObject.name = "_levelTemplate";
+        LevelData level = levelObject.GetComponent<LevelData>();
         this._currentLevel = level;
-        GameControllerBase.Instance = gm.GetComponent<GameControllerBase>();
+        GameControllerBase.Instance = levelObject.GetComponent<GameControllerBase>();
         return level;
     }
 
@@ -226,8 +226,8 @@ public class LevelController : ControllerBase
                 skin = p.GetSkinPack().GetSkin(layout.Type);
             }
 
-            PhysicObject physLayout = Spawner.SpawnPhysicObject(layout, skin);
-            physLayout.transform.position += (Vector3)pos;
+            PhysicObject spawned = Spawner.SpawnPhysicObject(layout, skin);
+            spawned.transform.position += (Vector3)pos;
         }
     }
 

@@ -71,7 +71,7 @@ public class Map : OverridableMonoBehaviour
     {
         float distanceFromCentr = (Centr - position).magnitude;
 
-        return distanceFromCentr > Radius ? true : false;
+        return distanceFromCentr > Radius;
     }
 
     public Dictionary<int, PhysicObject> GetObjects()

@@ -49,9 +49,8 @@ public class MapController : ControllerBase
 	}
 
 	/// <summary>
-	/// Calcula la distancia máxima a la que puede ejercer fuerzas gravitatorias los objetos.
+	/// The farthest distance at which objects pull others: the map size times its force factor.
 	/// </summary>
-	/// <returns>La distancia máxima.</returns>
 	public float GetForceMaxDistance()
 	{
 		if(_currentMap == null)
@@ -60,9 +59,8 @@ public class MapController : ControllerBase
 	}
 
 	/// <summary>
-	/// Calcula la distancia máxima a la que pueden alejarse los objetos de las naves en las que se han empotrado.
+	/// The farthest objects may go from the space centre before they pass its limit.
 	/// </summary>
-	/// <returns>La distancia máxima.</returns>
     public float GetSpaceMaxDistance()
 	{
 		if(_currentMap == null)

@@ -65,7 +65,7 @@ public class StatisticController : ControllerBase
 		if (GameControllerBase.Instance?.GetType() != typeof(RatingGameController))
 			return;
 
-		RatingGameController rg = GameControllerBase.Instance as RatingGameController;
+		RatingGameController ratingGame = GameControllerBase.Instance as RatingGameController;
 
 		Player localPlayer = PlayerController.Instance.GetLocalPlayer();
 		if (localPlayer == null)
@@ -75,7 +75,7 @@ public class StatisticController : ControllerBase
 		if (localStat == null)
 			return;
 
-		localStat.SetRating(rg.CalculateRating());
+		localStat.SetRating(ratingGame.CalculateRating());
 	}
 
 	private void UpdateKillEvent(PhysicObject killer, PhysicObject victim, ObjectKillType killType)
@@ -184,7 +184,7 @@ public class StatisticController : ControllerBase
 
 		// The +1 on energy avoids division by zero. With damage 100, absorb 9, energy 19 and
 		// factor 777: (100 + 10*4) / 20 * 777 = 5439. With all zeros it is 4 * 777 = 3108.
-		float score = (float)(statistic.totalTakeDamage + (1 + statistic.totalTakeAbsorb) * 4) / (float)(statistic.totalUsedEnergy + 1) * _scoreFactor;
+		float score = (float)(statistic.totalTakeDamage + (1 + statistic.totalTakeAbsorb) * 4) / (statistic.totalUsedEnergy + 1) * _scoreFactor;
 		return (int)score;
 	}
 
@@ -193,8 +193,7 @@ public class StatisticController : ControllerBase
 		if (statistic == null)
 			return 0;
 
-		int time = statistic.endTime - statistic.startTime;
-		return time;
+		return statistic.endTime - statistic.startTime;
 	}
 
 	public void CalculateAllStats()
@@ -206,8 +205,7 @@ public class StatisticController : ControllerBase
 			// local entry.
 			stat.endTime = (int)Time.time;
 			stat.totalTime = stat.endTime - stat.startTime;
-			int score = CalculateScore(stat);
-			stat.totalScore = score;
+			stat.totalScore = CalculateScore(stat);
 			if (stat.player.IsLocal)
 				OnLocalPlayerStatisticCalculated?.Invoke(stat);
 		}

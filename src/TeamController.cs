@@ -63,7 +63,7 @@ public class TeamController : ControllerBase
 
 		// Copy default configuration
 		Team defTeam = Instance?.GetTeam(teamClass);
-		bool select = defTeam != null && defTeam.IsSelectable() ? true : false;
+		bool select = defTeam != null && defTeam.IsSelectable();
 
 		team = new Team(teamClass);
 		if (defTeam != null)
