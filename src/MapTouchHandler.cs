@@ -48,11 +48,11 @@ public class MapTouchHandler : TouchHandler
     {
         get
         {
-            if (((MapController.Instance == null) || (MapController.Instance.GetCurrentMap() == null)))
+            if ((MapController.Instance == null) || (MapController.Instance.GetCurrentMap() == null))
             {
                 return 0f;
             }
-            return (MapController.Instance.GetCurrentMap().Size * zoomLimitFactor);
+            return MapController.Instance.GetCurrentMap().Size * zoomLimitFactor;
         }
     }
 
@@ -72,10 +72,10 @@ public class MapTouchHandler : TouchHandler
     {
         // Subscriptions are removed in DisableController, so Enable and Disable have to stay
         // paired or the handlers run twice.
-        TouchController.OnNewControlTypeChanged += new System.Action(ResetActionValues);
-        LevelController.OnNewGameLevelStarted += new System.Action(ReturnToCentr);
+        TouchController.OnNewControlTypeChanged += ResetActionValues;
+        LevelController.OnNewGameLevelStarted += ReturnToCentr;
         _moveSmoothEnd = Vector2.zero;
-        if ((MainCam != null))
+        if (MainCam != null)
         {
             // Picks up the current camera distance so the first smooth-zoom frame does not lerp
             // toward a stale target.
@@ -87,8 +87,8 @@ public class MapTouchHandler : TouchHandler
 
     public override void DisableController()
     {
-        TouchController.OnNewControlTypeChanged -= new System.Action(ResetActionValues);
-        LevelController.OnNewGameLevelStarted -= new System.Action(ReturnToCentr);
+        TouchController.OnNewControlTypeChanged -= ResetActionValues;
+        LevelController.OnNewGameLevelStarted -= ReturnToCentr;
         base.DisableController();
     }
 
@@ -96,7 +96,7 @@ public class MapTouchHandler : TouchHandler
     {
         base.ResetActionValues();
         _moveSmoothEnd = Vector2.zero;
-        if ((MainCam != null))
+        if (MainCam != null)
         {
             _zoomEnd = -MainCam.transform.position.z;
         }
@@ -111,11 +111,11 @@ public class MapTouchHandler : TouchHandler
 
     public Vector3 GetCameraCentr()
     {
-        if ((MapController.Instance.GetCurrentMap() == null))
+        if (MapController.Instance.GetCurrentMap() == null)
         {
             return Vector3.zero;
         }
-        return (Vector3)MapController.Instance.GetCurrentMap().Centr;
+        return MapController.Instance.GetCurrentMap().Centr;
     }
 
     /// <summary>
@@ -129,28 +129,28 @@ public class MapTouchHandler : TouchHandler
         float x = position.x;
         float y = position.y;
         float z = position.z;
-        float minX = ((-moveLimitFactorX * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().x);
-        float minY = ((-moveLimitFactorY * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().y);
-        float maxX = ((moveLimitFactorX * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().x);
-        float maxY = ((moveLimitFactorY * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().y);
-        if ((position.x > maxX))
+        float minX = (-moveLimitFactorX * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().x;
+        float minY = (-moveLimitFactorY * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().y;
+        float maxX = (moveLimitFactorX * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().x;
+        float maxY = (moveLimitFactorY * MapController.Instance.GetCurrentMap().Size) + GetCameraCentr().y;
+        if (position.x > maxX)
         {
             x = maxX;
         }
         else
         {
-            if ((position.x < minX))
+            if (position.x < minX)
             {
                 x = minX;
             }
         }
-        if ((position.y > maxY))
+        if (position.y > maxY)
         {
             y = maxY;
         }
         else
         {
-            if ((position.y < minY))
+            if (position.y < minY)
             {
                 y = minY;
             }
@@ -169,18 +169,18 @@ public class MapTouchHandler : TouchHandler
         {
             // Pan speed scales with the square root of the zoom distance, so a farther camera pans
             // faster. At distance 16 a drag moves four times as far as at distance 1.
-            _moveSmoothEnd -= ((Vector3)touch.deltaPosition * this.touchMoveSpeed * Time.deltaTime * Mathf.Sqrt(this._zoomEnd));
+            _moveSmoothEnd -= (Vector3)touch.deltaPosition * this.touchMoveSpeed * Time.deltaTime * Mathf.Sqrt(this._zoomEnd);
         }
         else
         {
-            MainCam.transform.position -= ((Vector3)touch.deltaPosition * this.touchMoveSpeed * Time.deltaTime * Mathf.Sqrt(this._zoomEnd));
+            MainCam.transform.position -= (Vector3)touch.deltaPosition * this.touchMoveSpeed * Time.deltaTime * Mathf.Sqrt(this._zoomEnd);
             this.UpdateMoveLimit();
         }
     }
 
-    protected override void OnSwap(Touch[] touches, float deltaDistance)
+    protected override void OnPinch(Touch[] touches, float deltaDistance)
     {
-        base.OnSwap(touches, deltaDistance);
+        base.OnPinch(touches, deltaDistance);
         if (ObjectTouchHandler.Instance.IsAiming)
         {
             return;
@@ -195,11 +195,11 @@ public class MapTouchHandler : TouchHandler
         this._zoomEnd += zoomDelta;
         // ZoomMin is the upper bound and zoomMax the lower bound. If zoomMax exceeds ZoomMin, the
         // first branch wins.
-        if ((this._zoomEnd > this.ZoomMin))
+        if (this._zoomEnd > this.ZoomMin)
         {
             this._zoomEnd = this.ZoomMin;
         }
-        else if ((this._zoomEnd < this.zoomMax))
+        else if (this._zoomEnd < this.zoomMax)
         {
             this._zoomEnd = this.zoomMax;
         }
@@ -257,11 +257,11 @@ public class MapTouchHandler : TouchHandler
         Vector3 position = MainCam.transform.position;
         this._zoomEnd = -position.z;
         this._zoomEnd += zoomDelta;
-        if ((this._zoomEnd > this.ZoomMin))
+        if (this._zoomEnd > this.ZoomMin)
         {
             this._zoomEnd = this.ZoomMin;
         }
-        else if ((this._zoomEnd < this.zoomMax))
+        else if (this._zoomEnd < this.zoomMax)
         {
             this._zoomEnd = this.zoomMax;
         }

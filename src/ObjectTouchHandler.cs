@@ -45,7 +45,7 @@ public class ObjectTouchHandler : TouchHandler
     /// True only when the finger has moved more than minDistance pixels from the start. Shorter
     /// drags neither show the arrow nor launch.
     /// </summary>
-    public bool IsLaunchingDistance() => (GetFingerDistance() > minDistance) ? true : false;
+    public bool IsLaunchingDistance() => GetFingerDistance() > minDistance;
 
     /// <summary>
     /// Drag length beyond the minDistance dead zone, never negative. A 110 px drag with minDistance
@@ -54,21 +54,21 @@ public class ObjectTouchHandler : TouchHandler
     public float GetLaunchDistance()
     {
         float distance = GetFingerDistance() - minDistance;
-        return ((distance > 0f) ? distance : 0f);
+        return distance > 0f ? distance : 0f;
     }
 
     /// <summary>
     /// Points from the finger back toward the start point, so dragging down launches up. At zero
     /// length, normalized returns zero.
     /// </summary>
-    public Vector3 GetLaunchDirection() => (Vector3)((StartPoint - EndPoint).normalized);
+    public Vector3 GetLaunchDirection() => (StartPoint - EndPoint).normalized;
 
     public Vector2 GetAimDirection()
     {
         // Returns zero when not aiming or when either point is unset. A real touch at the exact
         // screen origin counts as unset.
         if (!this.IsAiming || StartPoint == Vector2.zero || EndPoint == Vector2.zero) return Vector2.zero;
-        return ((StartPoint - EndPoint).normalized);
+        return (StartPoint - EndPoint).normalized;
     }
 
     /// <summary>
@@ -81,15 +81,14 @@ public class ObjectTouchHandler : TouchHandler
 		float launchDistance = toStart.magnitude - this.minDistance;
 		if (launchDistance <= this.maxDistance) return endPoint;
 		float excess = launchDistance - this.maxDistance;
-		Vector3 result = endPoint + (Vector3)(toStart.normalized * excess);
-		return result;
+		return endPoint + (Vector3)(toStart.normalized * excess);
     }
 
     public int GetDistancePercents()
     {
 		// With maxDistance 300, a launch distance of 150 gives 50, capped at 100.
 		int percents = (int)(GetLaunchDistance() / this.maxDistance * 100f);
-        if ((percents > 100))
+        if (percents > 100)
         {
             percents = 100;
         }
@@ -109,36 +108,36 @@ public class ObjectTouchHandler : TouchHandler
 
     public Vector2 GetLaunchForce()
     {
-        if ((GetSelectedToLaunch() == null))
+        if (GetSelectedToLaunch() == null)
         {
             return Vector2.zero;
         }
 		// Clamped to the selected object's impulse range. The predicted force uses the same value
 		// as the actual launch.
 		float impulse = GetLaunchImpulseFactor();
-        if ((impulse < GetSelectedToLaunch().minLaunchImpulse))
+        if (impulse < GetSelectedToLaunch().minLaunchImpulse)
         {
             impulse = GetSelectedToLaunch().minLaunchImpulse;
         }
-        if ((impulse > GetSelectedToLaunch().maxLaunchImpulse))
+        if (impulse > GetSelectedToLaunch().maxLaunchImpulse)
         {
             impulse = GetSelectedToLaunch().maxLaunchImpulse;
         }
-        return (impulse * GetAimDirection());
+        return impulse * GetAimDirection();
     }
 
     public float GetLaunchImpulse()
     {
-        if ((GetSelectedToLaunch() == null))
+        if (GetSelectedToLaunch() == null)
         {
             return 0f;
         }
 		float impulse = GetLaunchImpulseFactor();
-        if ((impulse < GetSelectedToLaunch().minLaunchImpulse))
+        if (impulse < GetSelectedToLaunch().minLaunchImpulse)
         {
             impulse = GetSelectedToLaunch().minLaunchImpulse;
         }
-        if ((impulse > GetSelectedToLaunch().maxLaunchImpulse))
+        if (impulse > GetSelectedToLaunch().maxLaunchImpulse)
         {
             impulse = GetSelectedToLaunch().maxLaunchImpulse;
         }
@@ -158,11 +157,11 @@ public class ObjectTouchHandler : TouchHandler
     private Transform CreatePoint(GameObject pref, Vector3 pos)
     {
         // Nothing is created until aiming has a start point. Callers must handle null.
-        if (((StartPoint == Vector2.zero) || (pref == null)))
+        if ((StartPoint == Vector2.zero) || (pref == null))
         {
             return null;
         }
-        GameObject instance = UnityEngine.Object.Instantiate<GameObject>(pref);
+        GameObject instance = Instantiate(pref);
         instance.transform.position = pos;
         return instance.transform;
     }
@@ -184,13 +183,13 @@ public class ObjectTouchHandler : TouchHandler
         IsAiming = false;
         StartPoint = Vector3.zero;
         EndPoint = Vector3.zero;
-        TouchController.OnNewControlTypeChanged += new System.Action(UpdateControlTypeChange);
+        TouchController.OnNewControlTypeChanged += UpdateControlTypeChange;
         base.EnableController();
     }
 
     public override void DisableController()
     {
-        TouchController.OnNewControlTypeChanged -= new System.Action(UpdateControlTypeChange);
+        TouchController.OnNewControlTypeChanged -= UpdateControlTypeChange;
         base.DisableController();
     }
 
@@ -210,30 +209,30 @@ public class ObjectTouchHandler : TouchHandler
     {
         if (IsAiming)
         {
-            if ((_objectLayout == null))
+            if (_objectLayout == null)
             {
                 _objectLayout = GetSelectedToLaunch().CreateLayout(MathExt.ScreenToWorldPos(MainCam, StartPoint));
             }
-            if ((_launchPoint == null))
+            if (_launchPoint == null)
             {
                 _launchPoint = CreatePoint(launchPointPref, MathExt.ScreenToWorldPos(MainCam, StartPoint, pointDistanceFromCam));
             }
             if (IsLaunchingDistance())
             {
-                if ((_arrowPoint == null))
+                if (_arrowPoint == null)
                 {
                     _arrowPoint = CreatePoint(arrowDirPref, MathExt.ScreenToWorldPos(MainCam, StartPoint, pointDistanceFromCam));
                 }
             }
-            if ((_fingerPoint == null))
+            if (_fingerPoint == null)
             {
                 _fingerPoint = CreatePoint(fingerPointPref, MathExt.ScreenToWorldPos(MainCam, EndPoint, pointDistanceFromCam));
             }
-            if ((_fingerPoint != null))
+            if (_fingerPoint != null)
             {
                 _fingerPoint.position = MathExt.ScreenToWorldPos(MainCam, EndPoint, pointDistanceFromCam);
             }
-            if ((_arrowPoint != null))
+            if (_arrowPoint != null)
             {
                 if (IsLaunchingDistance())
                 {
@@ -241,7 +240,7 @@ public class ObjectTouchHandler : TouchHandler
                     float angle = Vector2.Angle(Vector2.up, GetAimDirection());
                     // Vector2.Angle is unsigned from 0 to 180. The cross product sign picks the
                     // side so the arrow can cover the full 360 degrees.
-                    if ((Vector3.Cross(Vector2.up, GetAimDirection()).z > 0f))
+                    if (Vector3.Cross(Vector2.up, GetAimDirection()).z > 0f)
                     {
                         angle = 360f - angle;
                     }
@@ -250,34 +249,34 @@ public class ObjectTouchHandler : TouchHandler
                 }
                 else
                 {
-                    UnityEngine.Object.Destroy(_arrowPoint.gameObject);
+                    Destroy(_arrowPoint.gameObject);
                 }
             }
         }
         else
         {
-            if ((_objectLayout != null))
+            if (_objectLayout != null)
             {
-                UnityEngine.Object.Destroy(_objectLayout.gameObject);
+                Destroy(_objectLayout.gameObject);
             }
-            if ((_launchPoint != null))
+            if (_launchPoint != null)
             {
-                UnityEngine.Object.Destroy(_launchPoint.gameObject);
+                Destroy(_launchPoint.gameObject);
             }
-            if ((_fingerPoint != null))
+            if (_fingerPoint != null)
             {
-                UnityEngine.Object.Destroy(_fingerPoint.gameObject);
+                Destroy(_fingerPoint.gameObject);
             }
-            if ((_arrowPoint != null))
+            if (_arrowPoint != null)
             {
-                UnityEngine.Object.Destroy(_arrowPoint.gameObject);
+                Destroy(_arrowPoint.gameObject);
             }
         }
     }
 
     public void CreateStartLaunchFX()
     {
-        if ((!IsAiming || (FXController.Instance.createObjectFX == null)))
+        if (!IsAiming || (FXController.Instance.createObjectFX == null))
         {
             return;
         }
@@ -291,7 +290,7 @@ public class ObjectTouchHandler : TouchHandler
             return;
         }
         CreatableObjectData selectedObjectToLaunch = player.SelectedObjectToLaunch;
-        if ((selectedObjectToLaunch == null))
+        if (selectedObjectToLaunch == null)
         {
             return;
         }
@@ -315,19 +314,19 @@ public class ObjectTouchHandler : TouchHandler
         {
             return;
         }
-		EndPoint = (Vector2)CorrectedEndPoint(endPoint);
+		EndPoint = CorrectedEndPoint(endPoint);
         UpdateUI();
     }
 
     private void EndAiming()
     {
-        if ((GetSelectedToLaunch() == null))
+        if (GetSelectedToLaunch() == null)
         {
             return;
         }
         // Launches only past the dead zone. In every case aiming is then cancelled and the markers
         // cleared.
-        if ((IsAiming && IsLaunchingDistance()))
+        if (IsAiming && IsLaunchingDistance())
         {
             Player localPlayer = PlayerController.Instance.GetLocalPlayer();
             // Uses GetLaunchDirection, not GetAimDirection, which gives the same direction since
@@ -357,28 +356,28 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnClick(Touch touch)
     {
         base.OnClick(touch);
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         Player localPlayer = PlayerController.Instance.GetLocalPlayer();
-        if ((localPlayer == null))
+        if (localPlayer == null)
         {
             return;
         }
         if (!IsAiming)
         {
-            StartAiming(localPlayer, (Vector3)touch.position);
+            StartAiming(localPlayer, touch.position);
         }
         // Runs right after StartAiming on the same press. If the start was rejected, UpdateAiming
         // returns because IsAiming is false.
-        UpdateAiming((Vector3)touch.position);
+        UpdateAiming(touch.position);
     }
 
     protected override void OnDoubleClick(Touch touch)
     {
         base.OnDoubleClick(touch);
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
@@ -390,30 +389,30 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnMove(Touch touch)
     {
         base.OnMove(touch);
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         CreatableObjectData selectedObjectToLaunch = PlayerController.Instance.GetLocalPlayer().SelectedObjectToLaunch;
-        if ((selectedObjectToLaunch == null))
+        if (selectedObjectToLaunch == null)
         {
             return;
         }
         if (IsAiming)
         {
-            UpdateAiming((Vector3)touch.position);
+            UpdateAiming(touch.position);
         }
     }
 
     protected override void OnCanceled(Touch touch)
     {
         base.OnCanceled(touch);
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         CreatableObjectData selectedObjectToLaunch = PlayerController.Instance.GetLocalPlayer().SelectedObjectToLaunch;
-        if ((selectedObjectToLaunch == null))
+        if (selectedObjectToLaunch == null)
         {
             return;
         }
@@ -426,12 +425,12 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnMouseClick()
     {
         base.OnMouseClick();
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         Player localPlayer = PlayerController.Instance.GetLocalPlayer();
-        if ((localPlayer == null))
+        if (localPlayer == null)
         {
             return;
         }
@@ -445,7 +444,7 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnMouseDoubleClick()
     {
         base.OnMouseDoubleClick();
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
@@ -455,12 +454,12 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnMouseMove(Vector2 deltaPos)
     {
         base.OnMouseMove(deltaPos);
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         CreatableObjectData selectedObjectToLaunch = PlayerController.Instance.GetLocalPlayer().SelectedObjectToLaunch;
-        if ((selectedObjectToLaunch == null))
+        if (selectedObjectToLaunch == null)
         {
             return;
         }
@@ -473,12 +472,12 @@ public class ObjectTouchHandler : TouchHandler
     protected override void OnMouseUp()
     {
         base.OnMouseUp();
-        if ((TouchController.ControlType != TouchControlType.Object))
+        if (TouchController.ControlType != TouchControlType.Object)
         {
             return;
         }
         CreatableObjectData selectedObjectToLaunch = PlayerController.Instance.GetLocalPlayer().SelectedObjectToLaunch;
-        if ((selectedObjectToLaunch == null))
+        if (selectedObjectToLaunch == null)
         {
             return;
         }

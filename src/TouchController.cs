@@ -12,9 +12,9 @@ public static class TouchController
 		{
 			// Listeners are notified only when the value actually changes; setting the same value
 			// does nothing.
-			bool newValue = _controlType == value ? false : true;
+			bool changed = _controlType != value;
 			_controlType = value;
-			if (newValue)
+			if (changed)
 				OnNewControlTypeChanged?.Invoke();
 		}
 		get

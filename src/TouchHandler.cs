@@ -25,7 +25,7 @@ public class TouchHandler : ControllerBase
     protected Vector2 _baseResolution = new Vector2(1334f, 750f);
     protected Vector2 _curResolution;
     private float _mouseLeftLastTime;
-    private float _swapLastDistance;
+    private float _pinchLastDistance;
     private Vector2 _mouseLeftStartPosition = Vector2.zero;
     private Vector2 _mouseLeftLastPosition = Vector2.zero;
     private Vector2 _lastTapPosition;
@@ -50,14 +50,14 @@ public class TouchHandler : ControllerBase
 
     public Vector2 RelativeDeltaPos(Vector2 deltaPos)
     {
-        return (new Vector2(deltaPos.x * ResolutionFactorX, deltaPos.y * ResolutionFactorY));
+        return new Vector2(deltaPos.x * ResolutionFactorX, deltaPos.y * ResolutionFactorY);
     }
 
     protected override void Awake()
     {
         base.Awake();
         Instance = this;
-        _curResolution = new Vector2((float)Screen.width, (float)Screen.height);
+        _curResolution = new Vector2(Screen.width, Screen.height);
         // Lets the mouse button API see touches. The touch branch is used instead when
         // touchControl is true.
         Input.simulateMouseWithTouches = true;
@@ -96,14 +96,14 @@ public class TouchHandler : ControllerBase
             if (Input.GetMouseButtonDown(0))
             {
                 // On the very first press the elapsed time is 0, which counts as a single click.
-                if ((this._mouseLeftLastTime == 0f))
+                if (this._mouseLeftLastTime == 0f)
                 {
                     this._mouseLeftLastTime = Time.time;
                 }
                 float elapsed = Time.time - this._mouseLeftLastTime;
                 this._mouseLeftLastTime = Time.time;
                 this._mouseLeftStartPosition = Input.mousePosition;
-                if (((elapsed > 0f) && (elapsed <= this._doubleClickMaxTime)))
+                if ((elapsed > 0f) && (elapsed <= this._doubleClickMaxTime))
                 {
                     this.OnMouseDoubleClick();
                 }
@@ -115,7 +115,7 @@ public class TouchHandler : ControllerBase
             if (Input.GetMouseButton(0))
             {
                 // Zero means "no previous position", so the first held frame gives a delta of 0.
-                if ((this._mouseLeftLastPosition == Vector2.zero))
+                if (this._mouseLeftLastPosition == Vector2.zero)
                 {
                     this._mouseLeftLastPosition = Input.mousePosition;
                 }
@@ -125,7 +125,7 @@ public class TouchHandler : ControllerBase
                 // Moves under _distanceToMove pixels from the press point are ignored so a tap is
                 // not read as a drag. Clearing the start point afterwards means later frames
                 // always pass this check.
-                if ((((Vector2)Input.mousePosition - this._mouseLeftStartPosition).magnitude < this._distanceToMove))
+                if (((Vector2)Input.mousePosition - this._mouseLeftStartPosition).magnitude < this._distanceToMove)
                 {
                     return;
                 }
@@ -136,23 +136,22 @@ public class TouchHandler : ControllerBase
                 }
                 this.OnMouseMove(delta);
             }
-            if ((Input.mouseScrollDelta.magnitude > 0f))
+            if (Input.mouseScrollDelta.magnitude > 0f)
             {
                 this.OnMouseScroll();
             }
         }
-        else if ((Input.touchCount > 0))
+        else if (Input.touchCount > 0)
         {
-            int touchCount = Input.touchCount;
-            switch (touchCount)
+            switch (Input.touchCount)
             {
                 case 1:
                     {
                         Touch touch = Input.GetTouch(0);
-                        this._swapLastDistance = 0f;
-                        if ((touch.phase == TouchPhase.Began))
+                        this._pinchLastDistance = 0f;
+                        if (touch.phase == TouchPhase.Began)
                         {
-                            if ((this._mouseLeftLastTime == 0f))
+                            if (this._mouseLeftLastTime == 0f)
                             {
                                 this._mouseLeftLastTime = Time.time;
                             }
@@ -162,7 +161,7 @@ public class TouchHandler : ControllerBase
                             // The distance limit is from the previous tap to this one.
                             float tapDistance = (touch.position - this._lastTapPosition).magnitude;
                             this._lastTapPosition = touch.position;
-                            if ((((tapDistance <= this._doubleClickMaxDistance) && (elapsed > 0f)) && (elapsed <= this._doubleClickMaxTime)))
+                            if (((tapDistance <= this._doubleClickMaxDistance) && (elapsed > 0f)) && (elapsed <= this._doubleClickMaxTime))
                             {
                                 this.OnDoubleClick(touch);
                             }
@@ -171,16 +170,16 @@ public class TouchHandler : ControllerBase
                                 this.OnClick(touch);
                             }
                         }
-                        if ((touch.phase == TouchPhase.Moved))
+                        if (touch.phase == TouchPhase.Moved)
                         {
-                            if ((this._mouseLeftLastPosition == Vector2.zero))
+                            if (this._mouseLeftLastPosition == Vector2.zero)
                             {
                                 this._mouseLeftLastPosition = touch.position;
                             }
                             // The last position is only tracked here. Move deltas come from the
                             // touch itself.
                             this._mouseLeftLastPosition = touch.position;
-                            if (((touch.position - this._mouseLeftStartPosition).magnitude < this._distanceToMove))
+                            if ((touch.position - this._mouseLeftStartPosition).magnitude < this._distanceToMove)
                             {
                                 return;
                             }
@@ -193,7 +192,7 @@ public class TouchHandler : ControllerBase
                             }
                             this.OnMove(touch);
                         }
-                        if (((touch.phase == TouchPhase.Canceled) || (touch.phase == TouchPhase.Ended)))
+                        if ((touch.phase == TouchPhase.Canceled) || (touch.phase == TouchPhase.Ended))
                         {
                             this._mouseLeftLastPosition = Vector2.zero;
                             this._mouseLeftStartPosition = Vector2.zero;
@@ -207,37 +206,37 @@ public class TouchHandler : ControllerBase
                         Touch secondTouch = Input.GetTouch(1);
                         // A pinch is reported only while both fingers move. Any other phase resets
                         // the baseline, and the next pinch starts with a delta of 0.
-                        if (((firstTouch.phase == TouchPhase.Moved) && (secondTouch.phase == TouchPhase.Moved)))
+                        if ((firstTouch.phase == TouchPhase.Moved) && (secondTouch.phase == TouchPhase.Moved))
                         {
                             Touch[] touchArray = new Touch[] { firstTouch, secondTouch };
-                            Vector2 difference = (Vector2)firstTouch.position - secondTouch.position;
+                            Vector2 difference = firstTouch.position - secondTouch.position;
                             if (this._deltaPositionRelativeToResolution)
                             {
                                 difference = this.RelativeDeltaPos(difference);
                             }
                             float magnitude = difference.magnitude;
-                            if ((this._swapLastDistance == 0f))
+                            if (this._pinchLastDistance == 0f)
                             {
-                                this._swapLastDistance = magnitude;
+                                this._pinchLastDistance = magnitude;
                             }
                             // The baseline is never updated after the first frame, so each call
                             // reports the total change since the pinch began, not the change since
                             // the last frame.
-                            float deltaDistance = magnitude - this._swapLastDistance;
-                            if ((Mathf.Abs(deltaDistance) > 0f))
+                            float deltaDistance = magnitude - this._pinchLastDistance;
+                            if (Mathf.Abs(deltaDistance) > 0f)
                             {
-                                this.OnSwap(touchArray, deltaDistance);
+                                this.OnPinch(touchArray, deltaDistance);
                             }
                         }
                         else
                         {
-                            this._swapLastDistance = 0f;
+                            this._pinchLastDistance = 0f;
                         }
                         break;
                     }
                 default:
                     {
-                        this._swapLastDistance = 0f;
+                        this._pinchLastDistance = 0f;
                         break;
                     }
             }
@@ -268,7 +267,7 @@ public class TouchHandler : ControllerBase
     {
     }
 
-    protected virtual void OnSwap(Touch[] touches, float deltaDistance)
+    protected virtual void OnPinch(Touch[] touches, float deltaDistance)
     {
     }
 
