@@ -96,14 +96,8 @@ public class Camera3D : OverridableMonoBehaviour {
 		transform.rotation = Quaternion.Lerp(transform.rotation, _lookAtCoordinator.rotation, Time.deltaTime * _smoothLookSpeed);
 
 		Vector3 euler = transform.eulerAngles;
-		float eulerX = euler.x;
-		float eulerY = euler.y;
 		// Roll is forced to 90 degrees every frame, overriding the eased Z.
-		float eulerZ = 90;
-
-		transform.eulerAngles = new Vector3 (eulerX, eulerY, eulerZ);
-
-		float distT = (_lastTargetPos - transform.position).magnitude;
+		transform.eulerAngles = new Vector3 (euler.x, euler.y, 90);
 
 		// Without a target the last distance and position are kept, so the camera settles where
 		// the target was last seen.

@@ -61,13 +61,11 @@ public class CameraController : ControllerBase
     /// </summary>
     public Vector3 GetCameraWorldCentr()
     {
-        var result = Vector3.zero;
         var cam = GetActiveCamera();
         if (cam == null)
-            return result;
+            return Vector3.zero;
 
-        result = new Vector3(cam.transform.position.x, cam.transform.position.y, 0);
-        return result;
+        return new Vector3(cam.transform.position.x, cam.transform.position.y, 0);
     }
 
     /// <summary>
@@ -364,7 +362,6 @@ public class CameraController : ControllerBase
             return;
 
         GameView3DModeType gameMode = gameController.GetView3DType();
-        int objectIndex = PhysicsController.Instance.GetObjectArrayId(GetCamera3D().GetTarget());
         PhysicObject nextTarget = null;
         PhysicObject nextLookAt = null;
         switch (gameMode)

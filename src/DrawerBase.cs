@@ -20,7 +20,7 @@ public class DrawerBase : ControllerBase
     {
         GameObject go = new GameObject();
 
-        LineRenderer rend = go.AddComponent<LineRenderer>() as LineRenderer;
+        LineRenderer rend = go.AddComponent<LineRenderer>();
         rend.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         rend.receiveShadows = false;
         rend.material = material;

@@ -18,7 +18,7 @@ public class MapBorderDrawer : DrawerBase
     /// </summary>
     public int GetVertexCount()
     {
-        return Mathf.CeilToInt((2 * Mathf.PI) / thetaScale); ;
+        return Mathf.CeilToInt((2 * Mathf.PI) / thetaScale);
     }
 
     protected override void Awake()
@@ -50,7 +50,7 @@ public class MapBorderDrawer : DrawerBase
     {
         if (player==null ||  player != PlayerController.Instance.GetLocalPlayer() )
             return;
-        bool enable = player.SelectedObjectToLaunch == null ? false : true;
+        bool enable = player.SelectedObjectToLaunch != null;
 
         if (enable)
         {

@@ -85,7 +85,7 @@ public class ObjectSelectionDrawer : ControllerBase
         {
             if (enemySelected == null)
             {
-                enemySelected = Instantiate(enemySelectedPref) as GameObject;
+                enemySelected = Instantiate(enemySelectedPref);
                 enemySelected.name = "_enemySelectedSprite";
             }
             enemySelected.transform.position = obj.transform.position;
@@ -104,8 +104,8 @@ public class ObjectSelectionDrawer : ControllerBase
         {
             if (ownSelected == null)
             {
-                ownSelected = Instantiate(ownSelectedPref) as GameObject;
-                ownSelected.name = "_enemySelectedSprite";
+                ownSelected = Instantiate(ownSelectedPref);
+                ownSelected.name = "_ownSelectedSprite";
             }
             ownSelected.transform.position = obj.transform.position;
             ownSelected.transform.localScale = obj.transform.localScale;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Pointer events are raised only while the attached Selectable is interactable; with no Selectable
 /// they are always raised.
 /// </summary>
-[RequireComponent(typeof(UnityEngine.UI.Selectable))]
+[RequireComponent(typeof(Selectable))]
 public class PointerHandler : OverridableMonoBehaviour,
 IPointerClickHandler, IPointerDownHandler, 
 IPointerEnterHandler ,IPointerExitHandler, IPointerUpHandler
@@ -25,7 +25,7 @@ IPointerEnterHandler ,IPointerExitHandler, IPointerUpHandler
     private SelectableType _selectableType = SelectableType.Button;
     [SerializeField]
     private int _objectTypeId = 1;
-    private UnityEngine.UI.Selectable _selectable;
+    private Selectable _selectable;
 
 
     #region API
@@ -37,7 +37,7 @@ IPointerEnterHandler ,IPointerExitHandler, IPointerUpHandler
     {
         // Cached on first call, so the component lookup runs only once.
         if (_selectable == null)
-            _selectable = GetComponent<UnityEngine.UI.Selectable>();
+            _selectable = GetComponent<Selectable>();
 
         return _selectable;
     }
