@@ -120,7 +120,7 @@ public class DamageController : ControllerBase
         _autoDestroyAtNullMass = value;
     }
 
-    public void EnableSplitObjets(bool enable)
+    public void EnableSplitObjects(bool enable)
     {
         _splitObjects = enable;
     }

@@ -124,8 +124,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 	}
 
 	public string GetParticipantId () {
-		var id = PlayGamesPlatform.Instance.RealTime.GetSelf ()?.ParticipantId ?? "null";
-		return id;
+		return PlayGamesPlatform.Instance.RealTime.GetSelf ()?.ParticipantId ?? "null";
 	}
 
 	protected override void Awake () {
@@ -220,7 +219,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		PhysicsController.Instance.EnableSpaceLimit = isHost;
 		PhysicsController.Instance.PositionLerpCorrection = !isHost;
 
-		DamageController.Instance?.EnableSplitObjets (isHost);
+		DamageController.Instance?.EnableSplitObjects (isHost);
 		DamageController.Instance?.EnableDamage (isHost);
 		AbsorbtionController.Instance?.EnableAbsorbtionDamage (isHost);
 		EnergyController.Instance?.Enable_GetEnergyByKill (IsHost);
@@ -234,11 +233,11 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 	}
 	
 	public void ShowCurrentGameVariant () {
-		uint gm = 0;
+		uint variantId = 0;
 		if (!standartVariant)
-			gm = GetSelectedGameVariant ().Id;
+			variantId = GetSelectedGameVariant ().Id;
 		
-		UIMultiplayer.Instance.txt_gameVariant.text = "game variant: " + gm;
+		UIMultiplayer.Instance.txt_gameVariant.text = "game variant: " + variantId;
 	}
 
 	private void CancelCreateQuickGame () {
@@ -298,18 +297,18 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 	private void RegisterMessageHandlers () {
 		UnRegisterMessageHandlers ();
 
-		RegisterMessageHandler (100, Receive_Client_CreateObject);
-		RegisterMessageHandler (101, Receive_Client_ObjectIsNull);
-		RegisterMessageHandler (102, Receive_Client_GetConstellations);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Client_CreatePlayObject, Receive_Client_CreateObject);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Client_ObjectIsNull, Receive_Client_ObjectIsNull);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Client_GetConstellations, Receive_Client_GetConstellations);
 
-		RegisterMessageHandler (1, Receive_Host_CreateObject);
-		RegisterMessageHandler (2, Receive_Host_KillObject);
-		RegisterMessageHandler (4, Receive_Host_UpdateObjectMass);
-		RegisterMessageHandler (3, Receive_Host_UpdateObjectPosition);
-		RegisterMessageHandler (5, Receive_Host_UpdateConstellations);
-		RegisterMessageHandler (7, Receive_Host_RemoveObject);
-		RegisterMessageHandler (8, Receive_Host_GetDamage);
-		RegisterMessageHandler (9, Receive_Host_GetEnergy);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_CreatePlayObject, Receive_Host_CreateObject);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_KillObject, Receive_Host_KillObject);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_UpdateObjectMass, Receive_Host_UpdateObjectMass);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_UpdateObjectPosition, Receive_Host_UpdateObjectPosition);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_UpdateConstellations, Receive_Host_UpdateConstellations);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_RemoveObject, Receive_Host_RemoveObject);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_GetDamage, Receive_Host_GetDamage);
+		RegisterMessageHandler ((short)NetworkHandlerTEST.RPC.Host_GetEnergy, Receive_Host_GetEnergy);
 	}
 
 	public void StartGame () {
@@ -322,13 +321,11 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var players = new List<Player> ();
 		Debug.Log ("players count: " + players.Count);
 
-		var counter = 0;
 		var participants = GetParticipants ();
 
 		participants.Sort ();
 		for (var i = 0; i < participants.Count; i++) {
 			var participant = participants [i];
-			counter++;
 
 			var isLocal = participant.ParticipantId == GetParticipantId ();
 			var newPlayer = new Player (PlayerControlType.Human, isLocal, PlayerState.WaitForPlay);
@@ -494,7 +491,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			return;
 
 		var netId = GetObjectNetId (obj);
-		var netId_Killer = GetObjectNetId (killer);
+		var killerNetId = GetObjectNetId (killer);
 		
 		if (_networkObjects.ContainsKey (netId)) {
 			_networkObjects.Remove (netId);
@@ -503,7 +500,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			return;
 		
 		
-		Send_Host_KillObject (netId, netId_Killer, killType);
+		Send_Host_KillObject (netId, killerNetId, killType);
 	}
 
 	private void OnLaunchNewObject (PhysicObject obj) {
@@ -513,10 +510,10 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 		Debug.Log ("Network: OnLaunchNewObject");
 
-		var o_id = GetParticipantId () + obj.GetHashCode ();
+		var localObjId = GetParticipantId () + obj.GetHashCode ();
 
-		if (!_objectsTemporaryData.ContainsKey (o_id))
-			_objectsTemporaryData.Add (o_id, obj);
+		if (!_objectsTemporaryData.ContainsKey (localObjId))
+			_objectsTemporaryData.Add (localObjId, obj);
 
 		if (isHost) {
 			objectNetId++;
@@ -527,10 +524,10 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			netIdentifier.SetId (objectNetId);
 			_networkObjects.Add (objectNetId, obj);
 
-			Send_Host_CreateObject (obj, o_id, netIdentifier.Id);
+			Send_Host_CreateObject (obj, localObjId, netIdentifier.Id);
 		}
 		else {
-			Send_Client_CreateObject (obj, o_id);
+			Send_Client_CreateObject (obj, localObjId);
 		}
 	}
 
@@ -545,10 +542,10 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 		Debug.Log ("Network: OnNewPlayObjectCreated");
 
-		var o_id = GetParticipantId () + obj.GetHashCode ();
+		var localObjId = GetParticipantId () + obj.GetHashCode ();
 
-		if (!_objectsTemporaryData.ContainsKey (o_id))
-			_objectsTemporaryData.Add (o_id, obj as PhysicObject);
+		if (!_objectsTemporaryData.ContainsKey (localObjId))
+			_objectsTemporaryData.Add (localObjId, obj as PhysicObject);
 
 		objectNetId++;
 		while (_networkObjects.ContainsKey (objectNetId))
@@ -557,7 +554,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		netIdentifier = obj.gameObject.AddComponent<NetIdentifier> ();
 		netIdentifier.SetId (objectNetId);
 
-		Send_Host_CreateObject (obj as PhysicObject, o_id, netIdentifier.Id);
+		Send_Host_CreateObject (obj as PhysicObject, localObjId, netIdentifier.Id);
 
 		_networkObjects.Add (objectNetId, obj as PhysicObject);
 	}
@@ -589,7 +586,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var actionId = reader.ReadShort (stringData);
 
 		if (!_handlers.ContainsKey (actionId)) {
-			Debug.Log (("unknown message id: " + actionId));
+			Debug.Log ("unknown message id: " + actionId);
 			return;
 		}
 
@@ -644,7 +641,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 	private void Send_Host_CreateObject (PhysicObject obj, string localId, uint netId,
 		string senderId = "null") {
 		var writer = new NetWriter ();
-		writer.StartMessage (1);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_CreatePlayObject);
 
 		writer.Write (localId);
 		writer.Write (netId);
@@ -667,7 +664,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_KillObject (uint netId, uint destroyer_NetId, ObjectKillType killType, string senderId = "null") {
 		var writer = new NetWriter ();
-		writer.StartMessage (2);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_KillObject);
 
 		writer.Write (netId);
 		writer.Write (destroyer_NetId);
@@ -684,7 +681,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_RemoveObject (uint netId, string senderId = "null") {
 		var writer = new NetWriter ();
-		writer.StartMessage (7);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_RemoveObject);
 
 		writer.Write (netId);
 
@@ -700,7 +697,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_UpdateObjectPosition (PhysicObject obj, uint netId) {
 		var writer = new NetWriter ();
-		writer.StartMessage (3);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_UpdateObjectPosition);
 
 		writer.Write (netId);
 		writer.Write (obj.transform.position);
@@ -714,7 +711,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_UpdateObjectMass (PhysicObject obj, uint netId) {
 		var writer = new NetWriter ();
-		writer.StartMessage (4);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_UpdateObjectMass);
 
 		writer.Write (netId);
 		writer.Write (obj.Body.Mass);
@@ -726,7 +723,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_UpdateConstellations () {
 		var writer = new NetWriter ();
-		writer.StartMessage (5);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_UpdateConstellations);
 
 		var connectors_netIds = new List<uint>();
 		var connectedObjects_netIds = new List<uint>();
@@ -769,7 +766,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var damage = (int)data.totalDamage;
 
 		var writer = new NetWriter ();
-		writer.StartMessage (8);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_GetDamage);
 
 		writer.Write (netId_sender);
 		writer.Write (netId_receiver);
@@ -783,7 +780,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Host_GetEnergy (TeamClass killerTeam, Vector3 pos, int energy) {
 		var writer = new NetWriter ();
-		writer.StartMessage (9);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Host_GetEnergy);
 
 		writer.Write ((int) killerTeam);
 		writer.Write (pos);
@@ -800,7 +797,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 	/// </summary>
 	private void Send_Client_CreateObject (PhysicObject obj, string localId) {
 		var writer = new NetWriter ();
-		writer.StartMessage (100);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Client_CreatePlayObject);
 
 		writer.Write (localId);
 		writer.Write ((short) obj.Type);
@@ -817,7 +814,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Client_ObjectIsNull (uint netId) {
 		var writer = new NetWriter ();
-		writer.StartMessage (101);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Client_ObjectIsNull);
 		
 		writer.Write (netId);
 		
@@ -828,7 +825,7 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 
 	private void Send_Client_GetConstellations () {
 		var writer = new NetWriter ();
-		writer.StartMessage (102);
+		writer.StartMessage ((short)NetworkHandlerTEST.RPC.Client_GetConstellations);
 
 		writer.EndMessage ();
 
@@ -864,32 +861,32 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var playObjectType = PlayObject.GetTypeById (objType);
 		var team = TeamController.Instance.GetTeamByTeamClassId (teamClassId);
 
-		PhysicObject o = null;
+		PhysicObject obj = null;
 
 		if (!_networkObjects.ContainsKey (netId)) {
 			if (_objectsTemporaryData.ContainsKey (localId))
-				o = _objectsTemporaryData [localId];
+				obj = _objectsTemporaryData [localId];
 			else {
-				o = Spawner.Network_SpawnPhysicObject (playObjectType, team, pos, mass, netId, true);
+				obj = Spawner.Network_SpawnPhysicObject (playObjectType, team, pos, mass, netId, true);
 				if (localId != "null")
-					_objectsTemporaryData.Add (localId, o);
+					_objectsTemporaryData.Add (localId, obj);
 			}
-			_networkObjects.Add (netId, o);
+			_networkObjects.Add (netId, obj);
 
 			if (playObjectType == ConstellationDrawer.Instance.GetObjectType ()) {
 				Send_Client_GetConstellations ();
 			}
 		}
 		else
-			o = _networkObjects [netId];
+			obj = _networkObjects [netId];
 
-		if (o == null)
+		if (obj == null)
 			return;
 
-		var correction = pos - o.transform.position;
-		o.Body.CorrectionForce = correction;
-		o.Body.SetForce (force);
-		o.Body.Move (move.normalized, move.magnitude);
+		var correction = pos - obj.transform.position;
+		obj.Body.CorrectionForce = correction;
+		obj.Body.SetForce (force);
+		obj.Body.Move (move.normalized, move.magnitude);
 	}
 
 	private void Receive_Host_RemoveObject (NetMessage message) {
@@ -905,13 +902,13 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		if (!_networkObjects.ContainsKey (netId))
 			return;
 
-		var o = _networkObjects [netId];
+		var obj = _networkObjects [netId];
 		_networkObjects.Remove (netId);
 		
-		if (o == null)
+		if (obj == null)
 			return;
 		
-		o.Destroy ();
+		obj.Destroy ();
 	}
 
 	private void Receive_Host_KillObject (NetMessage message) {
@@ -921,17 +918,17 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		var reader = new NetReader (false);
 
 		var netId = reader.ReadUInt (message.data);
-		var netId_Killer = reader.ReadUInt (message.data);
+		var killerNetId = reader.ReadUInt (message.data);
 
 		var type = reader.ReadInt (message.data);
 
-		var o =  _networkObjects.ContainsKey(netId) ? _networkObjects [netId] : null;
-		var killer = _networkObjects.ContainsKey(netId_Killer) ? _networkObjects [netId_Killer] : null;
+		var obj =  _networkObjects.ContainsKey(netId) ? _networkObjects [netId] : null;
+		var killer = _networkObjects.ContainsKey(killerNetId) ? _networkObjects [killerNetId] : null;
 		
-		if (o == null)
+		if (obj == null)
 			return;
 
-		o?.Kill (killer, PhysicObject.GetKillType (type), true);
+		obj?.Kill (killer, PhysicObject.GetKillType (type), true);
 	}
 
 	private void Receive_Host_UpdateObjectPosition (NetMessage message) {
@@ -951,16 +948,16 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			return;
 		}
 		
-		var o = _networkObjects [netId];
+		var obj = _networkObjects [netId];
 
-		if (o == null)
+		if (obj == null)
 			return;
 
-		var correction = pos - o.transform.position;
-		o.Body.CorrectionForce = correction;
+		var correction = pos - obj.transform.position;
+		obj.Body.CorrectionForce = correction;
 		
-		o.Body.SetForce (force);
-		o.Body.Move (move.normalized, move.magnitude);
+		obj.Body.SetForce (force);
+		obj.Body.Move (move.normalized, move.magnitude);
 	}
 
 	private void Receive_Host_UpdateObjectMass (NetMessage message) {
@@ -981,12 +978,12 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			return;
 		}
 		
-		var o = _networkObjects [netId];
+		var obj = _networkObjects [netId];
 
-		if (o == null)
+		if (obj == null)
 			return;
 
-		o.Body.Mass = mass;
+		obj.Body.Mass = mass;
 	}
 
 	private void Receive_Host_UpdateConstellations (NetMessage message) {
@@ -1062,7 +1059,6 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		if (!_networkObjects.ContainsKey (netId_receiver))
 			return;
 		
-		var local = PlayerController.Instance.GetLocalPlayer ();
 		var receiver = _networkObjects [netId_receiver];
 
 		if (receiver == null || receiver.Type != PlayObjectType.StarGiant)
@@ -1100,16 +1096,16 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 		while (_networkObjects.ContainsKey (objectNetId))
 			objectNetId++;
 
-		PhysicObject o = Spawner.Network_SpawnPhysicObject (playObjectType, team, pos, mass, objectNetId, true);
+		PhysicObject obj = Spawner.Network_SpawnPhysicObject (playObjectType, team, pos, mass, objectNetId, true);
 
-		_objectsTemporaryData.Add (localId, o);
+		_objectsTemporaryData.Add (localId, obj);
 
-		o.Body.SetForce (force);
-		o.Body.Move (move.normalized, move.magnitude);
+		obj.Body.SetForce (force);
+		obj.Body.Move (move.normalized, move.magnitude);
 
-		_networkObjects.Add (objectNetId, o);
+		_networkObjects.Add (objectNetId, obj);
 		
-		Send_Host_CreateObject (o, localId, objectNetId);
+		Send_Host_CreateObject (obj, localId, objectNetId);
 	}
 
 	private void Receive_Client_ObjectIsNull (NetMessage message) {
@@ -1127,11 +1123,11 @@ public class GPSNetworkController : ControllerBase, RealTimeMultiplayerListener
 			return;
 		}
 
-		var o = _networkObjects [netId];
-		if (o == null)
+		var obj = _networkObjects [netId];
+		if (obj == null)
 			return;
 
-		Send_Host_CreateObject (o, "null", netId);
+		Send_Host_CreateObject (obj, "null", netId);
 	}
 
 	private void Receive_Client_GetConstellations (NetMessage message) {

@@ -184,7 +184,7 @@ public class NetworkHandlerTEST : ControllerBase
         PhysicsController.Instance.EnableSpaceLimit = isHost;
         PhysicsController.Instance.PositionLerpCorrection = !isHost;
 
-        DamageController.Instance?.EnableSplitObjets(isHost);
+        DamageController.Instance?.EnableSplitObjects(isHost);
         DamageController.Instance?.EnableDamage(isHost);
         AbsorbtionController.Instance?.EnableAbsorbtionDamage(isHost);
 
@@ -204,12 +204,12 @@ public class NetworkHandlerTEST : ControllerBase
     }
     public void ShowCurrentGameVariant()
     {
-        uint i = 0;
+        uint variantId = 0;
         if (!standartVariant)
         {
-            i = GetSelectedGameVariant().Id;
+            variantId = GetSelectedGameVariant().Id;
         }
-        UIMultiplayer.Instance.txt_gameVariant.text = "game variant: " + i;
+        UIMultiplayer.Instance.txt_gameVariant.text = "game variant: " + variantId;
     }
 
     private void RegisterMessageHandlers()
@@ -217,20 +217,20 @@ public class NetworkHandlerTEST : ControllerBase
         UnRegisterMessageHandlers();
 
         // server handlers
-        NTHandlerServer.RegisterMessageHandler(100, Receive_Client_CreateObject);
-        NTHandlerServer.RegisterMessageHandler(101, Receive_Client_ObjectIsNull);
-        NTHandlerServer.RegisterMessageHandler(102, Receive_Client_GetConstellations);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Client_CreatePlayObject, Receive_Client_CreateObject);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Client_ObjectIsNull, Receive_Client_ObjectIsNull);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Client_GetConstellations, Receive_Client_GetConstellations);
 
         // client handlers
-        NTHandlerServer.RegisterMessageHandler(1, Receive_Host_CreateObject);
-        NTHandlerServer.RegisterMessageHandler(2, Receive_Host_KillObject);
-        NTHandlerServer.RegisterMessageHandler(4, Receive_Host_UpdateObjectMass);
-        NTHandlerServer.RegisterMessageHandler(3, Receive_Host_UpdateObjectPosition);
-        NTHandlerServer.RegisterMessageHandler(5, Receive_Host_UpdateConstellations);
-        NTHandlerServer.RegisterMessageHandler(6, Receive_Host_PrepareToStartGame);
-        NTHandlerServer.RegisterMessageHandler(7, Receive_Host_RemoveObject);
-        NTHandlerServer.RegisterMessageHandler(8, Receive_Host_GetDamage);
-        NTHandlerServer.RegisterMessageHandler(9, Receive_Host_GetEnergy);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_CreatePlayObject, Receive_Host_CreateObject);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_KillObject, Receive_Host_KillObject);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_UpdateObjectMass, Receive_Host_UpdateObjectMass);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_UpdateObjectPosition, Receive_Host_UpdateObjectPosition);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_UpdateConstellations, Receive_Host_UpdateConstellations);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_OnPrepareToStartGame, Receive_Host_PrepareToStartGame);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_RemoveObject, Receive_Host_RemoveObject);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_GetDamage, Receive_Host_GetDamage);
+        NTHandlerServer.RegisterMessageHandler((short)RPC.Host_GetEnergy, Receive_Host_GetEnergy);
     }
 
     public void StartGame() // without server check...
@@ -256,7 +256,7 @@ public class NetworkHandlerTEST : ControllerBase
         player2.Name = "Client";
         players.Add(player2);
 
-        LevelData ld = LevelController.Instance.NewNetworkGameLevel(players, mapData);
+        LevelController.Instance.NewNetworkGameLevel(players, mapData);
 
         Debug.Log("player1.Name: " + player1.Name + "; player2.Name: " + player2.Name);
 
@@ -275,7 +275,7 @@ public class NetworkHandlerTEST : ControllerBase
 
         PlayObject.OnNewPlayObjectCreated += OnNewPlayObjectCreated;
         ObjectLauncher.OnLaunchNewObject += OnLaunchNewObject;
-        PlayObject.OnPlayObjectDestroyed += OnPlayObjectDestroyed; ;
+        PlayObject.OnPlayObjectDestroyed += OnPlayObjectDestroyed;
         PlayObject.OnPlayObjectRemoved += OnPlayObjectDestroyed;
         PhysicObject.OnKilled += OnPlayObjectKilled;
         PhysicBody.OnMassChanged += OnUpdateBodyMass;
@@ -296,7 +296,7 @@ public class NetworkHandlerTEST : ControllerBase
 
         PlayObject.OnNewPlayObjectCreated -= OnNewPlayObjectCreated;
         ObjectLauncher.OnLaunchNewObject -= OnLaunchNewObject;
-        PlayObject.OnPlayObjectDestroyed -= OnPlayObjectDestroyed; ;
+        PlayObject.OnPlayObjectDestroyed -= OnPlayObjectDestroyed;
         PlayObject.OnPlayObjectRemoved -= OnPlayObjectDestroyed;
         PhysicBody.OnMassChanged -= OnUpdateBodyMass;
         ConstellationDrawer.OnUpdateConstellations -= OnUpdateConstellations;
@@ -983,10 +983,10 @@ public class NetworkHandlerTEST : ControllerBase
         Debug.Log("Receive_Host_UpdateConstellations...");
 
         NetReader reader = new NetReader(false, 0);
-        int n = reader.ReadInt(message.data);
+        int count = reader.ReadInt(message.data);
 
         Dictionary<int, ConstellationUnitData> receivedUnitData = new Dictionary<int, ConstellationUnitData>();
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < count; i++)
         {
             uint connectorId = reader.ReadUInt(message.data);
             uint linkedId = reader.ReadUInt(message.data);
@@ -1061,7 +1061,6 @@ public class NetworkHandlerTEST : ControllerBase
             return;
         }
 
-        Player localPlayer = PlayerController.Instance.GetLocalPlayer();
         PhysicObject receiver = _networkObjects[receiverId];
 
         if (receiver == null || receiver.Type != PlayObjectType.StarGiant)
