@@ -19,11 +19,10 @@ public class Test1Spawner : MonoBehaviour
     {
         Debug.Log("Prepare To Spawn TEST1");
 
-        var ngo = Instantiate(pref.gameObject);
-        var ncomp = ngo.GetComponent<Test1>();
-        testList.Add(ncomp);
+        var newObject = Instantiate(pref.gameObject);
+        testList.Add(newObject.GetComponent<Test1>());
 
-        var netId = ngo.AddComponent<NetIdentifier>();
+        newObject.AddComponent<NetIdentifier>();
         Debug.Log("NetIdentifier added to test gameobject");
     }
 

@@ -27,12 +27,12 @@ namespace Network
             byte res = 0;
             // Empty fields are kept, so an empty field such as "a||b" leaves every later field at its
             // index.
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
                 // A missing or unparsable field yields 0, and the index still advances, so the
                 // following fields stay aligned.
-                byte.TryParse(tmpData[splitNum], out res);
+                byte.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -47,10 +47,10 @@ namespace Network
                 return null;
             }
             var arrData = string.Empty;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                arrData = tmpData[splitNum];
+                arrData = fields[splitNum];
             }
             else
             {
@@ -67,10 +67,10 @@ namespace Network
         public int ReadInt(string data)
         {
             int res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                int.TryParse(tmpData[splitNum], out res);
+                int.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -79,10 +79,10 @@ namespace Network
         public short ReadShort(string data)
         {
             short res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                short.TryParse(tmpData[splitNum], out res);
+                short.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -91,10 +91,10 @@ namespace Network
         public uint ReadUInt(string data)
         {
             uint res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                uint.TryParse(tmpData[splitNum], out res);
+                uint.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -103,12 +103,12 @@ namespace Network
         public float ReadFloat(string data)
         {
             float res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
                 // Parses with the current culture, so a field like "1.5" may fail and read as 0
                 // where the decimal separator is a comma.
-                float.TryParse(tmpData[splitNum], out res);
+                float.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -117,10 +117,10 @@ namespace Network
         public double ReadDouble(string data)
         {
             double res = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                double.TryParse(tmpData[splitNum], out res);
+                double.TryParse(fields[splitNum], out res);
             }
             this.splitNum++;
             return res;
@@ -129,10 +129,10 @@ namespace Network
         public string ReadString(string data)
         {
             string res = string.Empty;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                res = tmpData[splitNum];
+                res = fields[splitNum];
             }
             this.splitNum++;
             return res;
@@ -149,25 +149,25 @@ namespace Network
         {
             float r = 0, g = 0, b = 0, a = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out r);
+                float.TryParse(fields[splitNum], out r);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out g);
+                float.TryParse(fields[splitNum], out g);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out b);
+                float.TryParse(fields[splitNum], out b);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out a);
+                float.TryParse(fields[splitNum], out a);
             }
             this.splitNum++;
             return new Color(r, g, b, a);
@@ -180,25 +180,25 @@ namespace Network
         {
             byte r = 0, g = 0, b = 0, a = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                byte.TryParse(tmpData[splitNum], out r);
+                byte.TryParse(fields[splitNum], out r);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                byte.TryParse(tmpData[splitNum], out g);
+                byte.TryParse(fields[splitNum], out g);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                byte.TryParse(tmpData[splitNum], out b);
+                byte.TryParse(fields[splitNum], out b);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                byte.TryParse(tmpData[splitNum], out a);
+                byte.TryParse(fields[splitNum], out a);
             }
             this.splitNum++;
             return new Color32(r, g, b, a);
@@ -211,20 +211,20 @@ namespace Network
         public Vector3 ReadVector3(string data)
         {
             float x = 0, y = 0, z = 0;
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out x);
+                float.TryParse(fields[splitNum], out x);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out y);
+                float.TryParse(fields[splitNum], out y);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out z);
+                float.TryParse(fields[splitNum], out z);
             }
             this.splitNum++;
             return new Vector3(x, y, z);
@@ -237,15 +237,15 @@ namespace Network
         {
             float x = 0, y = 0;
 
-            var tmpData = data.Split(new char[] { '|' }, StringSplitOptions.None);
-            if (tmpData.Length > splitNum)
+            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out x);
+                float.TryParse(fields[splitNum], out x);
             }
             this.splitNum++;
-            if (tmpData.Length > splitNum)
+            if (fields.Length > splitNum)
             {
-                float.TryParse(tmpData[splitNum], out y);
+                float.TryParse(fields[splitNum], out y);
             }
             this.splitNum++;
             return new Vector2(x, y);

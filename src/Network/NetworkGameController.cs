@@ -41,11 +41,11 @@ namespace Network
                 yield break;
             }
             AIController.Instance.StartAll();
-            var localPlr = PlayerController.Instance.GetLocalPlayer();
-            var c = CameraController.Instance;
-            if (c != null)
+            var localPlayer = PlayerController.Instance.GetLocalPlayer();
+            var cameraController = CameraController.Instance;
+            if (cameraController != null)
             {
-                c.SetPlayer(localPlr);
+                cameraController.SetPlayer(localPlayer);
             }
             this.SetViewMode(GameViewMode.View2D);
             State = GameState.Started;
