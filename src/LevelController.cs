@@ -96,9 +96,7 @@ public class LevelController : ControllerBase
 
     public LevelData NewRatingGameLevel()
     {
-        LevelData level = CreateNewLevelData(GetRatingGameTemplate());
-        OnNewGameLevelCreated?.Invoke();
-        return level;
+        return NewGameLevel(GetRatingGameTemplate());
     }
 
     public LevelData NewNetworkGameLevel( List<Player> players, MapSizeData mapSize)
