@@ -71,14 +71,7 @@ public class Camera3D : OverridableMonoBehaviour {
 
 	public void MoveToTarget()
 	{
-		UpdateCoordinator ();
-		_lastTargetPos = _target == null? _lastTargetPos : _target.transform.position;
-		_lookAtCoordinator.LookAt (_lastTargetPos);
-
-		Vector3 dir = (transform.position - _lastTargetPos).normalized;
-		float minDist = _target == null ? _minDistanceToTarget : _target.Body.GetSize () * _targetSizeFactor + _minDistanceToTarget;
-		Vector3 nextPos = _lastTargetPos + dir * minDist;
-		transform.position = nextPos;
+		MoveToTarget (_target);
 	}
 
 	public void MoveBehindTarget(PhysicObject target, PhysicObject objLookAt)
