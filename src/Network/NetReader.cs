@@ -20,14 +20,21 @@ namespace Network
             this.splitNum = (readMessId) ? startSplitNum : 1;
         }
 
+        /// <summary>
+        /// Empty fields are kept, so an empty field such as "a||b" leaves every later field at its
+        /// index.
+        /// </summary>
+        private static string[] SplitFields(string data)
+        {
+            return data.Split(new char[] { '|' }, StringSplitOptions.None);
+        }
+
         #region Types reading
 
         public byte ReadByte(string data)
         {
             byte res = 0;
-            // Empty fields are kept, so an empty field such as "a||b" leaves every later field at its
-            // index.
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 // A missing or unparsable field yields 0, and the index still advances, so the
@@ -47,7 +54,7 @@ namespace Network
                 return null;
             }
             var arrData = string.Empty;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 arrData = fields[splitNum];
@@ -67,7 +74,7 @@ namespace Network
         public int ReadInt(string data)
         {
             int res = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 int.TryParse(fields[splitNum], out res);
@@ -79,7 +86,7 @@ namespace Network
         public short ReadShort(string data)
         {
             short res = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 short.TryParse(fields[splitNum], out res);
@@ -91,7 +98,7 @@ namespace Network
         public uint ReadUInt(string data)
         {
             uint res = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 uint.TryParse(fields[splitNum], out res);
@@ -103,7 +110,7 @@ namespace Network
         public float ReadFloat(string data)
         {
             float res = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 // Parses with the current culture, so a field like "1.5" may fail and read as 0
@@ -117,7 +124,7 @@ namespace Network
         public double ReadDouble(string data)
         {
             double res = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 double.TryParse(fields[splitNum], out res);
@@ -129,7 +136,7 @@ namespace Network
         public string ReadString(string data)
         {
             string res = string.Empty;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 res = fields[splitNum];
@@ -149,7 +156,7 @@ namespace Network
         {
             float r = 0, g = 0, b = 0, a = 0;
 
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 float.TryParse(fields[splitNum], out r);
@@ -180,7 +187,7 @@ namespace Network
         {
             byte r = 0, g = 0, b = 0, a = 0;
 
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 byte.TryParse(fields[splitNum], out r);
@@ -211,7 +218,7 @@ namespace Network
         public Vector3 ReadVector3(string data)
         {
             float x = 0, y = 0, z = 0;
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 float.TryParse(fields[splitNum], out x);
@@ -237,7 +244,7 @@ namespace Network
         {
             float x = 0, y = 0;
 
-            var fields = data.Split(new char[] { '|' }, StringSplitOptions.None);
+            var fields = SplitFields(data);
             if (fields.Length > splitNum)
             {
                 float.TryParse(fields[splitNum], out x);
