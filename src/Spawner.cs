@@ -374,40 +374,7 @@ public class Spawner : OverridableMonoBehaviour
     /// </summary>
     static public PhysicObject SpawnPhysicObject(PhysicObject layout, Skin skin = null, bool destroyLayout = true)
     {
-        if (layout == null) return null;
-
-        if (skin == null)
-        {
-            SkinPack skinPack = SkinController.Instance.GetStandartTeamSkinPack(layout.team);
-            if (skinPack != null) skin = skinPack.GetSkin(layout.Type);
-        }
-
-        Vector3 layoutPos = layout.gameObject.transform.position;
-        Quaternion layoutRot = layout.gameObject.transform.rotation;
-
-        GameObject newObjectGO = GameObject.Instantiate(layout.gameObject, layoutPos, layoutRot);
-        newObjectGO.name = layout.Type + "_" + layout.team.TeamClass + "_" + newObjectGO.GetHashCode();
-
-        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
-        newObject.IsLayout = false;
-        newObject.team = TeamController.UpdateTeam(layout.team.TeamClass, newObject.team);
-        newObject.UpdateSkin(skin);
-
-        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
-        body.Mass = layout.Body.Mass;
-        body.UpdateSizeRelativeToMass();
-
-        newObject.EnableAfterSpawnObjects();
-
-        if (destroyLayout)
-        {
-            if (layout.gameObject.scene.IsValid())
-                Destroy(layout.gameObject);
-        }
-
-        OnSpawnNewPhysicObject?.Invoke(newObject);
-
-        return newObject;
+        return SpawnPhysicObject(layout, (Team)null, skin, destroyLayout);
     }
 
     public override void UpdateMe()
