@@ -151,20 +151,7 @@ public class Spawner : OverridableMonoBehaviour
         SkinPack skinPack = SkinController.Instance.GetStandartTeamSkinPack(team);
         Skin skin = skinPack != null ? skinPack.GetSkin(type) : null;
 
-        PhysicObject pref = Instance.GetPrefabByObjectType(type);
-
-        GameObject newObjectGO = GameObject.Instantiate(pref.gameObject, pos, Quaternion.identity);
-        PhysicObject newObject = newObjectGO.GetComponent<PhysicObject>();
-        newObject.Type = type;
-        newObject.team = TeamController.UpdateTeam(team.TeamClass, newObject.team);
-        newObject.UpdateSkin(skin);
-
-        PhysicBody body = newObjectGO.GetComponent<PhysicBody>();
-        body.Mass = mass;
-        if (updateForceLevel) ForceLevelController.Instance.UpdateBodyForceLevel(newObject);
-        body.UpdateSizeRelativeToMass();
-
-        OnSpawnNewPhysicObject?.Invoke(newObject);
+        PhysicObject newObject = SpawnPhysicObject(type, team, skin, pos, mass, updateForceLevel);
 
         if (asLaunch)
             ObjectLauncher.ForceCall_OnLaunchNewObject(newObject);
